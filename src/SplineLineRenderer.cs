@@ -1,0 +1,91 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Splines;
+
+[ExecuteAlways]
+public class SplineLineRenderer : MonoBehaviour
+{
+    public SplineContainer spline;
+    [Min(0.01f)] public float segmentLength = 0.5f;
+    public MeshLineRenderer meshLineRenderer;
+    public Vector2 range = new Vector2(0, 1);
+    Spline previousSpline;
+    MeshLineRenderer previousMeshLineRenderer;
+    float previousSegmentLength;
+    Vector2 previousRange;
+    void UpdatePreviousValues()
+    {
+        previousMeshLineRenderer = meshLineRenderer;
+        // Copies the spline so edits to its knots are detected; keeping the reference would always
+        // match.
+        previousSpline = new Spline(spline.Spline);
+        previousSegmentLength = segmentLength;
+        previousRange = range;
+    }
+    bool ValuesChanged
+    {
+        get
+        {
+            return previousMeshLineRenderer != meshLineRenderer || !previousSpline.Knots.SequenceEqual(spline.Spline.Knots)
+            || previousSegmentLength != segmentLength || previousRange != range;
+        }
+    }
+
+    void OnEnable()
+    {
+        UpdateLine();
+    }
+
+    // Update is called once per frame
+    void LateUpdate()
+    {
+        if (ValuesChanged)
+        {
+            UpdateLine();
+        }
+    }
+    void UpdateLine()
+    {
+        UpdatePreviousValues();
+        if (spline == null)
+        {
+            Debug.Log("Spline not set");
+            return;
+        }
+        if (meshLineRenderer == null)
+        {
+            Debug.Log("LineRenderer not set");
+            return;
+        }
+        var points = PointsFromSpline();
+        meshLineRenderer.points = points;
+    }
+    Vector3[] PointsFromSpline()
+    {
+        // Arc length of the selected range; the point count is rounded up so no step exceeds
+        // segmentLength.
+        float steppedRange = spline.CalculateLength() * (range.y - range.x);
+        float ratio = steppedRange / segmentLength;
+        int count = Mathf.FloorToInt(ratio);
+        if (ratio > count)
+        {
+            count++;
+        }
+        // count segments need count + 1 points; for example length 1.2 with segment 0.5 gives 3
+        // segments and 4 points.
+        Vector3[] points = new Vector3[count + 1];
+        float getQuotient = steppedRange / segmentLength;
+        for (int i = 0; i < points.Length; i++)
+        {
+            float getValue = i;
+            getValue /= getQuotient;
+            // The last step is shorter and is clamped to the range end instead of overshooting.
+            getValue = Mathf.Clamp01(getValue);
+            getValue = Mathf.Lerp(range.x, range.y, getValue);
+            // Points go into this object's local space because the line mesh is drawn in its own
+            // transform.
+            points[i] = transform.worldToLocalMatrix.MultiplyPoint(spline.EvaluatePosition(getValue));
+        }
+        return points;
+    }
+}

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class StringExtensions
+{
+    /// <summary>
+    /// Adds a space before an uppercase letter that follows a lowercase one, at every letter/digit
+    /// boundary, and before an uppercase letter that starts a lowercase run. The first and last
+    /// characters never get a space before them. Example: "myHTTPValue2" gives "My HTTP Value 2".
+    /// </summary>
+    public static string Nicified(this string text)
+    {
+        if (string.IsNullOrWhiteSpace(text)) return "";
+        string m = text;
+        for (int c = 1; c < m.Length - 1; ++c)
+        {
+            bool ch = char.IsUpper(m[c]), chD = char.IsDigit(m[c]), chPreL = char.IsLower(m[c - 1]), chPreD = char.IsDigit(m[c - 1]);
+            if (ch && chPreL || chD != chPreD || (ch && c + 1 < m.Length && char.IsLower(m[c + 1]))) { m = m.Insert(c, " "); ++c; }
+        }
+        if (char.IsLower(m[0])) m = m[0].ToString().ToUpper() + m.Substring(1);
+        return m;
+    }
+    /// <summary>
+    /// Removes every space and lowercases the first character; an empty string throws.
+    /// </summary>
+    public static string Denicified(this string text)
+    {
+        string m = text;
+        m = m.Replace(" ", ""); 
+        m = m.ReplaceAt(0, m[0].ToString().ToLower()[0]);
+        return m;
+    }
+    public static string ReplaceAt(this string text, int index, char newChar)
+    {
+        var charArray = text.ToCharArray();
+        charArray[index] = newChar;
+        return new string(charArray);
+    }
+    /// <summary>
+    /// The count is capped at the end of the string: ("abcdef", 4, 10, "X") gives "abcdX".
+    /// </summary>
+    public static string ReplaceAt(this string text, int index, int count, string newValue)
+    {
+        return text.Remove(index, Mathf.Min(count, text.Length - index))
+            .Insert(index, newValue);
+    }
+    /// <summary>
+    /// Used to compare object names while ignoring case and spaces.
+    /// </summary>
+    public static string Simplified(this string text)
+    {
+        return text.ToLower().Replace(" ", string.Empty);
+    }
+
+    public static string RemovePrefix(this string text, string prefix)
+    {
+        string newText = text;
+        if (newText.StartsWith(prefix))
+        {
+            newText = newText.Remove(0, prefix.Length);
+        }
+        return newText;
+    }
+    public static string RemoveSufix(this string text, string sufix)
+    {
+        string newText = text;
+        if (newText.EndsWith(sufix))
+        {
+            newText = newText.Remove(newText.Length - sufix.Length);
+        }
+        return newText;
+    }
+    public static string[] ParseStringList(this string s, string separator)
+    {
+        string[] words = s.Split(separator);
+        return words;
+    }
+}
