@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's Texture, Texture2D and Sprite (headless; not Unity's code).
+namespace UnityEngine
+{
+    public class Texture : Object { }
+    public class Texture2D : Texture { }
+    public class Sprite : Object { }
+}
