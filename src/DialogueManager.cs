@@ -440,7 +440,7 @@ public partial class DialogueManager : MonoBehaviour
             return;
         }
 
-        if (defineSpeaker.speakerType == DefineSpeaker.SpeakerType.PlayableCharacter)
+        if (defineSpeaker.speakerType == DefineSpeaker.SpeakerType.Character)
         {
             if (defineSpeaker.speaker == null)
             {

@@ -11,7 +11,7 @@ public class InspectableObject : DialogueInterraction
     /// <summary>
     /// Used only when saveDialogueType is on, and initialized in Awake in that case.
     /// </summary>
-    public SavableEnum<DialogueType> savableDialogueType = new SavableEnum<DialogueType>(DialogueType.SimpleDialogue, savePath: "savedDialogueTypes.");
+    public SavableEnum<DialogueType> savableDialogueType = new SavableEnum<DialogueType>(DialogueType.SimpleDialogue, saveLocation: "savedDialogueTypes.");
 
     public SpriteRenderer visual;
     public Vector2 promptPosition = new Vector2(.5f, .5f);

@@ -29,7 +29,7 @@ public abstract class MenuManager<T> : MonoBehaviour where T: Enum
     public SerializedDictionary<T,Actions> actions;
     [Serializable]
     public struct Actions {
-        public WaitableEvent onEnter;
-        public WaitableEvent onLeave;
+        public TaskEvent onEnter;
+        public TaskEvent onLeave;
     }
 }

@@ -8,7 +8,7 @@ public class NPC : DialogueInterraction, IMovable, IPointerTarget
 {
     [SerializeField, BooleanSwitch] bool saveDialogueType;
     public DialogueType dialogueType;
-    public SaveSystem.SavableEnum<DialogueType> savableDialogueType = new SaveSystem.SavableEnum<DialogueType>(DialogueType.Dialogue, savePath: "savedDialogueTypes.");
+    public SaveSystem.SavableEnum<DialogueType> savableDialogueType = new SaveSystem.SavableEnum<DialogueType>(DialogueType.Dialogue, saveLocation: "savedDialogueTypes.");
     public GameObject visual;
 
     public Vector2 mouthPosition;

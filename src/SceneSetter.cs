@@ -93,7 +93,7 @@ public class SceneSetter : MonoBehaviour
             prestartDialogue = null;
             return false;
         }
-        return prestartDialogues.HasValidCondtionnal(out prestartDialogue);
+        return HasValidCondtionnalDialogue(prestartDialogues, out prestartDialogue);
     }
     public bool HasValideStartDialogue(out ConditionnalDialogueStarter_Togglable startDialogue)
     {
@@ -102,7 +102,7 @@ public class SceneSetter : MonoBehaviour
             startDialogue = null;
             return false;
         }
-        return startDialogues.HasValidCondtionnal(out startDialogue);
+        return HasValidCondtionnalDialogue(startDialogues, out startDialogue);
     }
     bool HasValidCondtionnalDialogue(List<ConditionnalDialogueStarter_Togglable> conditionnalStartDialogues, out ConditionnalDialogueStarter_Togglable startDialogue, bool usedList = true)
 
@@ -173,12 +173,12 @@ public class SceneSetter : MonoBehaviour
             }
             else
             {
-                GameManager.Instance.transitionScreenManager.OpenScreen();
+                GameManager.Instance.transitionScreenManager.OpenScreen(TransitionScreenManager.TransitionType.Slide);
             }
         }
         else if (GameManager.Instance.transitionScreenManager && GameManager.Instance.transitionScreenManager.isActiveAndEnabled)
         {
-            GameManager.Instance.transitionScreenManager.OpenScreen();
+            GameManager.Instance.transitionScreenManager.OpenScreen(TransitionScreenManager.TransitionType.Slide);
         }
         else
         {

@@ -137,7 +137,7 @@ public class UIPointerToTarget : MonoBehaviour
       return;
     }
 
-    if (defineSpeaker.speakerType == DefineSpeaker.SpeakerType.instance)
+    if (defineSpeaker.speakerType == DefineSpeaker.SpeakerType.Character)
     {
       if (defineSpeaker.speaker)
       {

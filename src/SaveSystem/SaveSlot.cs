@@ -66,20 +66,20 @@ namespace SaveSystem
             switch (SaveLoadMenu.Instance.Mode)
             {
                 case SaveLoadMenu.MenuMode.save:
-                    if (isAutoSave) { animator.SetTrigger(errorAnimatorTrigger); CannotClickSound.StartPlaying();}
+                    if (isAutoSave) { animator.SetTrigger(errorAnimatorTrigger); CannotClickSound.Play();}
                     else
                     {
-                        ClickSound.StartPlaying();
+                        ClickSound.Play();
                         ValidationBox.Instance.Set(SaveLoadMenu.Instance.saveConfirmationMessage.GetLocalizedString(), true, SaveGameFromMenu, null,  null ,toSelectOnNo);
                     }
                     break;
                 case SaveLoadMenu.MenuMode.load:
                     // Loading an empty slot plays the error animation and sound instead of asking
                     // for confirmation.
-                    if (Save == null) { animator.SetTrigger(errorAnimatorTrigger); CannotClickSound.StartPlaying(); }
+                    if (Save == null) { animator.SetTrigger(errorAnimatorTrigger); CannotClickSound.Play(); }
                     else
                     {
-                        ClickSound.StartPlaying();
+                        ClickSound.Play();
                         if (Save != null) {  ValidationBox.Instance.Set(SaveLoadMenu.Instance.loadConfirmationMessage.GetLocalizedString(), true, LoadGame ,null,  null ,toSelectOnNo);  }
                     }
                     break;

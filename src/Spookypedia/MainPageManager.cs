@@ -98,7 +98,7 @@ namespace Spookypedia {
         public SpookypediaTag tutorialTagC;
         public Condition tutorialConditionC;
 
-        public SavableBool tutorialOver = new("Spookypedia.Tutorial.Over");
+        public SavableBool tutorialOver = new(false, "Spookypedia.Tutorial.Over");
         public SavableString tutorialTag;
         public SavableString tutorialFirstTagName;
 
