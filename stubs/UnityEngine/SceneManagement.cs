@@ -43,6 +43,14 @@ namespace UnityEngine
             return loaded[path] = so;
         }
         public static T Load<T>(string path) where T : Object => Load(path) as T;
+
+        /// Every asset under the folder: the files there and the ones the host added with a path in it.
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var dir = Path.Combine(Folder, path);
+            var files = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.json").Select(f => Path.Combine(path, Path.GetFileNameWithoutExtension(f))) : Enumerable.Empty<string>();
+            return files.Concat(loaded.Keys.Where(k => k.StartsWith(path + "/"))).Distinct().ToList().Select(Load).OfType<T>().ToArray();
+        }
     }
 }
 
