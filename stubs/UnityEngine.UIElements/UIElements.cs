@@ -138,7 +138,10 @@ namespace UnityEngine.UIElements
 
         public VisualTreeAsset visualTreeAsset { get => sourceAsset; set { sourceAsset = value; root = null; } }
 
-        /// The document's tree, cloned from its asset on first use and kept afterwards.
+        /// The document's tree, cloned from its asset on first use and kept while it stays enabled.
         public VisualElement rootVisualElement => root ??= sourceAsset ? sourceAsset.CloneTree() : new TemplateContainer();
+
+        /// A disabled document drops its tree; it is cloned anew from the asset when enabled again.
+        void OnDisable() => root = null;
     }
 }
