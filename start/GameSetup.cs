@@ -1,0 +1,353 @@
+using System.Collections.Generic;
+using System.Linq;
+using SaveSystem;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Components;
+using UnityEngine.Localization.Settings;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using static GameManager;
+using Ctx = UnityEngine.InputSystem.InputAction.CallbackContext;
+
+/// <summary>
+/// Unity's part of building the game: what the GameManager prefab and the build scenes would hold, wired as the
+/// inspector would, with the animator reactions the flows wait on. No level content.
+/// </summary>
+public static class GameSetup
+{
+    public const string TitleScene = "OpenningScreen", NewGameScene = "FirstScene", NewGameGate = "Entrance";
+    /// <summary>Seconds the transition screen's open and close clips last before their animation event.</summary>
+    public const float TransitionLength = 1.5f;
+
+    /// <summary>The actions (one map, "Game") that the InputReceivers listen to.</summary>
+    public static InputActionAsset Controls { get; private set; }
+    public static SaveState NewGameSaveState { get; private set; }
+
+    public static GameManager BuildGameManager()
+    {
+        Controls = ScriptableObject.CreateInstance<InputActionAsset>();
+        var map = Controls.AddActionMap("Game");
+        foreach (var a in new[] { "Move", "Submit", "Cancel", "Pause", "Interact", "Phone" }) map.AddAction(a);
+        foreach (var code in new[] { "en", "fr" })
+            if (LocalizationSettings.AvailableLocales.GetLocale(code) == null) LocalizationSettings.AvailableLocales.AddLocale(Locale.CreateLocale(code));
+
+        var root = new GameObject("GameManager");
+        root.SetActive(false);
+        var gm = root.AddComponent<GameManager>();
+        gm.eventSystem = Add<EventSystem>(root, "EventSystem");
+        gm.eventSystemHelper = gm.eventSystem.gameObject.AddComponent<EventSystemHelper>();
+        var save = gm.saveManager = Add<SaveManager>(root, "SaveManager");
+        save.screenShotCamera = Add<Camera>(save.gameObject, "ScreenShotCamera");
+        save.screenShotCamera.targetTexture = new RenderTexture(320, 180, 24);
+        save.screenShotCamera.gameObject.SetActive(false);
+        gm.valueGetterManager = Add<ValueGetterManager>(root, "ValueGetterManager");
+        gm.commandManager = Add<CommandManager>(root, "CommandManager");
+        gm.musicManager = Add<MusicManager>(root, "MusicManager");
+        gm.charactersManager = Add<CharactersManager>(root, "CharactersManager");
+        gm.charactersManager.characterList = ScriptableObject.CreateInstance<CharacterList>();
+
+        var player = gm.characterControl = Add<CharacterControl>(root, "Player");
+        player.visual = Child(player.gameObject, "Visual");
+        player.animator = player.visual.AddComponent<Animator>();
+        player.boxCollider = new Box(new Vector3(0, 1, 0), new Vector3(1, 2, 1));
+        player.collisionMask = 1;
+        var camera = gm.cameraMovement = Add<CameraMovement>(root, "CameraMovement");
+        camera.cam = Add<Camera>(camera.gameObject, "Main Camera");
+        camera.cam.tag = "MainCamera";
+        camera.cam.orthographic = true;
+        camera.cam.transform.position = new Vector3(0, 5, -20);
+        camera.target = player.transform;
+        var interaction = gm.interractionManager = Add<InterractionManager>(root, "InterractionManager");
+        interaction.characterControl = player;
+        interaction.interractPrompt = Add<Animator>(interaction.gameObject, "InterractPrompt");
+
+        var filters = gm.filterManager = Add<FilterManager>(root, "FilterManager");
+        filters.filterCamera = Add<Camera>(filters.gameObject, "FilterCamera");
+        filters.filtersContainer = Child(filters.gameObject, "Filters");
+        filters.paranormalFilter.container = Child(filters.filtersContainer, "Paranormal");
+        filters.pastFilter.container = Child(filters.filtersContainer, "Past");
+        filters.lieFilter.container = Child(filters.filtersContainer, "Lie");
+
+        var ui = gm.UIContainer = Child(root, "UI");
+        ui.AddComponent<Canvas>();
+        filters.cursorManager = Add<CursorManager>(ui, "CursorManager");
+        filters.cursorManager.cursor = Child(filters.cursorManager.gameObject, "Cursor");
+
+        // Dialogue boxes: each manager with its UI events (the displays are wired by whoever shows the lines).
+        DialogueManager Dialogue(string name)
+        {
+            var d = Add<DialogueManager>(ui, name);
+            d.dialogueUIManager = Add<DialogueUIManager>(d.gameObject, "UI");
+            return d;
+        }
+        gm.dialogueManager = Dialogue("DialogueManager");
+        gm.simpleDialogueManager = Dialogue("SimpleDialogueManager");
+        gm.centerDialogueBoxManager = Dialogue("CenterDialogueBoxManager");
+
+        BuildPhone(gm, ui);
+
+        var box = gm.validationBox = Add<ValidationBox>(ui, "ValidationBox");
+        var panel = Panel(box, out box.animator);
+        box.message = Add<TextMeshProUGUI>(panel, "Message");
+        box.yesButton = Button(panel, "Yes", box.OnYes);
+        box.noButton = Button(panel, "No", box.OnNo);
+        Receiver(panel, ("Cancel", GameModeMask.everything, box.OnNo));
+
+        var pause = gm.pauseMenu = Add<PauseMenu>(ui, "PauseMenu");
+        panel = Panel(pause, out pause.animator);
+        pause.resumeButton = Button(panel, "Resume", pause.UnPause);
+        pause.quitButton = Button(panel, "QuitToTitle", pause.QuitValidation, "Quit");
+        pause.gameModesWithAllowedPause = GameModeMask.exploration;
+
+        var language = gm.languageMenu = Add<LanguageMenu>(ui, "LanguageMenu");
+        panel = Panel(language, out language.animator);
+        language.defaultLocale = LocalizationSettings.AvailableLocales.GetLocale("en");
+        language.localeButtons = new SerializedDictionary<Locale, TogglePlus>();
+        foreach (var (code, label) in new[] { ("en", "English"), ("fr", "Français") })
+        {
+            var locale = LocalizationSettings.AvailableLocales.GetLocale(code);
+            var toggle = language.localeButtons[locale] = Add<TogglePlus>(panel, label);
+            toggle.label = Add<TextMeshProUGUI>(toggle.gameObject, "Label");
+            toggle.label.text = label;
+            toggle.onValueChanged.AddListener(on => { if (on) language.SetLanguage(locale); });
+        }
+        Button(panel, "Back", language.Close);
+        Receiver(panel, ("Cancel", GameModeMask.everything, language.Close));
+
+        BuildSaveLoadMenu(gm, ui);
+
+        var transition = gm.transitionScreenManager = Add<TransitionScreenManager>(ui, "TransitionScreen");
+        transition.animator = gm.transitionAnimator = transition.gameObject.AddComponent<Animator>();
+        // The open and close clips end with their animation events.
+        transition.animator.AddReaction(transition.openParameter, a =>
+        {
+            if (a.GetBool(transition.openParameter) == transition.Open) return;
+            if (transition.Open) transition.OnClose(); else transition.OnOpen();
+        }, TransitionLength);
+
+        var dialogues = new[] { gm.dialogueManager, gm.simpleDialogueManager, gm.centerDialogueBoxManager };
+        Receiver(root,
+            ("Move", GameModeMask.exploration, player.Move),
+            ("Interact", GameModeMask.exploration | GameModeMask.phoneMenu, interaction.Interact),
+            ("Pause", GameModeMask.everything, pause.Pause),
+            ("Pause", GameModeMask.menu, pause.UnPause),
+            ("Cancel", GameModeMask.menu, pause.UnPause),
+            ("Phone", GameModeMask.exploration | GameModeMask.phoneMenu, gm.poltrManager.OpenClosePhoneMenu),
+            ("Submit", GameModeMask.dialogue | GameModeMask.tutorialDialogue, c => { foreach (var d in dialogues) d.RequestNextLine(c); }));
+
+        root.SetActive(true);
+        return gm;
+    }
+
+    /// <summary>The phone, with the pictures and cards apps that its "State" shows.</summary>
+    static void BuildPhone(GameManager gm, GameObject ui)
+    {
+        var phone = gm.poltrManager = Add<PoltrManager>(ui, "Poltr");
+        phone.animator = phone.gameObject.AddComponent<Animator>();
+        phone.canvasGraphicRaycaster = phone.gameObject.AddComponent<GraphicRaycaster>();
+
+        var pictures = gm.picturesManager = Add<PicturesManager>(phone.gameObject, "Pictures");
+        pictures.gameObject.SetActive(false);
+        pictures.pictureList = ScriptableObject.CreateInstance<PictureList>();
+        pictures.availablePictures.domain = "Pictures";
+        pictures.bigPicture = Add<Image>(pictures.gameObject, "BigPicture");
+        pictures.bigPictureAspectRatioFitter = pictures.bigPicture.gameObject.AddComponent<AspectRatioFitter>();
+        pictures.bigPictureLabel = Add<TextMeshProUGUI>(pictures.gameObject, "BigPictureLabel");
+        // The new-picture animation shows over the game (outside the app) and ends with its animation event.
+        var added = pictures.addPictureImage = Add<Image>(phone.gameObject, "AddPicture");
+        pictures.addPictureAspectRatioFitter = added.gameObject.AddComponent<AspectRatioFitter>();
+        pictures.addPictureAnimator = added.gameObject.AddComponent<Animator>();
+        added.gameObject.AddComponent<PictureObtentionAnimationEvent>();
+        pictures.addPictureAnimator.AddReaction(pictures.addPictureAnimationTrigger, a => a.gameObject.SendMessage("OnDoneAddingPicture"), TransitionLength);
+        Button(pictures.gameObject, "PicturesBack", pictures.CloseButton, "Back");
+
+        var cards = gm.cardsAppManager = Add<CardsAppManager>(phone.gameObject, "Cards");
+        cards.gameObject.SetActive(false);
+        var c = cards.gameObject;
+        cards.characterSelection = Child(c, "CharacterSelection");
+        cards.tasteSelection = Child(c, "TasteSelection");
+        cards.cardsResult = Child(c, "CardsResult");
+        cards.cardsMeaning = Child(c, "CardsMeaning");
+        cards.characterListDisplayer = cards.characterSelection.AddComponent<CharacterListDisplayer>();
+        cards.validateButton = Button(cards.tasteSelection, "Validate", cards.ValidateButton);
+        cards.backButton = Button(c, "CardsBack", cards.BackButton, "Back");
+
+        phone.animator.AddReaction("State", a =>
+        {
+            int state = a.GetInteger("State");
+            pictures.gameObject.SetActive(state == 2);
+            cards.gameObject.SetActive(state == 3);
+            if (state == 2) pictures.OnOpenMenu();
+        });
+    }
+
+    static void BuildSaveLoadMenu(GameManager gm, GameObject ui)
+    {
+        var menu = gm.saveLoadMenu = Add<SaveLoadMenu>(ui, "SaveLoadMenu");
+        var panel = Panel(menu, out menu.animator);
+        menu.SaveInProgressBox = Add<Animator>(menu.gameObject, "SaveInProgress");
+        menu.title = Add<LocalizeStringEvent>(panel, "Title");
+        menu.autosaveContainer = Child(panel, "AutosaveContainer");
+        SaveSlot Slot(GameObject parent, string name)
+        {
+            var slot = Add<SaveSlot>(parent, name);
+            slot.fileName = name.ToLowerInvariant();
+            slot.animator = slot.gameObject.AddComponent<Animator>();
+            slot.buttonPlus = slot.gameObject.AddComponent<ButtonPlus>();
+            slot.buttonPlus.onClick.AddListener(() => slot.SaveOrLoadGame(slot.buttonPlus));
+            slot.emptyContainer = Child(slot.gameObject, "Empty");
+            slot.filledContainer = Child(slot.gameObject, "Filled");
+            slot.image = Add<Image>(slot.filledContainer, "Screenshot");
+            slot.date = Add<TextMeshProUGUI>(slot.filledContainer, "Date");
+            slot.time = Add<TextMeshProUGUI>(slot.filledContainer, "Time");
+            slot.location = Add<LocalizeStringEvent>(slot.filledContainer, "Location");
+            var location = slot.location.gameObject.AddComponent<TextMeshProUGUI>();
+            slot.location.OnUpdateString.AddListener(text => location.text = text);
+            return slot;
+        }
+        menu.autosaveSlot = Slot(menu.autosaveContainer, "Autosave");
+        menu.autosaveSlot.isAutoSave = true;
+        menu.saveSlots = new[] { Slot(panel, "Slot1"), Slot(panel, "Slot2"), Slot(panel, "Slot3") };
+        Button(panel, "Back", menu.Close);
+        Receiver(panel, ("Cancel", GameModeMask.everything, menu.Close));
+    }
+
+    /// <summary>Registers the title screen and the new-game scene as build scenes, title first.</summary>
+    public static void RegisterScenes()
+    {
+        NewGameSaveState = ScriptableObject.CreateInstance<SaveState>();
+        NewGameSaveState.save = new Save { scene = NewGameScene, gate = NewGameGate };
+        SceneManager.AddBuildScene(TitleScene, () =>
+        {
+            var root = new GameObject(TitleScene);
+            root.SetActive(false);
+            root.AddComponent<Canvas>();
+            // The title hides the player and the phone and leaves the game in menu mode.
+            var setter = root.AddComponent<SceneSetter>();
+            setter.hideController = true;
+            setter.gameModeOnStart = GameMode.menu;
+            var title = root.AddComponent<OpenningScreenManager>();
+            title.newGameSaveState = NewGameSaveState;
+            title.continueButton = Button(root, "Continue", title.Continue);
+            title.newGameButton = Button(root, "NewGame", title.NewGame, "New Game");
+            ButtonPlus load = null, language = null, quit = null;
+            load = Button(root, "Load", () => title.OpenLoadMenu(load));
+            language = Button(root, "Language", () => title.OpenLanguageMenu(language));
+            quit = Button(root, "Quit", () => title.QuitGame(quit));
+            root.SetActive(true);
+        });
+        SceneManager.AddBuildScene(NewGameScene, () =>
+        {
+            new GameObject("SceneSetter").AddComponent<SceneSetter>();
+            new GameObject(NewGameGate).AddComponent<Spawnpoint>().transform.position = new Vector3(0, 1, 0);
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.center = new Vector3(0, -0.5f, 0);
+            ground.size = new Vector3(40, 1, 10);
+        });
+    }
+
+    /// <summary>
+    /// Presses the named action of Controls and releases it one frame later (the release is processed by the next
+    /// step); Submit, Cancel and Move also reach the selected UI object as Unity's input module sends them. False
+    /// when there is no such action.
+    /// </summary>
+    public static bool Press(string name, object value = null)
+    {
+        var action = Controls?.FindAction(name);
+        if (action == null) return false;
+        action.Press(value);
+        EngineHost.Enqueue(LoopPhase.Update, () =>
+        {
+            var es = EventSystem.current;
+            var target = es ? es.currentSelectedGameObject : null;
+            if (!target) return;
+            if (name == "Submit") ExecuteEvents.Execute(target, new BaseEventData(es), ExecuteEvents.submitHandler);
+            else if (name == "Cancel") ExecuteEvents.Execute(target, new BaseEventData(es), ExecuteEvents.cancelHandler);
+            else if (name == "Move" && value is Vector2 v && v != Vector2.zero)
+            {
+                var data = new AxisEventData(es) { moveVector = v };
+                data.moveDir = Mathf.Abs(v.x) > Mathf.Abs(v.y) ? (v.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (v.y > 0 ? MoveDirection.Up : MoveDirection.Down);
+                ExecuteEvents.Execute(target, data, ExecuteEvents.moveHandler);
+            }
+        });
+        EngineHost.Step();
+        action.Release();
+        return true;
+    }
+
+    /// <summary>The active UI Selectable on an object of that name, or null.</summary>
+    public static Selectable Find(string name)
+        => Object.FindObjectsByType<Selectable>(FindObjectsSortMode.None).FirstOrDefault(s => s.name == name);
+
+    /// <summary>A mouse click on the named Selectable: enter, down, up, click. False when there is none.</summary>
+    public static bool Click(string name)
+    {
+        var target = Find(name);
+        if (!target) return false;
+        var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, clickCount = 1 };
+        var go = target.gameObject;
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+        return true;
+    }
+
+    public static bool Select(string name)
+    {
+        var target = Find(name);
+        if (target) target.Select();
+        return target;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static T Add<T>(GameObject parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
+    /// <summary>A menu's hidden panel, shown and hidden by the menu animator's "Open" bool.</summary>
+    static GameObject Panel(Component menu, out Animator animator)
+    {
+        var a = animator = menu.gameObject.AddComponent<Animator>();
+        var panel = Child(menu.gameObject, "Panel");
+        panel.SetActive(false);
+        a.AddReaction("Open", _ => panel.SetActive(a.GetBool("Open")));
+        return panel;
+    }
+
+    /// <summary>A button with a label, below its siblings (for navigation), clicking to the given call.</summary>
+    static ButtonPlus Button(GameObject parent, string name, UnityAction onClick, string label = null)
+    {
+        var button = Add<ButtonPlus>(parent, name);
+        button.transform.localPosition = new Vector3(0, -50 * parent.transform.childCount, 0);
+        button.label = Add<TextMeshProUGUI>(button.gameObject, "Label");
+        button.label.text = label ?? name;
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
+    /// <summary>An InputReceiver on the object listening to Controls, each action bound to a call in some modes.</summary>
+    static void Receiver(GameObject go, params (string action, GameModeMask modes, UnityAction<Ctx> call)[] bindings)
+    {
+        var receiver = go.AddComponent<InputReceiver>();
+        receiver.actionAsset = Controls;
+        receiver.actionMap = "Game";
+        foreach (var (action, modes, call) in bindings)
+        {
+            var input = receiver.inputs.Find(i => i.action == action);
+            if (input == null) receiver.inputs.Add(input = new InputReceiver.Input { action = action, events = new List<InputReceiver.ModalActionEvent>() });
+            var e = new InputReceiver.ModalActionEvent { gameMode = modes, actionEvent = new UnityEvent<Ctx>() };
+            e.actionEvent.AddListener(call);
+            input.events.Add(e);
+        }
+    }
+}
