@@ -39,16 +39,16 @@ public static class GameSetup
         var root = new GameObject("GameManager");
         root.SetActive(false);
         var gm = root.AddComponent<GameManager>();
-        gm.eventSystem = Add<EventSystem>(root, "EventSystem");
+        gm.eventSystem = Add<EventSystem>(root);
         gm.eventSystemHelper = gm.eventSystem.gameObject.AddComponent<EventSystemHelper>();
-        var save = gm.saveManager = Add<SaveManager>(root, "SaveManager");
+        var save = gm.saveManager = Add<SaveManager>(root);
         save.screenShotCamera = Add<Camera>(save.gameObject, "ScreenShotCamera");
         save.screenShotCamera.targetTexture = new RenderTexture(320, 180, 24);
         save.screenShotCamera.gameObject.SetActive(false);
-        gm.valueGetterManager = Add<ValueGetterManager>(root, "ValueGetterManager");
-        gm.commandManager = Add<CommandManager>(root, "CommandManager");
-        gm.musicManager = Add<MusicManager>(root, "MusicManager");
-        gm.charactersManager = Add<CharactersManager>(root, "CharactersManager");
+        gm.valueGetterManager = Add<ValueGetterManager>(root);
+        gm.commandManager = Add<CommandManager>(root);
+        gm.musicManager = Add<MusicManager>(root);
+        gm.charactersManager = Add<CharactersManager>(root);
         gm.charactersManager.characterList = ScriptableObject.CreateInstance<CharacterList>();
 
         var player = gm.characterControl = Add<CharacterControl>(root, "Player");
@@ -56,17 +56,17 @@ public static class GameSetup
         player.animator = player.visual.AddComponent<Animator>();
         player.boxCollider = new Box(new Vector3(0, 1, 0), new Vector3(1, 2, 1));
         player.collisionMask = 1;
-        var camera = gm.cameraMovement = Add<CameraMovement>(root, "CameraMovement");
+        var camera = gm.cameraMovement = Add<CameraMovement>(root);
         camera.cam = Add<Camera>(camera.gameObject, "Main Camera");
         camera.cam.tag = "MainCamera";
         camera.cam.orthographic = true;
         camera.cam.transform.position = new Vector3(0, 5, -20);
         camera.target = player.transform;
-        var interaction = gm.interractionManager = Add<InterractionManager>(root, "InterractionManager");
+        var interaction = gm.interractionManager = Add<InterractionManager>(root);
         interaction.characterControl = player;
         interaction.interractPrompt = Add<Animator>(interaction.gameObject, "InterractPrompt");
 
-        var filters = gm.filterManager = Add<FilterManager>(root, "FilterManager");
+        var filters = gm.filterManager = Add<FilterManager>(root);
         filters.filterCamera = Add<Camera>(filters.gameObject, "FilterCamera");
         filters.filtersContainer = Child(filters.gameObject, "Filters");
         filters.paranormalFilter.container = Child(filters.filtersContainer, "Paranormal");
@@ -75,14 +75,14 @@ public static class GameSetup
 
         var ui = gm.UIContainer = Child(root, "UI");
         ui.AddComponent<Canvas>();
-        filters.cursorManager = Add<CursorManager>(ui, "CursorManager");
+        filters.cursorManager = Add<CursorManager>(ui);
         filters.cursorManager.cursor = Child(filters.cursorManager.gameObject, "Cursor");
 
         // Dialogue boxes: each manager with its UI events (the displays are wired by whoever shows the lines).
         DialogueManager Dialogue(string name)
         {
             var d = Add<DialogueManager>(ui, name);
-            d.dialogueUIManager = Add<DialogueUIManager>(d.gameObject, "UI");
+            d.dialogueUIManager = Add<DialogueUIManager>(d.gameObject);
             return d;
         }
         gm.dialogueManager = Dialogue("DialogueManager");
@@ -91,20 +91,21 @@ public static class GameSetup
 
         BuildPhone(gm, ui);
 
-        var box = gm.validationBox = Add<ValidationBox>(ui, "ValidationBox");
+        var box = gm.validationBox = Add<ValidationBox>(ui);
         var panel = Panel(box, out box.animator);
         box.message = Add<TextMeshProUGUI>(panel, "Message");
         box.yesButton = Button(panel, "Yes", box.OnYes);
         box.noButton = Button(panel, "No", box.OnNo);
         Receiver(panel, ("Cancel", GameModeMask.everything, box.OnNo));
 
-        var pause = gm.pauseMenu = Add<PauseMenu>(ui, "PauseMenu");
+        var pause = gm.pauseMenu = Add<PauseMenu>(ui);
         panel = Panel(pause, out pause.animator);
         pause.resumeButton = Button(panel, "Resume", pause.UnPause);
         pause.quitButton = Button(panel, "QuitToTitle", pause.QuitValidation, "Quit");
         pause.gameModesWithAllowedPause = GameModeMask.exploration;
+        pause.quittingValidationMessage = Text("QuitToTitle", "Back to the title screen?", "Revenir à l'écran titre ?");
 
-        var language = gm.languageMenu = Add<LanguageMenu>(ui, "LanguageMenu");
+        var language = gm.languageMenu = Add<LanguageMenu>(ui);
         panel = Panel(language, out language.animator);
         language.defaultLocale = LocalizationSettings.AvailableLocales.GetLocale("en");
         language.localeButtons = new SerializedDictionary<Locale, TogglePlus>();
@@ -188,11 +189,17 @@ public static class GameSetup
 
     static void BuildSaveLoadMenu(GameManager gm, GameObject ui)
     {
-        var menu = gm.saveLoadMenu = Add<SaveLoadMenu>(ui, "SaveLoadMenu");
+        var menu = gm.saveLoadMenu = Add<SaveLoadMenu>(ui);
         var panel = Panel(menu, out menu.animator);
         menu.SaveInProgressBox = Add<Animator>(menu.gameObject, "SaveInProgress");
         menu.title = Add<LocalizeStringEvent>(panel, "Title");
         menu.autosaveContainer = Child(panel, "AutosaveContainer");
+        var title = menu.title.gameObject.AddComponent<TextMeshProUGUI>();
+        menu.title.OnUpdateString.AddListener(text => title.text = text);
+        menu.saveTitle = Text("SaveTitle", "Save", "Sauvegarder");
+        menu.loadTitle = Text("LoadTitle", "Load", "Charger");
+        menu.saveConfirmationMessage = Text("SaveConfirmation", "Save in this slot?", "Sauvegarder ici ?");
+        menu.loadConfirmationMessage = Text("LoadConfirmation", "Load this save?", "Charger cette sauvegarde ?");
         SaveSlot Slot(GameObject parent, string name)
         {
             var slot = Add<SaveSlot>(parent, name);
@@ -233,6 +240,7 @@ public static class GameSetup
             setter.gameModeOnStart = GameMode.menu;
             var title = root.AddComponent<OpenningScreenManager>();
             title.newGameSaveState = NewGameSaveState;
+            title.quitValidationMessage = Text("Quit", "Quit the game?", "Quitter le jeu ?");
             title.continueButton = Button(root, "Continue", title.Continue);
             title.newGameButton = Button(root, "NewGame", title.NewGame, "New Game");
             ButtonPlus load = null, language = null, quit = null;
@@ -305,6 +313,14 @@ public static class GameSetup
         return target;
     }
 
+    /// <summary>A text of the "UI" string table, in English and French.</summary>
+    static LocalizedString Text(string key, string en, string fr)
+    {
+        LocalizationSettings.StringDatabase.AddEntry("UI", "en", key, en);
+        LocalizationSettings.StringDatabase.AddEntry("UI", "fr", key, fr);
+        return new LocalizedString("UI", key);
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         var go = new GameObject(name);
@@ -312,7 +328,7 @@ public static class GameSetup
         return go;
     }
 
-    static T Add<T>(GameObject parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+    static T Add<T>(GameObject parent, string name = null) where T : Component => Child(parent, name ?? typeof(T).Name).AddComponent<T>();
 
     /// <summary>A menu's hidden panel, shown and hidden by the menu animator's "Open" bool.</summary>
     static GameObject Panel(Component menu, out Animator animator)
