@@ -28,6 +28,14 @@ public static class GameSetup
     public static InputActionAsset Controls { get; private set; }
     public static SaveState NewGameSaveState { get; private set; }
 
+    /// <summary>Unity's startup: the first build scene is loaded, with the GameManager prefab that it holds.</summary>
+    public static GameManager Boot()
+    {
+        RegisterScenes();
+        SceneManager.LoadScene(System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(0)));
+        return BuildGameManager();
+    }
+
     public static GameManager BuildGameManager()
     {
         Controls = ScriptableObject.CreateInstance<InputActionAsset>();
@@ -156,9 +164,6 @@ public static class GameSetup
         pictures.gameObject.SetActive(false);
         pictures.pictureList = ScriptableObject.CreateInstance<PictureList>();
         pictures.availablePictures.domain = "Pictures";
-        pictures.bigPicture = Add<Image>(pictures.gameObject, "BigPicture");
-        pictures.bigPictureAspectRatioFitter = pictures.bigPicture.gameObject.AddComponent<AspectRatioFitter>();
-        pictures.bigPictureLabel = Add<TextMeshProUGUI>(pictures.gameObject, "BigPictureLabel");
         // The new-picture animation shows over the game (outside the app) and ends with its animation event.
         var added = pictures.addPictureImage = Add<Image>(phone.gameObject, "AddPicture");
         pictures.addPictureAspectRatioFitter = added.gameObject.AddComponent<AspectRatioFitter>();
@@ -166,6 +171,7 @@ public static class GameSetup
         added.gameObject.AddComponent<PictureObtentionAnimationEvent>();
         pictures.addPictureAnimator.AddReaction(pictures.addPictureAnimationTrigger, a => a.gameObject.SendMessage("OnDoneAddingPicture"), TransitionLength);
         Button(pictures.gameObject, "PicturesBack", pictures.CloseButton, "Back");
+        Receiver(pictures.gameObject, ("Cancel", GameModeMask.everything, pictures.CloseButton));
 
         var cards = gm.cardsAppManager = Add<CardsAppManager>(phone.gameObject, "Cards");
         cards.gameObject.SetActive(false);
@@ -177,6 +183,7 @@ public static class GameSetup
         cards.characterListDisplayer = cards.characterSelection.AddComponent<CharacterListDisplayer>();
         cards.validateButton = Button(cards.tasteSelection, "Validate", cards.ValidateButton);
         cards.backButton = Button(c, "CardsBack", cards.BackButton, "Back");
+        Receiver(c, ("Cancel", GameModeMask.everything, cards.BackButton));
 
         phone.animator.AddReaction("State", a =>
         {
@@ -194,12 +201,6 @@ public static class GameSetup
         menu.SaveInProgressBox = Add<Animator>(menu.gameObject, "SaveInProgress");
         menu.title = Add<LocalizeStringEvent>(panel, "Title");
         menu.autosaveContainer = Child(panel, "AutosaveContainer");
-        var title = menu.title.gameObject.AddComponent<TextMeshProUGUI>();
-        menu.title.OnUpdateString.AddListener(text => title.text = text);
-        menu.saveTitle = Text("SaveTitle", "Save", "Sauvegarder");
-        menu.loadTitle = Text("LoadTitle", "Load", "Charger");
-        menu.saveConfirmationMessage = Text("SaveConfirmation", "Save in this slot?", "Sauvegarder ici ?");
-        menu.loadConfirmationMessage = Text("LoadConfirmation", "Load this save?", "Charger cette sauvegarde ?");
         SaveSlot Slot(GameObject parent, string name)
         {
             var slot = Add<SaveSlot>(parent, name);
@@ -213,8 +214,6 @@ public static class GameSetup
             slot.date = Add<TextMeshProUGUI>(slot.filledContainer, "Date");
             slot.time = Add<TextMeshProUGUI>(slot.filledContainer, "Time");
             slot.location = Add<LocalizeStringEvent>(slot.filledContainer, "Location");
-            var location = slot.location.gameObject.AddComponent<TextMeshProUGUI>();
-            slot.location.OnUpdateString.AddListener(text => location.text = text);
             return slot;
         }
         menu.autosaveSlot = Slot(menu.autosaveContainer, "Autosave");
@@ -260,9 +259,8 @@ public static class GameSetup
     }
 
     /// <summary>
-    /// Presses the named action of Controls and releases it one frame later (the release is processed by the next
-    /// step); Submit, Cancel and Move also reach the selected UI object as Unity's input module sends them. False
-    /// when there is no such action.
+    /// Presses the named action of Controls for one frame (the next step processes the release); Submit, Cancel and
+    /// Move also reach the selected object as Unity's input module sends them. False when there is no such action.
     /// </summary>
     public static bool Press(string name, object value = null)
     {
@@ -272,16 +270,13 @@ public static class GameSetup
         EngineHost.Enqueue(LoopPhase.Update, () =>
         {
             var es = EventSystem.current;
-            var target = es ? es.currentSelectedGameObject : null;
-            if (!target) return;
-            if (name == "Submit") ExecuteEvents.Execute(target, new BaseEventData(es), ExecuteEvents.submitHandler);
-            else if (name == "Cancel") ExecuteEvents.Execute(target, new BaseEventData(es), ExecuteEvents.cancelHandler);
-            else if (name == "Move" && value is Vector2 v && v != Vector2.zero)
-            {
-                var data = new AxisEventData(es) { moveVector = v };
-                data.moveDir = Mathf.Abs(v.x) > Mathf.Abs(v.y) ? (v.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (v.y > 0 ? MoveDirection.Up : MoveDirection.Down);
-                ExecuteEvents.Execute(target, data, ExecuteEvents.moveHandler);
-            }
+            var go = es ? es.currentSelectedGameObject : null;
+            if (!go) return;
+            if (name == "Submit") ExecuteEvents.Execute(go, new BaseEventData(es), ExecuteEvents.submitHandler);
+            if (name == "Cancel") ExecuteEvents.Execute(go, new BaseEventData(es), ExecuteEvents.cancelHandler);
+            if (name == "Move" && value is Vector2 v && v != Vector2.zero)
+                ExecuteEvents.Execute(go, new AxisEventData(es) { moveVector = v, moveDir = Mathf.Abs(v.x) > Mathf.Abs(v.y)
+                    ? (v.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (v.y > 0 ? MoveDirection.Up : MoveDirection.Down) }, ExecuteEvents.moveHandler);
         });
         EngineHost.Step();
         action.Release();

@@ -6,7 +6,6 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Plays Unity's part for the game in a console: builds it, steps its frames and turns typed lines into the player's
@@ -27,10 +26,7 @@ static class Program
         EngineHost.FrameRate = 60;
         Debug.Logged += (type, message) => { Console.WriteLine($"[{type}] {message}"); logged = true; };
 
-        // As Unity starts: the first build scene is loaded with the GameManager prefab that it holds.
-        GameSetup.RegisterScenes();
-        SceneManager.LoadScene(Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(0)));
-        GameSetup.BuildGameManager();
+        GameSetup.Boot();
         Settle();
 
         string line;

@@ -10,9 +10,7 @@ public class StartTests : GameTest
     [Fact]
     public void Start_NewGameAndPause()
     {
-        GameSetup.RegisterScenes();
-        SceneManager.LoadScene(GameSetup.TitleScene);
-        var gm = GameSetup.BuildGameManager();
+        var gm = GameSetup.Boot();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameMode.menu && EventSystem.current.currentSelectedGameObject == GameSetup.Find("NewGame")?.gameObject));
 
         Assert.True(GameSetup.Click("NewGame"));
