@@ -28,6 +28,14 @@ public static class GameSetup
     public static InputActionAsset Controls { get; private set; }
     public static SaveState NewGameSaveState { get; private set; }
 
+    /// <summary>Unity's startup: the first build scene is loaded, with the GameManager prefab that it holds.</summary>
+    public static GameManager Boot()
+    {
+        RegisterScenes();
+        SceneManager.LoadScene(System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(0)));
+        return BuildGameManager();
+    }
+
     public static GameManager BuildGameManager()
     {
         Controls = ScriptableObject.CreateInstance<InputActionAsset>();
@@ -39,16 +47,16 @@ public static class GameSetup
         var root = new GameObject("GameManager");
         root.SetActive(false);
         var gm = root.AddComponent<GameManager>();
-        gm.eventSystem = Add<EventSystem>(root, "EventSystem");
+        gm.eventSystem = Add<EventSystem>(root);
         gm.eventSystemHelper = gm.eventSystem.gameObject.AddComponent<EventSystemHelper>();
-        var save = gm.saveManager = Add<SaveManager>(root, "SaveManager");
+        var save = gm.saveManager = Add<SaveManager>(root);
         save.screenShotCamera = Add<Camera>(save.gameObject, "ScreenShotCamera");
         save.screenShotCamera.targetTexture = new RenderTexture(320, 180, 24);
         save.screenShotCamera.gameObject.SetActive(false);
-        gm.valueGetterManager = Add<ValueGetterManager>(root, "ValueGetterManager");
-        gm.commandManager = Add<CommandManager>(root, "CommandManager");
-        gm.musicManager = Add<MusicManager>(root, "MusicManager");
-        gm.charactersManager = Add<CharactersManager>(root, "CharactersManager");
+        gm.valueGetterManager = Add<ValueGetterManager>(root);
+        gm.commandManager = Add<CommandManager>(root);
+        gm.musicManager = Add<MusicManager>(root);
+        gm.charactersManager = Add<CharactersManager>(root);
         gm.charactersManager.characterList = ScriptableObject.CreateInstance<CharacterList>();
 
         var player = gm.characterControl = Add<CharacterControl>(root, "Player");
@@ -56,17 +64,17 @@ public static class GameSetup
         player.animator = player.visual.AddComponent<Animator>();
         player.boxCollider = new Box(new Vector3(0, 1, 0), new Vector3(1, 2, 1));
         player.collisionMask = 1;
-        var camera = gm.cameraMovement = Add<CameraMovement>(root, "CameraMovement");
+        var camera = gm.cameraMovement = Add<CameraMovement>(root);
         camera.cam = Add<Camera>(camera.gameObject, "Main Camera");
         camera.cam.tag = "MainCamera";
         camera.cam.orthographic = true;
         camera.cam.transform.position = new Vector3(0, 5, -20);
         camera.target = player.transform;
-        var interaction = gm.interractionManager = Add<InterractionManager>(root, "InterractionManager");
+        var interaction = gm.interractionManager = Add<InterractionManager>(root);
         interaction.characterControl = player;
         interaction.interractPrompt = Add<Animator>(interaction.gameObject, "InterractPrompt");
 
-        var filters = gm.filterManager = Add<FilterManager>(root, "FilterManager");
+        var filters = gm.filterManager = Add<FilterManager>(root);
         filters.filterCamera = Add<Camera>(filters.gameObject, "FilterCamera");
         filters.filtersContainer = Child(filters.gameObject, "Filters");
         filters.paranormalFilter.container = Child(filters.filtersContainer, "Paranormal");
@@ -75,14 +83,14 @@ public static class GameSetup
 
         var ui = gm.UIContainer = Child(root, "UI");
         ui.AddComponent<Canvas>();
-        filters.cursorManager = Add<CursorManager>(ui, "CursorManager");
+        filters.cursorManager = Add<CursorManager>(ui);
         filters.cursorManager.cursor = Child(filters.cursorManager.gameObject, "Cursor");
 
         // Dialogue boxes: each manager with its UI events (the displays are wired by whoever shows the lines).
         DialogueManager Dialogue(string name)
         {
             var d = Add<DialogueManager>(ui, name);
-            d.dialogueUIManager = Add<DialogueUIManager>(d.gameObject, "UI");
+            d.dialogueUIManager = Add<DialogueUIManager>(d.gameObject);
             return d;
         }
         gm.dialogueManager = Dialogue("DialogueManager");
@@ -91,20 +99,21 @@ public static class GameSetup
 
         BuildPhone(gm, ui);
 
-        var box = gm.validationBox = Add<ValidationBox>(ui, "ValidationBox");
+        var box = gm.validationBox = Add<ValidationBox>(ui);
         var panel = Panel(box, out box.animator);
         box.message = Add<TextMeshProUGUI>(panel, "Message");
         box.yesButton = Button(panel, "Yes", box.OnYes);
         box.noButton = Button(panel, "No", box.OnNo);
         Receiver(panel, ("Cancel", GameModeMask.everything, box.OnNo));
 
-        var pause = gm.pauseMenu = Add<PauseMenu>(ui, "PauseMenu");
+        var pause = gm.pauseMenu = Add<PauseMenu>(ui);
         panel = Panel(pause, out pause.animator);
         pause.resumeButton = Button(panel, "Resume", pause.UnPause);
         pause.quitButton = Button(panel, "QuitToTitle", pause.QuitValidation, "Quit");
         pause.gameModesWithAllowedPause = GameModeMask.exploration;
+        pause.quittingValidationMessage = Text("QuitToTitle", "Back to the title screen?", "Revenir à l'écran titre ?");
 
-        var language = gm.languageMenu = Add<LanguageMenu>(ui, "LanguageMenu");
+        var language = gm.languageMenu = Add<LanguageMenu>(ui);
         panel = Panel(language, out language.animator);
         language.defaultLocale = LocalizationSettings.AvailableLocales.GetLocale("en");
         language.localeButtons = new SerializedDictionary<Locale, TogglePlus>();
@@ -155,9 +164,6 @@ public static class GameSetup
         pictures.gameObject.SetActive(false);
         pictures.pictureList = ScriptableObject.CreateInstance<PictureList>();
         pictures.availablePictures.domain = "Pictures";
-        pictures.bigPicture = Add<Image>(pictures.gameObject, "BigPicture");
-        pictures.bigPictureAspectRatioFitter = pictures.bigPicture.gameObject.AddComponent<AspectRatioFitter>();
-        pictures.bigPictureLabel = Add<TextMeshProUGUI>(pictures.gameObject, "BigPictureLabel");
         // The new-picture animation shows over the game (outside the app) and ends with its animation event.
         var added = pictures.addPictureImage = Add<Image>(phone.gameObject, "AddPicture");
         pictures.addPictureAspectRatioFitter = added.gameObject.AddComponent<AspectRatioFitter>();
@@ -165,6 +171,7 @@ public static class GameSetup
         added.gameObject.AddComponent<PictureObtentionAnimationEvent>();
         pictures.addPictureAnimator.AddReaction(pictures.addPictureAnimationTrigger, a => a.gameObject.SendMessage("OnDoneAddingPicture"), TransitionLength);
         Button(pictures.gameObject, "PicturesBack", pictures.CloseButton, "Back");
+        Receiver(pictures.gameObject, ("Cancel", GameModeMask.everything, pictures.CloseButton));
 
         var cards = gm.cardsAppManager = Add<CardsAppManager>(phone.gameObject, "Cards");
         cards.gameObject.SetActive(false);
@@ -176,6 +183,7 @@ public static class GameSetup
         cards.characterListDisplayer = cards.characterSelection.AddComponent<CharacterListDisplayer>();
         cards.validateButton = Button(cards.tasteSelection, "Validate", cards.ValidateButton);
         cards.backButton = Button(c, "CardsBack", cards.BackButton, "Back");
+        Receiver(c, ("Cancel", GameModeMask.everything, cards.BackButton));
 
         phone.animator.AddReaction("State", a =>
         {
@@ -188,7 +196,7 @@ public static class GameSetup
 
     static void BuildSaveLoadMenu(GameManager gm, GameObject ui)
     {
-        var menu = gm.saveLoadMenu = Add<SaveLoadMenu>(ui, "SaveLoadMenu");
+        var menu = gm.saveLoadMenu = Add<SaveLoadMenu>(ui);
         var panel = Panel(menu, out menu.animator);
         menu.SaveInProgressBox = Add<Animator>(menu.gameObject, "SaveInProgress");
         menu.title = Add<LocalizeStringEvent>(panel, "Title");
@@ -206,8 +214,6 @@ public static class GameSetup
             slot.date = Add<TextMeshProUGUI>(slot.filledContainer, "Date");
             slot.time = Add<TextMeshProUGUI>(slot.filledContainer, "Time");
             slot.location = Add<LocalizeStringEvent>(slot.filledContainer, "Location");
-            var location = slot.location.gameObject.AddComponent<TextMeshProUGUI>();
-            slot.location.OnUpdateString.AddListener(text => location.text = text);
             return slot;
         }
         menu.autosaveSlot = Slot(menu.autosaveContainer, "Autosave");
@@ -233,6 +239,7 @@ public static class GameSetup
             setter.gameModeOnStart = GameMode.menu;
             var title = root.AddComponent<OpenningScreenManager>();
             title.newGameSaveState = NewGameSaveState;
+            title.quitValidationMessage = Text("Quit", "Quit the game?", "Quitter le jeu ?");
             title.continueButton = Button(root, "Continue", title.Continue);
             title.newGameButton = Button(root, "NewGame", title.NewGame, "New Game");
             ButtonPlus load = null, language = null, quit = null;
@@ -252,9 +259,8 @@ public static class GameSetup
     }
 
     /// <summary>
-    /// Presses the named action of Controls and releases it one frame later (the release is processed by the next
-    /// step); Submit, Cancel and Move also reach the selected UI object as Unity's input module sends them. False
-    /// when there is no such action.
+    /// Presses the named action of Controls for one frame (the next step processes the release); Submit, Cancel and
+    /// Move also reach the selected object as Unity's input module sends them. False when there is no such action.
     /// </summary>
     public static bool Press(string name, object value = null)
     {
@@ -264,16 +270,13 @@ public static class GameSetup
         EngineHost.Enqueue(LoopPhase.Update, () =>
         {
             var es = EventSystem.current;
-            var target = es ? es.currentSelectedGameObject : null;
-            if (!target) return;
-            if (name == "Submit") ExecuteEvents.Execute(target, new BaseEventData(es), ExecuteEvents.submitHandler);
-            else if (name == "Cancel") ExecuteEvents.Execute(target, new BaseEventData(es), ExecuteEvents.cancelHandler);
-            else if (name == "Move" && value is Vector2 v && v != Vector2.zero)
-            {
-                var data = new AxisEventData(es) { moveVector = v };
-                data.moveDir = Mathf.Abs(v.x) > Mathf.Abs(v.y) ? (v.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (v.y > 0 ? MoveDirection.Up : MoveDirection.Down);
-                ExecuteEvents.Execute(target, data, ExecuteEvents.moveHandler);
-            }
+            var go = es ? es.currentSelectedGameObject : null;
+            if (!go) return;
+            if (name == "Submit") ExecuteEvents.Execute(go, new BaseEventData(es), ExecuteEvents.submitHandler);
+            if (name == "Cancel") ExecuteEvents.Execute(go, new BaseEventData(es), ExecuteEvents.cancelHandler);
+            if (name == "Move" && value is Vector2 v && v != Vector2.zero)
+                ExecuteEvents.Execute(go, new AxisEventData(es) { moveVector = v, moveDir = Mathf.Abs(v.x) > Mathf.Abs(v.y)
+                    ? (v.x > 0 ? MoveDirection.Right : MoveDirection.Left) : (v.y > 0 ? MoveDirection.Up : MoveDirection.Down) }, ExecuteEvents.moveHandler);
         });
         EngineHost.Step();
         action.Release();
@@ -305,6 +308,14 @@ public static class GameSetup
         return target;
     }
 
+    /// <summary>A text of the "UI" string table, in English and French.</summary>
+    static LocalizedString Text(string key, string en, string fr)
+    {
+        LocalizationSettings.StringDatabase.AddEntry("UI", "en", key, en);
+        LocalizationSettings.StringDatabase.AddEntry("UI", "fr", key, fr);
+        return new LocalizedString("UI", key);
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         var go = new GameObject(name);
@@ -312,7 +323,7 @@ public static class GameSetup
         return go;
     }
 
-    static T Add<T>(GameObject parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+    static T Add<T>(GameObject parent, string name = null) where T : Component => Child(parent, name ?? typeof(T).Name).AddComponent<T>();
 
     /// <summary>A menu's hidden panel, shown and hidden by the menu animator's "Open" bool.</summary>
     static GameObject Panel(Component menu, out Animator animator)
