@@ -70,7 +70,8 @@ public class PauseMenu : MonoBehaviour
             // resume input does not also reach gameplay this frame.
             await UniTask.WaitForSeconds(0.1f);
             await UniTask.WaitForEndOfFrame();
-            GameManager.Instance.Mode = previousMode;
+            // A load started meanwhile (a slot loaded from the pause menu) keeps its mode until its scene starts.
+            if (!GameManager.Instance.IsLoading) GameManager.Instance.Mode = previousMode;
         }
     }
     public void UnPause(InputAction.CallbackContext context)

@@ -60,6 +60,8 @@ public class SceneSetter : MonoBehaviour
                     wait = true;
                 }
             }
+            // An event that does not play has nothing to wait for.
+            else c.proceed = true;
         }
         if (wait)
         {

@@ -125,6 +125,8 @@ namespace SaveSystem
             await UniTask.WaitForSeconds(0.5f);
             
             SaveLoadMenu.Instance.Close();
+            // Close unblocks the pause only at the end of the frame: unblocked here so that UnPause closes the pause menu.
+            PauseMenu.Instance.PauseBlocked = false;
             PauseMenu.Instance.UnPause();
             await loadSave;
         }
