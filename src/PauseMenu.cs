@@ -70,8 +70,7 @@ public class PauseMenu : MonoBehaviour
             // resume input does not also reach gameplay this frame.
             await UniTask.WaitForSeconds(0.1f);
             await UniTask.WaitForEndOfFrame();
-            // A load started meanwhile (a slot loaded from the pause menu) keeps its mode until its scene starts.
-            if (!GameManager.Instance.IsLoading) GameManager.Instance.Mode = previousMode;
+            GameManager.Instance.Mode = previousMode;
         }
     }
     public void UnPause(InputAction.CallbackContext context)

@@ -214,6 +214,8 @@ public static class GameSetup
             slot.date = Add<TextMeshProUGUI>(slot.filledContainer, "Date");
             slot.time = Add<TextMeshProUGUI>(slot.filledContainer, "Time");
             slot.location = Add<LocalizeStringEvent>(slot.filledContainer, "Location");
+            var location = slot.location.gameObject.AddComponent<TextMeshProUGUI>();
+            slot.location.OnUpdateString.AddListener(text => location.text = text);
             return slot;
         }
         menu.autosaveSlot = Slot(menu.autosaveContainer, "Autosave");

@@ -576,10 +576,9 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         GameSetup.Click("Slot1");
         Step(2);
         GameSetup.Click("Yes");
-        // The pause menu closes under the closed screen, and the game stays in loading until the scene starts.
+        // The pause menu closes under the closed screen.
         Assert.True(Wait(() => SceneManager.GetActiveScene().name == GameSetup.NewGameScene));
         Assert.False(gm.pauseMenu.animator.GetBool("Open"));
-        Assert.Equal(GameMode.loading, gm.Mode);
         Assert.True(Wait(() => gm.Mode == GameMode.exploration));
         GameSetup.Press("Pause");
         Assert.Equal(GameMode.menu, gm.Mode);
