@@ -27,10 +27,10 @@ public class CustomVariableStorage : VariableStorageBehaviour
     }
     public override Value GetValue(string variableName)
     {
-        // The found flag is ignored, so the result is read even for unknown names.
+        // An unknown name has no result and, like the types not listed, returns null.
         GameManager.Instance.saveManager.HasVariable(variableName, out SaveValue result);
 
-        switch (result.type)
+        switch (result?.type)
         {
             case VariableType.Bool:
                 return new Value(result.asBool);

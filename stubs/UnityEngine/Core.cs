@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine's Time, Debug, Application, Screen and ScriptableObject (headless; not Unity's code).
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -60,7 +62,10 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            // A class without a parameterless constructor is made without running its own constructors, as Unity does.
+            var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+            var so = (ScriptableObject)(ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type));
+            if (ctor == null) typeof(ScriptableObject).GetConstructor(Type.EmptyTypes).Invoke(so, null);
             SerializedData.FillDefaults(so);
             EngineHost.Call(so, "Awake");
             EngineHost.Call(so, "OnEnable");
