@@ -34,13 +34,12 @@ public class DialogueTests : GameTest
 
     static DialogueLine Line(string id, string text = "") => So<DialogueLine>(null, l => { l.ID = id; l.line = text; });
 
-    static DefineSpeaker Speaker(Character c, string animation = "Null") => So<DefineSpeaker>(null, s => { s.speaker = c; s.animation = animation; });
+    static DefineSpeaker Speaker(Character c, string animation) => So<DefineSpeaker>(null, s => { s.speaker = c; s.animation = animation; });
 
     static DefineSpeaker Speaker(string name)
         => So<DefineSpeaker>(null, s => { s.speakerType = DefineSpeaker.SpeakerType.NameOnly; s.speakerName = name; });
 
-    static DialogueStarter Starter(DialogueTree tree, DialogueType type = DialogueType.Dialogue, string node = "Start")
-        => new DialogueStarter { dialogueTree = tree, dialogueType = type, startNode = node, startDialogueEvent = new UnityEvent(), endDialogueEvent = new UnityEvent() };
+    static DialogueStarter Starter(DialogueTree tree) => new DialogueStarter { dialogueTree = tree, startDialogueEvent = new(), endDialogueEvent = new() };
 
     /// <summary>Steps frames (with real time passing for the typewriter's delays) until done holds.</summary>
     static void Until(Func<bool> done, string what = null)
@@ -117,7 +116,7 @@ public class DialogueTests : GameTest
     static WaitableNamedEvent<string> Named(string name, UnityAction<string> call, Func<string, Task> function = null)
     {
         var e = new WaitableNamedEvent<string> { name = name, Event = new UnityEvent<string>(), waitable = function != null, WaitableEvent = new TaskEvent<string>() };
-        e.Event.AddListener(call);
+        if (call != null) e.Event.AddListener(call);
         e.WaitableEvent.functions = new() { new SerializedFunc<string, Task>(function) };
         return e;
     }
