@@ -135,7 +135,8 @@ public static class GameSetup
         // The open and close clips end with their animation events.
         transition.animator.AddReaction(transition.openParameter, a =>
         {
-            if (a.GetBool(transition.openParameter) == transition.Open) return;
+            // Only the slide clips (scene loads) end with these events; the dialogue fades carry none.
+            if (a.GetBool(transition.openParameter) == transition.Open || a.GetInteger(transition.transitionTypeParameter) != 0) return;
             if (transition.Open) transition.OnClose(); else transition.OnOpen();
         }, TransitionLength);
 

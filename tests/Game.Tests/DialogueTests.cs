@@ -437,9 +437,7 @@ public class DialogueTests : GameTest
     {
         var gm = Game();
         var ui = gm.dialogueManager.dialogueUIManager;
-        // Only the slide clips of the transition screen end with its open/close animation events (which set the mode after
-        // a scene load): the fade clips have none.
-        var fade = gm.transitionScreenManager.animator = Obj("Fade", gm.transitionScreenManager).AddComponent<Animator>();
+        var fade = gm.transitionScreenManager.animator;
         string shown = null;
         var cues = "";
         ui.onDisplayLine.AddListener(l => shown = l);

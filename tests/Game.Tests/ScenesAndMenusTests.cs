@@ -297,8 +297,15 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         // The open clip's event starts the scene's music.
         animator.AddReaction("Open", a => { if (a.GetBool("Open")) screen.StartMusic(); });
 
-        var closing = screen.CloseScreen(TransitionScreenManager.TransitionType.Fade);
+        // A fade drives the animator; only the slide clips carry the OnOpen/OnClose events.
+        var fading = screen.CloseScreen(TransitionScreenManager.TransitionType.Fade);
         Assert.Equal((1, false, false), (animator.GetInteger("TransitionType"), animator.GetBool("Open"), animator.GetBool("Loading")));
+        Assert.True(Wait(() => fading.IsCompleted));
+        fading = screen.OpenScreen(TransitionScreenManager.TransitionType.Fade);
+        Assert.True(Wait(() => fading.IsCompleted));
+        Assert.True(screen.Open);
+        var closing = screen.CloseScreen(TransitionScreenManager.TransitionType.Slide);
+        Assert.Equal((0, false), (animator.GetInteger("TransitionType"), animator.GetBool("Open")));
         Assert.True(screen.Open);
         Assert.True(Wait(() => closing.IsCompleted));
         Assert.False(screen.Open);
