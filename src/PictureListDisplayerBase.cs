@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public class PictureListDisplayerBase<ButtonType, DisplayInfo> : MonoBehaviour
     where ButtonType : ButtonPlus
-    where DisplayInfo : PictureDisplayInfo
+    where DisplayInfo : PictureDisplayInfo, new()
 {
     [System.Serializable]
     public struct PictureContainer : INamed
@@ -51,7 +51,7 @@ public class PictureListDisplayerBase<ButtonType, DisplayInfo> : MonoBehaviour
     public virtual void SetPicture(int index, DisplayInfo displayInfo)
     {
         pictureContainers[index].container.targetImage.sprite = displayInfo.sprite;
-        pictureContainers[index].container.targetImage.GetComponentInChildren<AspectRatioFitter>().SetRatio(displayInfo.sprite);
+        pictureContainers[index].container.targetImage.GetComponentInChildren<AspectRatioFitter>(true).SetRatio(displayInfo.sprite);
         pictureContainers[index].Name = displayInfo.name;
         pictureContainers[index].container.onClick = displayInfo.selectEvent;
         pictureContainers[index].container.onHighlight = displayInfo.highlightEvent;
@@ -111,7 +111,7 @@ public class PictureListDisplayerBase<ButtonType, DisplayInfo> : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns an empty list every time, whatever the containers hold.
+    /// The pictures the containers hold, in order.
     /// </summary>
     public List<DisplayInfo> PicturesInfo()
     {
@@ -122,6 +122,7 @@ public class PictureListDisplayerBase<ButtonType, DisplayInfo> : MonoBehaviour
             {
                 break;
             }
+            result.Add(new DisplayInfo { name = container.Name, sprite = container.container.targetImage.sprite, selectEvent = container.container.onClick, highlightEvent = container.container.onHighlight });
         }
         return result;
     }

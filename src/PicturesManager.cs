@@ -123,7 +123,7 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
             DisplayBigPicture(picture.GetSprite, picture.Name);
         }
 
-        else if (GameManager.Instance.charactersManager.characterList.itemList.ContainsName(pictureName, out picture))
+        else if (GameManager.Instance.charactersManager.characterList.itemList.ContainsObjectWithName(pictureName, out picture))
         {
             DisplayBigPicture(picture.GetSprite, picture.Name);
         }
@@ -308,7 +308,8 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
             // freed slot.
             for (int i = index; i < folders.Length - 1; i++)
             {
-                // Only the pictures are shifted. Each slot keeps its own LocalizedLabelKey.
+                // The label moves with the pictures.
+                folders[i].LocalizedLabelKey = folders[i + 1].LocalizedLabelKey;
                 folders[i].CreateList(folders[i+1].PicturesInfo());
             }
 

@@ -38,6 +38,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => Set(name, value);
         public void SetTrigger(string name)
         {
+            // A trigger still set (not yet consumed) stays one trigger, as in Unity.
+            if (firedTriggers.Contains(name)) return;
             values[name] = 1f;
             if (Schedule(name)) firedTriggers.Add(name);
         }
