@@ -165,6 +165,9 @@ public static class GameSetup
         pictures.gameObject.SetActive(false);
         pictures.pictureList = ScriptableObject.CreateInstance<PictureList>();
         pictures.availablePictures.domain = "Pictures";
+        pictures.bigPicture = Add<Image>(pictures.gameObject, "BigPicture");
+        pictures.bigPictureAspectRatioFitter = pictures.bigPicture.gameObject.AddComponent<AspectRatioFitter>();
+        pictures.bigPictureLabel = Add<TextMeshProUGUI>(pictures.gameObject, "BigPictureLabel");
         // The new-picture animation shows over the game (outside the app) and ends with its animation event.
         var added = pictures.addPictureImage = Add<Image>(phone.gameObject, "AddPicture");
         pictures.addPictureAspectRatioFitter = added.gameObject.AddComponent<AspectRatioFitter>();
