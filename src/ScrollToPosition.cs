@@ -145,13 +145,11 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
         }
 
         selected = 0;
-        // SetScroll runs before allOptionsFitInRange is recomputed, so this first layout centers
-        // options using the previous value.
-        SetScroll(0);
 
         // The window holds y - x + 1 slots. For example, visibleRange (1, 3) fits up to 3 options
         // without scrolling.
         allOptionsFitInRange = activeOptionContainers.Count <= visibleRange.y - visibleRange.x + 1;
+        ScrollTime = targetScrollTime = 0;
 
         previousArrow.SetBool(visibleParameter, false);
         nextArrow.SetBool(visibleParameter, !allOptionsFitInRange);
