@@ -69,7 +69,6 @@ public class FilterEvent : MonoBehaviour
             GameManager.Instance.picturesManager.PictureIsBeingAdded = true;
             if (GameManager.Instance.picturesManager.AddPicture(pictureName, true))
             {
-                GameManager.Instance.filterManager.UseFilter = false;
                 // Yield once before polling so the flag cannot be read in the same frame it was
                 // raised.
                 await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
@@ -77,6 +76,8 @@ public class FilterEvent : MonoBehaviour
                 {
                     await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
                 }
+                // The animation gives back the mode of the click, filter, so it is left again.
+                GameManager.Instance.filterManager.UseFilter = false;
 
                 afterPictureEvent.Invoke();
                 // Reset explicitly so a later click starts from a cleared flag.

@@ -60,7 +60,7 @@ public class FilterManager : SavableMonobehaviour
     /// <summary>
     /// Camera and containers switch at once, but the mode change waits one end of frame, 0.1 s,
     /// then another end of frame. This keeps the click that caused the change from also being
-    /// handled in the new mode.
+    /// handled in the new mode. Leaving gives exploration only if the mode is still filter then.
     /// </summary>
     private async void SetUseFilter(bool value)
     {
@@ -82,7 +82,7 @@ public class FilterManager : SavableMonobehaviour
             {
                 GameManager.Instance.Mode = GameManager.GameMode.filter;
             }
-            else if (GameManager.Instance.Mode != GameManager.GameMode.loading)
+            else if (GameManager.Instance.Mode == GameManager.GameMode.filter)
             {
                 GameManager.Instance.Mode = GameManager.GameMode.exploration;
             }
@@ -189,13 +189,7 @@ public class FilterManager : SavableMonobehaviour
         var length = System.Enum.GetNames(typeof(FilterType)).Length;
         for (int i = 0; i < length; i++)
         {
-            // Wrapping works for one step only. For example, from lie (2) the loop tries past then
-            // paranormal, but once the index goes below zero it is pinned to 2.
-            var newIndex = (int)filter - 1 - i;
-            if (newIndex < 0)
-            {
-                newIndex = length - 1;
-            }
+            var newIndex = ((int)filter - 1 - i + length) % length;
             FilterType newFilter = (FilterType)newIndex;
             if(hasFilter(newFilter))
             {
@@ -215,13 +209,7 @@ public class FilterManager : SavableMonobehaviour
         var length = System.Enum.GetNames(typeof(FilterType)).Length;
         for (int i = 0; i < length; i++)
         {
-            // From past (1) with three filters this tries lie, then 0, then 0 again. Any index
-            // past the end is pinned to zero, not wrapped.
-            var newIndex = (int)filter + 1 + i;
-            if (newIndex >= length)
-            {
-                newIndex = 0;
-            }
+            var newIndex = ((int)filter + 1 + i) % length;
             FilterType newFilter = (FilterType)newIndex;
             if (hasFilter(newFilter))
             {

@@ -130,6 +130,7 @@ namespace ObjectMovement
             if (parameters.Length < 2)
             {
                 Debug.LogError("Invalid argument");
+                return;
             }
 
             float baseSpeed = ObjectMovementUtility.BaseSpeed;
@@ -213,6 +214,7 @@ namespace ObjectMovement
             if (parameters.Length < 2)
             {
                 Debug.LogError("Invalid argument");
+                return;
             }
 
             string gameObjectName = parameters[0];
@@ -252,6 +254,7 @@ namespace ObjectMovement
             if (parameters.Length < 2)
             {
                 Debug.LogError("Invalid argument");
+                return;
             }
 
             string gameObjectName = parameters[0];
