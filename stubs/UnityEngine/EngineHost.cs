@@ -45,13 +45,24 @@ namespace UnityEngine
             OnReset?.Invoke();
         }
 
-        internal static void Register(GameObject go) => gameObjects.Add(go);
+        /// The engine's thread runs with the loop's context (as Unity's main thread does), so that awaits begun by the
+        /// game's code, from the host's calls too, resume in the loop.
+        static void UseLoopContext()
+        {
+            if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        internal static void Register(GameObject go)
+        {
+            UseLoopContext();
+            gameObjects.Add(go);
+        }
         internal static IEnumerable<GameObject> AllGameObjects() => gameObjects.Where(g => !g.destroyed).ToList();
 
         /// Runs the given number of frames.
         public static void Step(int frames = 1)
         {
-            if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
+            UseLoopContext();
             for (int i = 0; i < frames; i++) Frame();
         }
 
