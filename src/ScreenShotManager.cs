@@ -45,8 +45,8 @@ public class ScreenShotManager : MonoBehaviour
     // Check if a path is valid and doesn't already exist.
     string ValidPath(string name, string extension)
     {
-        // Files go under a Screenshots folder inside the data path; the folder is not created
-        // here, so writing fails if it is absent.
+        // Files go under a Screenshots folder inside the data path; SaveTexture creates the folder
+        // when it is absent.
         string path = Application.dataPath + "/Screenshots/" + name;
 
         if (!path.EndsWith("." + extension)) path += "." + extension;
@@ -72,6 +72,7 @@ public class ScreenShotManager : MonoBehaviour
     void SaveTexture(Texture2D texture, string path)
     {
         var bytes = texture.EncodeToPNG();
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllBytes(path, bytes);
     }
 

@@ -268,8 +268,9 @@ namespace SaveSystem
         {
             // Each loop takes the leftmost "number op number" pair, evaluates it, and puts the
             // result back in its place. Example: "2*3/4" becomes "6/4" and then "1.5". An optional
-            // '-' before an operand lets negative results chain.
-            Regex regex = new Regex(@"((?:\-|)\d+(?:(?:\.|\,)\d+|))(\*|\/)((?:\-|)\d+(?:(?:\.|\,)\d+|))");
+            // '-' before an operand lets negative results chain; on the left operand only where no
+            // digit precedes it, so the '-' of "2-3*-4" stays a subtraction.
+            Regex regex = new Regex(@"((?:(?<!\d)\-|)\d+(?:(?:\.|\,)\d+|))(\*|\/)((?:\-|)\d+(?:(?:\.|\,)\d+|))");
             while (regex.IsMatch(expression))
             {
                 var match = regex.Match(expression);
@@ -598,6 +599,8 @@ namespace SaveSystem
         private static List<Pair<Vector4, string>> VectorExpressionOperationList(string expression)
         {
             List<Pair<Vector4, string>> list = new List<Pair<Vector4, string>>();
+            // A leading minus is read as 0 minus the rest.
+            if (expression.StartsWith("-")) expression = "0" + expression;
 
             // Builds (operand, operator following it) pairs from left to right. The last operand
             // gets an empty operator.
