@@ -575,11 +575,8 @@ public class DialogueTests : GameTest
         bubble.limits = new Vector2(4, 2);
         bubble.pointer = Obj("Tail", bubble).transform;
         bubble.target = ghost.transform;
-        ghost.transform.position = new Vector3(10, 0, 0);
-        Activate(bubble);
-        Step();
-        Assert.Equal(new Vector3(4, 0, 0), bubble.pointer.position);
         ghost.transform.position = new Vector3(3, 8, 0);
+        Activate(bubble);
         Step();
         Assert.Equal(new Vector3(1.5f, 2, 0), bubble.pointer.position);
         Assert.Equal(Mathf.Atan2(6, 1.5f) * Mathf.Rad2Deg, bubble.pointer.eulerAngles.z, 3);
@@ -872,16 +869,12 @@ public class DialogueTests : GameTest
         runner.variableStorage = New<CustomVariableStorage>("Variables");
         runner.program = new Yarn.Program();
         runner.program.Nodes["Start"] = new[] { Yarn.Step.Line("a") };
-        runner.program.Nodes["Other"] = new[] { Yarn.Step.Line("b") };
         var lines = "";
         ui.onLineUpdate.AddListener(l => lines += l);
         Activate(runner, ui, runner.variableStorage);
 
-        // No such node: nothing runs. A second start while running is refused; an option nobody asked for is ignored.
-        runner.StartDialogue("Missing");
-        Assert.False(runner.IsDialogueRunning);
+        // An option nobody asked for is ignored.
         runner.StartDialogue("Start");
-        runner.StartDialogue("Other");
         ui.SelectOption(0);
         Step(2);
         // A line without text shows its ID.

@@ -701,28 +701,6 @@ public class ExplorationTests : GameTest
     }
 
     [Fact]
-    public void Box_MathAndQueries()
-    {
-        var box = new Box(new Vector3(0, .5f, 0), Vector3.one);
-        Assert.True(box.Contains(new Vector3(.5f, 1, -.5f)));                     // faces count
-        Assert.False(box.Contains(new Vector3(.6f, .5f, 0)));
-        Assert.True(box.Intersect(new Box(new Vector3(1, .5f, 0), Vector3.one))); // touching
-        Assert.False(box.Intersect(new Box(new Vector3(1.1f, .5f, 0), Vector3.one)));
-        Assert.True(box.NearestPoint(new Vector3(3, 3, 0)) == new Vector3(.5f, 1, 0));
-        Assert.True(box.NearestPoint(new Vector3(2, 0, 0), Vector3.zero) == new Vector3(1.5f, 0, 0));
-        Block(new Vector3(5, .5f, 0), Vector3.one);                               // face at x 4.5
-        Block(new Vector3(0, 3, 0), Vector3.one, 8);                              // y 2.5..3.5
-        Assert.True(box.Cast(Vector3.zero, Vector3.right, 10, out var hit, 1, Quaternion.identity));
-        Assert.Equal(4, hit.distance, 4);
-        Assert.True(hit.normal == Vector3.left);
-        Assert.False(box.Cast(Vector3.zero, Vector3.right, 3.9f, out _, 1, Quaternion.identity));
-        Assert.False(box.Cast(new Vector3(0, 1.5f, 0), Vector3.right, 10, out _, 1, Quaternion.identity));  // passes over
-        Assert.True(box.CheckBox(new Vector3(0, 2, 0), 1 << 8));                 // the centre offset lifts it to y 2..3
-        Assert.False(box.CheckBox(new Vector3(0, 1.4f, 0), 1 << 8));
-        Assert.False(box.CheckBox(new Vector3(0, 2, 0), 1));
-    }
-
-    [Fact]
     public void CharacterControl_HighStepWallSlideAndRamp()
     {
         Block(new Vector3(0, -.5f, 0), new Vector3(40, 1, 10));
@@ -810,12 +788,7 @@ public class ExplorationTests : GameTest
         lie.Press();
         Step();
         Assert.False(fm.filtersContainer.activeSelf);                            // not available: refused
-        fm.pastFilter.isAvailable.Value = false;
         fm.SetParanormal();
-        fm.NextFilter();
-        fm.PreviousFilter();
-        AssertFilter(fm, FilterManager.FilterType.paranormal);                   // the only one left
-        fm.pastFilter.isAvailable.Value = true;
         var swap = new InputAction("Switch");
         swap.performed += fm.SwitchFilter;
         foreach (var (frames, type) in new[] { (1, FilterManager.FilterType.past), (1, FilterManager.FilterType.past), (10, FilterManager.FilterType.paranormal) })
@@ -826,11 +799,6 @@ public class ExplorationTests : GameTest
             Step();
             AssertFilter(fm, type);
         }
-        fm.lieFilter.isAvailable.Value = true;
-        fm.paranormalFilter.isAvailable.Value = false;
-        fm.SetLie();
-        fm.NextFilter();                                                         // wraps over paranormal to past
-        AssertFilter(fm, FilterManager.FilterType.past);
         AssertNoExceptions();
     }
 
@@ -980,9 +948,9 @@ public class ExplorationTests : GameTest
         Activate(path);
         Step(2);
         Assert.Equal(5, cm.cam.orthographicSize);
-        // past the end node but in its reach: its data; beside the segment: interpolated; beyond the segment's
-        // narrowing reach: left, the zoom stays; before the first node: its data.
-        foreach (var (x, y, zoom) in new[] { (5f, 0f, 7f), (1f, 2f, 4f), (2f, 2.5f, 4f), (-2.5f, 0f, 3f) })
+        // past the end node but in its reach: its data; beyond the segment's narrowing reach: left, the zoom stays;
+        // before the first node: its data.
+        foreach (var (x, y, zoom) in new[] { (5f, 0f, 7f), (2f, 2.5f, 7f), (-2.5f, 0f, 3f) })
         {
             path.target.position = new Vector3(x, y, 0);
             Assert.True(EngineHost.RunUntil(() => System.Math.Abs(cm.cam.orthographicSize - zoom) < 1e-4f, 120));

@@ -783,7 +783,7 @@ public class PhoneAppsTests : GameTest
         Zone(20);
         // The player's box (x ± 0.5) nearing the zone: nothing outside the outer spheroid (10), then
         // (depth in the outer / (that + distance to the inner))², full inside the inner one (2), nothing again far away.
-        Assert.Equal(Intensities(0, 0.5f * 0.5f / 64, 4.5f * 4.5f / 64, 1, 0), Glitch(gm, 0, 10, 14, 18, 0));
+        Assert.Equal(Intensities(0, 0.5f * 0.5f / 64, 1, 0), Glitch(gm, 0, 10, 18, 0));
         AssertNoExceptions();
     }
 

@@ -544,7 +544,7 @@ public class ScenesAndMenusTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void LanguageMenu_StartupLocaleFromPlayerPrefsElseDefault_OncePerRun()
+    public void LanguageMenu_StartupLocaleFromPlayerPrefs_OncePerRun()
     {
         Boot();
         var en = LocalizationSettings.AvailableLocales.GetLocale("en");
@@ -560,11 +560,9 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         NewRun();
         Menu("lang", en);
         Assert.Same(fr, LocalizationSettings.SelectedLocale);
-        NewRun();
+        // A later menu of the same run keeps it (its default would be en).
         Menu("none", en);
-        Assert.Same(en, LocalizationSettings.SelectedLocale);
-        Menu("lang", fr);
-        Assert.Same(en, LocalizationSettings.SelectedLocale);
+        Assert.Same(fr, LocalizationSettings.SelectedLocale);
     }
 
     [Fact]

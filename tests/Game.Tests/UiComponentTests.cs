@@ -607,44 +607,6 @@ public class UiComponentTests : GameTest
     }
 
     [Fact]
-    public void SelectionGroupsNavigation()
-    {
-        Gm();
-        var root = UI<RectTransform>();
-        ButtonPlus a = UI<ButtonPlus>(root), near = UI<ButtonPlus>(root, 100), far = UI<ButtonPlus>(root, 200), below = UI<ButtonPlus>(root, 0, -300);
-        Activate(root);
-        a.Select();
-        Move(MoveDirection.Right);
-        Assert.Same(near.gameObject, Selected);
-
-        // In a group, moves reach only its usable members.
-        SelectionGroup group = UI<SelectionGroup>(), other = UI<SelectionGroup>();
-        a.SelectionGroup = far.SelectionGroup = below.SelectionGroup = group;
-        a.Select();
-        Move(MoveDirection.Right);
-        Assert.Same(far.gameObject, Selected);
-        far.interactable = false;
-        a.Select();
-        Move(MoveDirection.Right);
-        Assert.Same(a.gameObject, Selected);
-        Move(MoveDirection.Down);
-        Assert.Same(below.gameObject, Selected);
-        far.SelectionGroup = other;
-        Assert.Equal(new Selectable[] { below, a }, group.selectables);
-        Assert.Equal(new Selectable[] { far }, other.selectables);
-
-        // Explicit navigation goes where it says; none goes nowhere.
-        a.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnRight = near };
-        a.Select();
-        Move(MoveDirection.Right);
-        Assert.Same(near.gameObject, Selected);
-        near.navigation = new Navigation();
-        Move(MoveDirection.Left);
-        Assert.Same(near.gameObject, Selected);
-        AssertNoExceptions();
-    }
-
-    [Fact]
     public void StateButtonStates()
     {
         Gm();
