@@ -36,7 +36,6 @@ namespace TMPro
         };
 
         [SerializeField] protected string m_text = "";
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected int m_maxVisibleCharacters = 99999;
         [NonSerialized] TMP_TextInfo m_textInfo;
@@ -54,18 +53,10 @@ namespace TMPro
             }
         }
 
-        public TMP_FontAsset font { get => m_fontAsset; set { if (m_fontAsset == value) return; m_fontAsset = value; SetAllDirty(); } }
-        public float fontSize { get => m_fontSize; set { if (m_fontSize == value) return; m_fontSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
         public int maxVisibleCharacters { get => m_maxVisibleCharacters; set { if (m_maxVisibleCharacters == value) return; m_maxVisibleCharacters = value; SetVerticesDirty(); } }
 
         /// The characters of the current text, tags left out.
         public TMP_TextInfo textInfo { get { Parse(); return m_textInfo; } }
-
-        public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
-        {
-            parsed = null;
-            Parse();
-        }
 
         void Parse()
         {

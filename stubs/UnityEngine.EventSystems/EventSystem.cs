@@ -106,11 +106,9 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject { get; set; }
         public BaseRaycaster module;
-        public float distance;
         public int index;
         public int depth;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid => module != null && gameObject != null;
     }
 }

@@ -62,8 +62,6 @@ namespace UnityEngine.Localization
         public LocalizedStringTable() { }
         public LocalizedStringTable(TableReference tableReference) => m_TableReference = tableReference;
         public TableReference TableReference => m_TableReference;
-        /// The table of the selected locale; null when there is none.
-        public StringTable GetTable() => LocalizationSettings.StringDatabase.GetTable(m_TableReference);
     }
 }
 
@@ -72,7 +70,7 @@ namespace UnityEngine.Localization.Tables
     [Serializable]
     public struct TableReference
     {
-        public enum Type { Empty, Guid, Name }
+        public enum Type { Empty, Name }
         [SerializeField] string m_TableCollectionName;
 
         public Type ReferenceType => string.IsNullOrEmpty(m_TableCollectionName) ? Type.Empty : Type.Name;
@@ -92,7 +90,6 @@ namespace UnityEngine.Localization.Tables
         public string Key => m_Key;
         public long KeyId => m_KeyId;
         public static implicit operator TableEntryReference(string key) => new TableEntryReference { m_Key = key };
-        public static implicit operator TableEntryReference(long keyId) => new TableEntryReference { m_KeyId = keyId };
         public override string ToString() => ReferenceType == Type.Id ? m_KeyId.ToString() : m_Key ?? "Empty";
     }
 
@@ -105,7 +102,6 @@ namespace UnityEngine.Localization.Tables
         internal SharedTableData(string tableCollectionName) => TableCollectionName = tableCollectionName;
         public string TableCollectionName { get; }
         public SharedTableEntry GetEntry(string key) => key != null && byKey.TryGetValue(key, out var e) ? e : null;
-        public SharedTableEntry GetEntry(long id) => byId.TryGetValue(id, out var e) ? e : null;
 
         internal SharedTableEntry AddKey(string key)
         {
@@ -152,7 +148,6 @@ namespace UnityEngine.Localization.Tables
     {
         internal StringTableEntry(SharedTableData.SharedTableEntry sharedEntry, string value) { SharedEntry = sharedEntry; Value = value; }
         public SharedTableData.SharedTableEntry SharedEntry { get; }
-        public string Key => SharedEntry.Key;
         public string Value { get; set; }
         public string LocalizedValue => Value;
     }

@@ -38,7 +38,6 @@ namespace UnityEngine.Splines
 
         public IEnumerable<BezierKnot> Knots => m_Knots;
         public BezierKnot this[int index] { get => m_Knots[index]; set => m_Knots[index] = value; }
-        public bool Closed { get => m_Closed; set => m_Closed = value; }
         public void Add(BezierKnot item) => m_Knots.Add(item);
 
         int CurveCount => m_Knots.Count < 2 ? 0 : m_Closed ? m_Knots.Count : m_Knots.Count - 1;

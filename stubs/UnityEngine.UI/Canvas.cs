@@ -20,7 +20,6 @@ namespace UnityEngine
 
         static Canvas() => UIUpdate.Hook();
 
-        public RenderMode renderMode { get => m_RenderMode; set { m_RenderMode = value; FitScreen(); } }
         public Camera worldCamera { get => m_Camera; set => m_Camera = value; }
 
         /// Runs the pending layout and graphic rebuilds now.

@@ -26,12 +26,9 @@ namespace UnityEngine.UI
         internal readonly List<UIVertex> verts = new List<UIVertex>();
         internal readonly List<int> indices = new List<int>();
 
-        public int currentVertCount => verts.Count;
-        public int currentIndexCount => indices.Count;
         public void Clear() { verts.Clear(); indices.Clear(); }
         public void AddVert(UIVertex v) => verts.Add(v);
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = verts[i];
     }
 
     [RequireComponent(typeof(RectTransform)), RequireComponent(typeof(CanvasRenderer))]

@@ -53,11 +53,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
         [NonSerialized] bool isPointerInside, isPointerDown, hasSelection;
 
-        /// The enabled selectables, in the order they were enabled.
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-        public Transition transition { get => m_Transition; set { m_Transition = value; Refresh(); } }
         public ColorBlock colors { get => m_Colors; set { m_Colors = value; Refresh(); } }
         public Graphic targetGraphic { get => m_TargetGraphic; set { m_TargetGraphic = value; Refresh(); } }
         public Image image { get => m_TargetGraphic as Image; set => targetGraphic = value; }

@@ -136,7 +136,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_AspectRatio = 1f;
         [NonSerialized] bool fitting;
 
-        public AspectMode aspectMode { get => m_AspectMode; set { if (m_AspectMode == value) return; m_AspectMode = value; Fit(); } }
         public float aspectRatio { get => m_AspectRatio; set { if (m_AspectRatio == value) return; m_AspectRatio = value; Fit(); } }
 
         protected override void OnEnable()

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         internal List<Delegate> m_Calls = new List<Delegate>();
         protected void Add(Delegate d) => m_Calls.Add(d);
         protected void Remove(Delegate d) => m_Calls.Remove(d);
-        public void RemoveAllListeners() => m_Calls.Clear();
         public int GetPersistentEventCount() => m_Calls.Count;
     }
 
@@ -22,7 +21,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke()
         {
             foreach (var call in m_Calls.ToArray())

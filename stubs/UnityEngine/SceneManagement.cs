@@ -13,7 +13,6 @@ namespace UnityEngine
         internal string sceneName;
         internal int frame;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
@@ -61,8 +60,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         internal static readonly Scene DontDestroyOnLoadScene = new Scene { handle = -1 };
         public string name => SceneManager.NameOf(this);
-        public int buildIndex { get { var n = name; return SceneManager.buildScenes.FindIndex(s => s.name == n); } }
-        public bool IsValid() => handle != 0;
         public bool Equals(Scene other) => handle == other.handle;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => handle;

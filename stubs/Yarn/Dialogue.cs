@@ -10,7 +10,7 @@ namespace Yarn
     /// A Yarn value: a number (float), a string, a bool or null.
     public class Value
     {
-        public enum Type { Number, String, Bool, Variable, Null }
+        public enum Type { Number, String, Bool, Null }
 
         public Type type { get; }
         readonly float number;
@@ -161,8 +161,6 @@ namespace Yarn
         bool running;
 
         public Dialogue(IVariableStorage storage) => this.storage = storage;
-
-        public bool IsActive => state != State.Stopped;
 
         public void SetProgram(Program program) => this.program = program;
 

@@ -43,11 +43,6 @@ namespace UnityEngine
             values[name] = 1f;
             if (Schedule(name)) firedTriggers.Add(name);
         }
-        public void ResetTrigger(string name)
-        {
-            values[name] = 0f;
-            firedTriggers.Remove(name);
-        }
 
         void Set(string name, float value)
         {

@@ -30,13 +30,13 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        /// Host: every clip a source starts (Play and PlayOneShot), with the source.
+        /// Host: every clip a source starts (Play), with the source.
         public static event Action<AudioSource, AudioClip> Played;
 
         /// Host: the clips this source started, in order.
         [NonSerialized] public readonly List<AudioClip> played = new List<AudioClip>();
         [NonSerialized] bool playing;
-        [NonSerialized] float playEnd, oneShotEnd = float.NegativeInfinity;
+        [NonSerialized] float playEnd;
 
         public AudioClip clip { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
@@ -44,7 +44,7 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
 
-        public bool isPlaying => isActiveAndEnabled && (playing && (loop || Time.time < playEnd - 1e-4f) || Time.time < oneShotEnd - 1e-4f);
+        public bool isPlaying => isActiveAndEnabled && playing && (loop || Time.time < playEnd - 1e-4f);
 
         float EndOf(AudioClip c) => pitch == 0f ? float.PositiveInfinity : Time.time + c.length / Mathf.Abs(pitch);
 
@@ -64,16 +64,7 @@ namespace UnityEngine
             playEnd = EndOf(clip);
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (CanPlay(clip)) oneShotEnd = Math.Max(oneShotEnd, EndOf(clip));
-        }
-
-        public void Stop()
-        {
-            playing = false;
-            oneShotEnd = float.NegativeInfinity;
-        }
+        public void Stop() => playing = false;
 
         void OnDisable() => Stop();
     }

@@ -38,14 +38,6 @@ namespace UnityEngine
             return new Vector2(h * aspect, h);
         }
 
-        /// Screen pixels (x, y) and the depth in world units in front of the camera (z).
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            var half = HalfView(local.z);
-            return new Vector3((local.x / half.x + 1f) * 0.5f * pixelWidth, (local.y / half.y + 1f) * 0.5f * pixelHeight, local.z);
-        }
-
         /// The world point at screen pixels (x, y), z world units in front of the camera.
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {

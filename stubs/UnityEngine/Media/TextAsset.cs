@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.TextAsset (headless; not Unity's code).
-using System.Text;
-
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -11,6 +9,5 @@ namespace UnityEngine
         public TextAsset(string text) { m_Text = text ?? ""; }
 
         public string text => m_Text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
     }
 }

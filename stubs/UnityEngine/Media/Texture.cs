@@ -93,21 +93,13 @@ namespace UnityEngine
     {
         [SerializeField] Texture2D m_Texture;
         [SerializeField] Rect m_Rect;
-        [SerializeField] Vector2 m_Pivot;
-        [SerializeField] float m_PixelsPerUnit;
 
         Sprite() { }
 
         public Texture2D texture => m_Texture;
         /// The sprite's rectangle on its texture, in pixels.
         public Rect rect => m_Rect;
-        /// The pivot in pixels from the rectangle's bottom-left corner.
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => m_PixelsPerUnit;
-        /// Local bounds in world units, around the pivot.
-        public Bounds bounds => new Bounds((m_Rect.size * 0.5f - m_Pivot) / m_PixelsPerUnit, m_Rect.size / m_PixelsPerUnit);
 
-        /// pivot is normalized (0..1) over the rectangle.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             if (texture == null) throw new ArgumentNullException(nameof(texture));
@@ -116,7 +108,7 @@ namespace UnityEngine
                 Debug.LogError("Could not create sprite " + rect + " from a " + texture.width + "x" + texture.height + " texture.");
                 return null;
             }
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit };
+            return new Sprite { m_Texture = texture, m_Rect = rect };
         }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         }
         Material() { }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => Get("_MainTex", Kind.Texture).texture; set => Set("_MainTex", Kind.Texture, default, value); }
 
         public bool HasProperty(string name) => props.Exists(p => p.name == name);

@@ -9,20 +9,17 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
     public struct RaycastHit
     {
-        Collider m_Collider;
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Vector3 point, Vector3 normal, float distance)
         {
-            m_Collider = collider; this.point = point; this.normal = normal; this.distance = distance;
+            this.point = point; this.normal = normal; this.distance = distance;
         }
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Collider collider => m_Collider;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
     }
 
     public static class Physics
@@ -72,7 +69,7 @@ namespace UnityEngine
                         && Convex.Sweep(moving, s, dir, maxDistance, out float t, out var normal) && (!found || t < hitInfo.distance))
                     {
                         found = true;
-                        hitInfo = new RaycastHit(c, Convex.ContactPoint(moving, s, dir * t, normal), normal, t);
+                        hitInfo = new RaycastHit(Convex.ContactPoint(moving, s, dir * t, normal), normal, t);
                     }
             return found;
         }
@@ -210,7 +207,6 @@ namespace UnityEngine
 
         protected Collider() { all.Add(this); }
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
 
         /// The world-space box around the collider (empty when it is disabled or inactive, like Unity's).

@@ -115,8 +115,6 @@ namespace UnityEngine
     {
         [SerializeField] Vector2 m_Size = Vector2.one;
 
-        public Vector2 size { get => m_Size; set => m_Size = value; }
-
         internal override Vector2[] Corners()
         {
             Vector2 h = m_Size * 0.5f, o = offset;

@@ -7,11 +7,9 @@ namespace UnityEngine
 {
     public abstract class Renderer : Component
     {
-        [SerializeField] bool m_Enabled = true;
         [SerializeField] Material[] m_Materials = new Material[0];
         [NonSerialized] bool[] owned = new bool[0];
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public int sortingOrder { get; set; }
 
         public Material sharedMaterial
