@@ -90,6 +90,7 @@ namespace UnityEngine.Localization.Tables
         public string Key => m_Key;
         public long KeyId => m_KeyId;
         public static implicit operator TableEntryReference(string key) => new TableEntryReference { m_Key = key };
+        public static implicit operator TableEntryReference(long keyId) => new TableEntryReference { m_KeyId = keyId };
         public override string ToString() => ReferenceType == Type.Id ? m_KeyId.ToString() : m_Key ?? "Empty";
     }
 

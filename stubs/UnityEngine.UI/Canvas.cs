@@ -5,17 +5,14 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-    /// A root canvas in a screen-space mode covers the screen: its rect is Screen.width x Screen.height and its world
+    /// A root canvas covers the screen: its rect is Screen.width x Screen.height and its world
     /// units are screen pixels (no camera projection here), so raycasts compare world corners with screen positions.
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         internal static readonly List<Canvas> enabledCanvases = new List<Canvas>();
-        [SerializeField] RenderMode m_RenderMode;
         [SerializeField] Camera m_Camera;
 
         static Canvas() => UIUpdate.Hook();
@@ -30,7 +27,7 @@ namespace UnityEngine
 
         internal void FitScreen()
         {
-            if (m_RenderMode == RenderMode.WorldSpace || !(transform is RectTransform rt) || !isActiveAndEnabled) return;
+            if (!(transform is RectTransform rt) || !isActiveAndEnabled) return;
             for (var t = transform.parent; t != null; t = t.parent)
                 if (t.gameObject.GetComponent<Canvas>() is Canvas c && c.enabled) return;
             rt.anchorMin = rt.anchorMax = Vector2.zero;

@@ -41,9 +41,6 @@ public class AnimationCurve : IEquatable<AnimationCurve>
         set => m_Keys = value == null ? new Keyframe[0] : value.OrderBy(k => k.time).ToArray();
     }
 
-    public int length => m_Keys.Length;
-    public Keyframe this[int index] => m_Keys[index];
-
     public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
         => new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
 

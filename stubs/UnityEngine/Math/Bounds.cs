@@ -13,7 +13,6 @@ public struct Bounds : IEquatable<Bounds>, IFormattable
     public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
     public Vector3 center { get => m_Center; set => m_Center = value; }
-    public Vector3 extents { get => m_Extents; set => m_Extents = value; }
     public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
     public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
     public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
@@ -26,19 +25,11 @@ public struct Bounds : IEquatable<Bounds>, IFormattable
 
     public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
     public void Encapsulate(Bounds bounds) { Encapsulate(bounds.m_Center - bounds.m_Extents); Encapsulate(bounds.m_Center + bounds.m_Extents); }
-    public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-    public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
 
     public bool Contains(Vector3 point)
     {
         Vector3 lo = min, hi = max;
         return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-    }
-
-    public bool Intersects(Bounds bounds)
-    {
-        Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-        return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
     }
 
     public Vector3 ClosestPoint(Vector3 point)
@@ -55,7 +46,6 @@ public struct Bounds : IEquatable<Bounds>, IFormattable
     public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
 
     public override string ToString() => ToString(null, null);
-    public string ToString(string format) => ToString(format, null);
     public string ToString(string format, IFormatProvider formatProvider)
     {
         if (string.IsNullOrEmpty(format)) format = "F2";

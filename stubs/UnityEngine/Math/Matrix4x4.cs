@@ -42,8 +42,6 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
     public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
     public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-    public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-    public void SetColumn(int index, Vector4 column) { this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w; }
 
     public Vector3 MultiplyPoint(Vector3 point)
     {
@@ -76,18 +74,6 @@ public struct Matrix4x4 : IEquatable<Matrix4x4>
             m02 = (xz + wy) * s.z, m12 = (yz - wx) * s.z, m22 = (1f - (xx + yy)) * s.z,
             m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1f
         };
-    }
-
-    public Matrix4x4 transpose
-    {
-        get
-        {
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++)
-                for (int j = 0; j < 4; j++)
-                    r[i, j] = this[j, i];
-            return r;
-        }
     }
 
     // General inverse by cofactors; a singular matrix gives the zero matrix.

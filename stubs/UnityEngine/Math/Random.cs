@@ -3,12 +3,10 @@ using System;
 
 namespace UnityEngine;
 
-// Backed by System.Random seeded with 0; InitState reseeds it so runs are reproducible.
+// Backed by System.Random seeded with 0, so runs are reproducible.
 public static class Random
 {
     static System.Random s_Rng = new System.Random(0);
-
-    public static void InitState(int seed) => s_Rng = new System.Random(seed);
 
     public static float value => (float)s_Rng.NextDouble();
 
