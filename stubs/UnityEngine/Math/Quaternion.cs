@@ -120,28 +120,12 @@ public struct Quaternion : IEquatable<Quaternion>, IFormattable
 
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-    public static float Angle(Quaternion a, Quaternion b)
-    {
-        float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-        return dot > 1f - 1E-06f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-    }
-
     public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
     public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
     {
         float sb = Dot(a, b) < 0f ? -t : t, sa = 1f - t;
         return Normalize(new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb));
-    }
-
-    public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-    {
-        double dot = Dot(a, b), sign = 1;
-        if (dot < 0) { dot = -dot; sign = -1; }
-        if (dot > 0.9995) return LerpUnclamped(a, b, t);
-        double theta = Math.Acos(dot), st = Math.Sin(theta);
-        double wa = Math.Sin((1 - t) * theta) / st, wb = sign * Math.Sin(t * theta) / st;
-        return Normalize(new Quaternion((float)(a.x * wa + b.x * wb), (float)(a.y * wa + b.y * wb), (float)(a.z * wa + b.z * wb), (float)(a.w * wa + b.w * wb)));
     }
 
     public static Quaternion Normalize(Quaternion q)
