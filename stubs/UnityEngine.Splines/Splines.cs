@@ -14,7 +14,6 @@ namespace UnityEngine.Splines
         public float3 Position, TangentIn, TangentOut;
         public quaternion Rotation;
 
-        public BezierKnot(float3 position) : this(position, default, default, quaternion.identity) { }
         public BezierKnot(float3 position, float3 tangentIn, float3 tangentOut, quaternion rotation)
         {
             Position = position; TangentIn = tangentIn; TangentOut = tangentOut; Rotation = rotation;

@@ -5,9 +5,6 @@ namespace UnityEngine
     {
         [SerializeField] string m_Text = "";
 
-        public TextAsset() { }
-        public TextAsset(string text) { m_Text = text ?? ""; }
-
         public string text => m_Text;
     }
 }

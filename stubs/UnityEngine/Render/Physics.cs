@@ -209,31 +209,6 @@ namespace UnityEngine
 
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
 
-        /// The world-space box around the collider (empty when it is disabled or inactive, like Unity's).
-        public Bounds bounds
-        {
-            get
-            {
-                if (!m_Enabled || !gameObject.activeInHierarchy) return default;
-                var inf = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-                Bounds? b = null;
-                foreach (var s in Shapes(-inf, inf))
-                {
-                    s.Extent(out var lo, out var hi);
-                    var sb = new Bounds((lo + hi) * 0.5f, hi - lo);
-                    if (b is Bounds cur) { cur.Encapsulate(sb); b = cur; } else b = sb;
-                }
-                return b ?? new Bounds(transform.position, Vector3.zero);
-            }
-        }
-
-        /// The point of the collider nearest to position: position itself when inside. Here the bounds' nearest point.
-        public virtual Vector3 ClosestPoint(Vector3 position)
-        {
-            var b = bounds;
-            return b.Contains(position) ? position : b.ClosestPoint(position);
-        }
-
         /// The convex pieces (world space) that may touch the box lo..hi.
         internal abstract IEnumerable<Convex> Shapes(Vector3 lo, Vector3 hi);
 
@@ -268,7 +243,7 @@ namespace UnityEngine
         }
 
         /// Nearest point of the (transformed) box; the position itself when it is inside.
-        public override Vector3 ClosestPoint(Vector3 position)
+        public Vector3 ClosestPoint(Vector3 position)
         {
             var local = transform.InverseTransformPoint(position) - m_Center;
             var h = new Vector3(Math.Abs(m_Size.x), Math.Abs(m_Size.y), Math.Abs(m_Size.z)) * 0.5f;
