@@ -14,7 +14,6 @@ namespace UnityEngine.Splines
         public float3 Position, TangentIn, TangentOut;
         public quaternion Rotation;
 
-        public BezierKnot(float3 position) : this(position, default, default, quaternion.identity) { }
         public BezierKnot(float3 position, float3 tangentIn, float3 tangentOut, quaternion rotation)
         {
             Position = position; TangentIn = tangentIn; TangentOut = tangentOut; Rotation = rotation;
@@ -38,7 +37,6 @@ namespace UnityEngine.Splines
 
         public IEnumerable<BezierKnot> Knots => m_Knots;
         public BezierKnot this[int index] { get => m_Knots[index]; set => m_Knots[index] = value; }
-        public bool Closed { get => m_Closed; set => m_Closed = value; }
         public void Add(BezierKnot item) => m_Knots.Add(item);
 
         int CurveCount => m_Knots.Count < 2 ? 0 : m_Closed ? m_Knots.Count : m_Knots.Count - 1;

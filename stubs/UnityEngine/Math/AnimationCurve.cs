@@ -12,7 +12,6 @@ public struct Keyframe : IEquatable<Keyframe>
     float m_InTangent;
     float m_OutTangent;
 
-    public Keyframe(float time, float value) { m_Time = time; m_Value = value; m_InTangent = 0f; m_OutTangent = 0f; }
     public Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
 
     public float time { get => m_Time; set => m_Time = value; }
@@ -40,9 +39,6 @@ public class AnimationCurve : IEquatable<AnimationCurve>
         get => (Keyframe[])m_Keys.Clone();
         set => m_Keys = value == null ? new Keyframe[0] : value.OrderBy(k => k.time).ToArray();
     }
-
-    public int length => m_Keys.Length;
-    public Keyframe this[int index] => m_Keys[index];
 
     public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
         => new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
