@@ -40,7 +40,8 @@ public static class GameSetup
     {
         Controls = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = Controls.AddActionMap("Game");
-        foreach (var a in new[] { "Move", "Submit", "Cancel", "Pause", "Interact", "Phone" }) map.AddAction(a);
+        foreach (var a in new[] { "Move", "Submit", "Cancel", "Pause", "Interact", "Phone", "Paranormal", "Past", "Lie", "SwitchFilter", "NoFilter" })
+            map.AddAction(a);
         foreach (var code in new[] { "en", "fr" })
             if (LocalizationSettings.AvailableLocales.GetLocale(code) == null) LocalizationSettings.AvailableLocales.AddLocale(Locale.CreateLocale(code));
 
@@ -64,22 +65,31 @@ public static class GameSetup
         player.animator = player.visual.AddComponent<Animator>();
         player.boxCollider = new Box(new Vector3(0, 1, 0), new Vector3(1, 2, 1));
         player.collisionMask = 1;
+        player.respawnMask = 1 << 8;                                    // kill volumes are on layer 8
         var camera = gm.cameraMovement = Add<CameraMovement>(root);
         camera.cam = Add<Camera>(camera.gameObject, "Main Camera");
         camera.cam.tag = "MainCamera";
         camera.cam.orthographic = true;
         camera.cam.transform.position = new Vector3(0, 5, -20);
-        camera.target = player.transform;
-        var interaction = gm.interractionManager = Add<InterractionManager>(root);
+        camera.target = player.visual.transform;                       // its scale gives the facing
+        var interaction = gm.interractionManager = Add<InterractionManager>(player.gameObject);
         interaction.characterControl = player;
+        // Reaches 2 units ahead of the player over its height; the nearest target to its hands wins.
+        interaction.origin = new Vector2(.5f, 1);
+        interaction.interractionBox = new Box(new Vector3(1, 1, 0), new Vector3(2, 2, 2));
         interaction.interractPrompt = Add<Animator>(interaction.gameObject, "InterractPrompt");
 
         var filters = gm.filterManager = Add<FilterManager>(root);
         filters.filterCamera = Add<Camera>(filters.gameObject, "FilterCamera");
         filters.filtersContainer = Child(filters.gameObject, "Filters");
+        filters.filterMovementGameModes = GameModeMask.filter;        // a lens follows the aim in filter mode
         filters.paranormalFilter.container = Child(filters.filtersContainer, "Paranormal");
         filters.pastFilter.container = Child(filters.filtersContainer, "Past");
         filters.lieFilter.container = Child(filters.filtersContainer, "Lie");
+        // The paranormal lens is had from the start; the others once the story saves their variable.
+        filters.paranormalFilter.isAvailable = new SavableBool(true, "Filters.Paranormal");
+        filters.pastFilter.isAvailable = new SavableBool(false, "Filters.Past");
+        filters.lieFilter.isAvailable = new SavableBool(false, "Filters.Lie");
 
         var ui = gm.UIContainer = Child(root, "UI");
         ui.AddComponent<Canvas>();
@@ -91,6 +101,8 @@ public static class GameSetup
         {
             var d = Add<DialogueManager>(ui, name);
             d.dialogueUIManager = Add<DialogueUIManager>(d.gameObject);
+            // A picture answer puts the phone, open on its pictures, away.
+            d.dialogueUIManager.onPictureChoice.AddListener(() => gm.poltrManager.OpenPhoneMenuWithoutChangingGameMode(false));
             return d;
         }
         gm.dialogueManager = Dialogue("DialogueManager");
@@ -137,18 +149,31 @@ public static class GameSetup
         {
             // Only the slide clips (scene loads) end with these events; the dialogue fades carry none.
             if (a.GetBool(transition.openParameter) == transition.Open || a.GetInteger(transition.transitionTypeParameter) != 0) return;
-            if (transition.Open) transition.OnClose(); else transition.OnOpen();
+            if (transition.Open) transition.OnClose();
+            else
+            {
+                transition.StartMusic();
+                transition.OnOpen();
+            }
         }, TransitionLength);
 
         var dialogues = new[] { gm.dialogueManager, gm.simpleDialogueManager, gm.centerDialogueBoxManager };
         Receiver(root,
             ("Move", GameModeMask.exploration, player.Move),
+            ("Move", GameModeMask.everything & ~GameModeMask.exploration, _ => player.StopMoving()),
             ("Interact", GameModeMask.exploration | GameModeMask.phoneMenu, interaction.Interact),
             ("Pause", GameModeMask.everything, pause.Pause),
             ("Pause", GameModeMask.menu, pause.UnPause),
             ("Cancel", GameModeMask.menu, pause.UnPause),
             ("Phone", GameModeMask.exploration | GameModeMask.phoneMenu, gm.poltrManager.OpenClosePhoneMenu),
-            ("Submit", GameModeMask.dialogue | GameModeMask.tutorialDialogue, c => { foreach (var d in dialogues) d.RequestNextLine(c); }));
+            ("Submit", GameModeMask.dialogue | GameModeMask.tutorialDialogue, c => { foreach (var d in dialogues) d.RequestNextLine(c); }),
+            ("Phone", GameModeMask.dialogue, gm.dialogueManager.OpenPictureChoice),
+            ("Cancel", GameModeMask.dialogue, gm.dialogueManager.MakeQuitChoice),
+            ("Paranormal", GameModeMask.exploration | GameModeMask.filter, filters.SetParanormal),
+            ("Past", GameModeMask.exploration | GameModeMask.filter, filters.SetPast),
+            ("Lie", GameModeMask.exploration | GameModeMask.filter, filters.SetLie),
+            ("SwitchFilter", GameModeMask.filter, filters.SwitchFilter),
+            ("NoFilter", GameModeMask.filter, filters.SetNone));
 
         root.SetActive(true);
         return gm;
@@ -203,7 +228,13 @@ public static class GameSetup
         var menu = gm.saveLoadMenu = Add<SaveLoadMenu>(ui);
         var panel = Panel(menu, out menu.animator);
         menu.SaveInProgressBox = Add<Animator>(menu.gameObject, "SaveInProgress");
-        menu.title = Add<LocalizeStringEvent>(panel, "Title");
+        menu.saveTitle = Text("SaveTitle", "Save the game", "Sauvegarder la partie");
+        menu.loadTitle = Text("LoadTitle", "Load a game", "Charger une partie");
+        menu.saveConfirmationMessage = Text("SaveConfirmation", "Save in this slot?", "Sauvegarder dans cet emplacement ?");
+        menu.loadConfirmationMessage = Text("LoadConfirmation", "Load this save?", "Charger cette sauvegarde ?");
+        menu.title = Localized(panel, "Title");
+        menu.title.StringReference = menu.saveTitle;                   // the menu opens in save mode
+        Text(NewGameScene, "Garden", "Jardin", "Locations");
         menu.autosaveContainer = Child(panel, "AutosaveContainer");
         SaveSlot Slot(GameObject parent, string name)
         {
@@ -217,9 +248,8 @@ public static class GameSetup
             slot.image = Add<Image>(slot.filledContainer, "Screenshot");
             slot.date = Add<TextMeshProUGUI>(slot.filledContainer, "Date");
             slot.time = Add<TextMeshProUGUI>(slot.filledContainer, "Time");
-            slot.location = Add<LocalizeStringEvent>(slot.filledContainer, "Location");
-            var location = slot.location.gameObject.AddComponent<TextMeshProUGUI>();
-            slot.location.OnUpdateString.AddListener(text => location.text = text);
+            slot.location = Localized(slot.filledContainer, "Location");
+            slot.locationStringTable = new LocalizedStringTable("Locations");
             return slot;
         }
         menu.autosaveSlot = Slot(menu.autosaveContainer, "Autosave");
@@ -314,12 +344,21 @@ public static class GameSetup
         return target;
     }
 
-    /// <summary>A text of the "UI" string table, in English and French.</summary>
-    static LocalizedString Text(string key, string en, string fr)
+    /// <summary>A text of a string table ("UI" unless given), in English and French.</summary>
+    static LocalizedString Text(string key, string en, string fr, string table = "UI")
     {
-        LocalizationSettings.StringDatabase.AddEntry("UI", "en", key, en);
-        LocalizationSettings.StringDatabase.AddEntry("UI", "fr", key, fr);
-        return new LocalizedString("UI", key);
+        LocalizationSettings.StringDatabase.AddEntry(table, "en", key, en);
+        LocalizationSettings.StringDatabase.AddEntry(table, "fr", key, fr);
+        return new LocalizedString(table, key);
+    }
+
+    /// <summary>A text on show that its LocalizeStringEvent fills.</summary>
+    static LocalizeStringEvent Localized(GameObject parent, string name)
+    {
+        var localized = Add<LocalizeStringEvent>(parent, name);
+        var text = localized.gameObject.AddComponent<TextMeshProUGUI>();
+        localized.OnUpdateString.AddListener(value => text.text = value);
+        return localized;
     }
 
     static GameObject Child(GameObject parent, string name)

@@ -298,8 +298,6 @@ public class DialogueTests : GameTest
         var control = Control(dm);
         Assert.False(control.quitButton.gameObject.activeSelf || control.definitive.panels[0].Button.gameObject.activeSelf);
         dm.dialogueUIManager.onOptionsEnd.AddListener(control.HideButtons);
-        // The phone's picture button opens the pictures on the "Phone" action.
-        GameSetup.Controls.FindAction("Phone").performed += dm.OpenPictureChoice;
 
         Text("Choices", "ch.leave", "Leave now");
         var branch = So<DialogueBranch>(null, b =>
@@ -337,7 +335,8 @@ public class DialogueTests : GameTest
         Assert.True(box.optionsContainer.activeSelf);
         Assert.Equal(("|0|", "|1|"), (dm.dialogueBranchInfo.alreadySeenChoices, dm.dialogueBranchInfo.visitedChoices));
 
-        // The phone opens on its pictures; clicking the matching picture answers the picture choice.
+        // Phone opens the phone on its pictures; clicking the matching picture answers the picture choice and puts
+        // the phone away.
         GameSetup.Press("Phone");
         Step();
         Assert.Equal(PoltrManager.PoltrMode.pictures, gm.poltrManager.Mode);
@@ -345,6 +344,7 @@ public class DialogueTests : GameTest
         gm.picturesManager.ClickPicture("Ghost");
         Until(() => !DialogueManager.InDialogue, "picture");
         Assert.True(gm.saveManager.HasVariable("Nodes.Choices.PicGhost"));
+        Assert.False(gm.picturesManager.gameObject.activeInHierarchy);
 
         // Submit on the selected answer takes the definitive choice.
         starter.StartDialogue();
@@ -810,7 +810,7 @@ public class DialogueTests : GameTest
         Play(tree, () =>
         {
             Assert.Equal("Gated", box.options[1].label.text);
-            dm.MakeQuitChoice();
+            GameSetup.Press("Cancel");
         }, "Quit");
         Play(tree, dm.SkipChoice, "Skipped");
         // A picture matching no choice takes the default picture's way; closing the phone on a branch of pictures only

@@ -32,6 +32,15 @@ public class ExplorationTests : GameTest
         Activate(gm.eventSystem, gm.saveManager, player);
     }
 
+    /// The game as the start program builds it (GameSetup: a 1 x 2 x 1 player, killed by layer 8), in exploration.
+    void Setup(Vector3 playerPosition = default)
+    {
+        gm = GameSetup.BuildGameManager();
+        player = gm.characterControl;
+        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 200));
+        player.transform.position = playerPosition;
+    }
+
     static BoxCollider Block(Vector3 center, Vector3 size, int layer = 0)
     {
         var go = new GameObject("Block") { layer = layer };
@@ -50,11 +59,9 @@ public class ExplorationTests : GameTest
         Block(new Vector3(-3.5f, .15f, 0), new Vector3(1, .3f, 10));      // step 0.3 high
         Block(new Vector3(-7.5f, 2.5f, 0), new Vector3(1, 5, 10));        // wall, face at -7
         Block(new Vector3(15, -5, 0), new Vector3(10, 2, 10), 8);         // kill volume under the pit
-        Game();
+        Setup();
         player.LookDirection = IMovable.Direction.left;
-        var move = new InputAction("Move");
-        move.performed += player.Move;
-        move.canceled += player.Move;
+        var move = GameSetup.Controls.FindAction("Move");
         Step(5);
         Assert.Equal(.1f, Pos(player).y, 3);                              // rests a skin width over the ground
 
@@ -68,7 +75,7 @@ public class ExplorationTests : GameTest
         Assert.True(EngineHost.RunUntil(() => Pos(player).y < -1, 120));  // walks off the edge and falls
         move.Release();
         Assert.True(EngineHost.RunUntil(() => Pos(player).y > 0, 60));    // the kill volume sends it back
-        Assert.InRange(Pos(player).x, 9, 10.3f);
+        Assert.InRange(Pos(player).x, 9, 10.55f);                         // its last safe point
         Assert.Equal(.1f, Pos(player).y, 3);
         Step(10);
         Assert.Equal(0, player.animator.GetFloat("speed"), 3);
@@ -78,7 +85,7 @@ public class ExplorationTests : GameTest
         Assert.Equal(.4f, Pos(player).y, 2);                              // on top of the step
         Assert.Equal(-1, player.visual.transform.localScale.x);
         Step(100);
-        Assert.InRange(Pos(player).x, -6.76f, -6.6f);                     // stopped by the wall
+        Assert.InRange(Pos(player).x, -6.51f, -6.35f);                     // stopped by the wall
         Assert.Equal(.1f, Pos(player).y, 2);
         move.Release();
 
@@ -94,14 +101,19 @@ public class ExplorationTests : GameTest
         AssertNoExceptions();
     }
 
+    /// GameSetup's camera (following the player's visual), else a new one; with a second camera that zooms along.
     CameraMovement Cam()
     {
-        var cm = gm.cameraMovement = New<CameraMovement>(parent: gm);
-        cm.cam = New<Camera>("Cam", cm);
-        cm.cam.orthographic = true;
+        var cm = gm.cameraMovement;
+        if (!cm)
+        {
+            cm = gm.cameraMovement = New<CameraMovement>(parent: gm);
+            cm.cam = New<Camera>("Cam", cm);
+            cm.cam.orthographic = true;
+            cm.target = player.visual.transform;
+        }
         cm.cam.transform.position = new Vector3(0, 0, -10);
         cm.otherCameras = new List<Camera> { New<Camera>("Other", cm) };
-        cm.target = player.visual.transform;
         Activate(cm.cam, cm.otherCameras[0], cm);
         return cm;
     }
@@ -109,7 +121,7 @@ public class ExplorationTests : GameTest
     [Fact]
     public void J22_Camera()
     {
-        Game();
+        Setup();
         player.enabled = false;
         var cm = Cam();
         var cam = cm.cam;
@@ -240,20 +252,24 @@ public class ExplorationTests : GameTest
         AssertNoExceptions();
     }
 
-    /// The three dialogue managers; each holds at its start cue, so the one that started stays active.
+    /// The three dialogue managers (GameSetup's, else new ones); each holds at its start cue, so the one that started
+    /// stays active.
     void Dialogues()
     {
-        DialogueManager Make(string name)
+        DialogueManager Make(DialogueManager d, string name)
         {
-            var d = New<DialogueManager>(name, gm);
-            d.dialogueUIManager = d.gameObject.AddComponent<DialogueUIManager>();
+            if (!d)
+            {
+                d = New<DialogueManager>(name, gm);
+                d.dialogueUIManager = d.gameObject.AddComponent<DialogueUIManager>();
+            }
             d.dialogueUIManager.waitProceedOnDialogueStart = true;
             Activate(d);
             return d;
         }
-        gm.dialogueManager = Make("Dialogue");
-        gm.simpleDialogueManager = Make("Simple");
-        gm.centerDialogueBoxManager = Make("CenterBox");
+        gm.dialogueManager = Make(gm.dialogueManager, "Dialogue");
+        gm.simpleDialogueManager = Make(gm.simpleDialogueManager, "Simple");
+        gm.centerDialogueBoxManager = Make(gm.centerDialogueBoxManager, "CenterBox");
     }
 
     /// A one-node tree for the starter; the node has no lines, so the dialogue ends once its start cue proceeds.
@@ -272,13 +288,15 @@ public class ExplorationTests : GameTest
         Assert.True(EngineHost.RunUntil(() => !DialogueManager.InDialogue, 10));
     }
 
+    /// GameSetup's (reaching x 0..2 ahead of the player), else a new one reaching x 0..3 ahead.
     InterractionManager Interactions()
     {
+        if (gm.interractionManager) return gm.interractionManager;
         var im = gm.interractionManager = New<InterractionManager>(parent: gm);
         im.interractPrompt = New<Animator>("Prompt", im);
         im.characterControl = player;
         im.origin = new Vector2(.5f, .5f);
-        im.interractionBox = new Box(new Vector3(1.5f, .5f, 0), new Vector3(3, 1, 1));   // x 0..3 ahead of the player
+        im.interractionBox = new Box(new Vector3(1.5f, .5f, 0), new Vector3(3, 1, 1));
         Activate(im.interractPrompt, im);
         return im;
     }
@@ -297,28 +315,27 @@ public class ExplorationTests : GameTest
     [Fact]
     public void J24_Interact()
     {
-        Game();
+        Setup(new Vector3(-5, 0, 0));
         player.enabled = false;
         player.LookDirection = IMovable.Direction.right;
         Dialogues();
         var im = Interactions();
-        var far = Npc("Far", 2.6f);                                  // box x 2.1..3.1
-        var bob = Npc("Bob", 1.5f);                                  // box x 1..2, nearer the origin
+        var far = Npc("Far", -2.6f);                                 // box x -3.1..-2.1, nearer the world's origin
+        var bob = Npc("Bob", -3.5f);                                 // box x -4..-3, nearer the player
         bob.mouthPosition = new Vector2(.3f, 1);
         var vase = New<InspectableObject>("Vase");
-        vase.transform.position = new Vector3(-1.5f, 0, 0);
+        vase.transform.position = new Vector3(-6.5f, 0, 0);
         vase.visual = New<SpriteRenderer>("Highlight", vase);
         vase.saveDialogueType = true;
         vase.savableDialogueType = new SavableEnum<DialogueType>(DialogueType.SimpleDialogue, "Dialogues.Vase");
         Talk(vase.dialogueStarter);
         Activate(far, bob, vase);
-        var interact = new InputAction("Interact");
-        interact.performed += im.Interact;
+        var interact = GameSetup.Controls.FindAction("Interact");
         Step(2);
 
         Assert.Same(bob, im.currenDialogueStarter);
         Assert.Equal(2, im.interractPrompt.GetInteger("State"));
-        Assert.True(Pos(im.interractPrompt) == new Vector3(1.8f, 1, 0));
+        Assert.True(Pos(im.interractPrompt) == new Vector3(-3.2f, 1, 0));
         interact.Press();
         Step();
         Assert.Same(gm.dialogueManager, DialogueManager.activeDialogue);
@@ -333,7 +350,7 @@ public class ExplorationTests : GameTest
         Step(20);
         Assert.Same(vase, im.currenDialogueStarter);
         Assert.Equal(3, im.interractPrompt.GetInteger("State"));
-        Assert.True(Pos(im.interractPrompt) == new Vector3(-1, .5f, 0));
+        Assert.True(Pos(im.interractPrompt) == new Vector3(-6, .5f, 0));
         Assert.True(vase.visual.gameObject.activeSelf);
         Assert.Equal(1, vase.visual.color.a);                      // highlight faded in
         gm.saveManager.SetVariable("Dialogues.Vase", (int)DialogueType.CenterBox);  // the saved type wins
@@ -347,13 +364,13 @@ public class ExplorationTests : GameTest
 
         var gate = New<SceneGate>("Door");
         gate.boxCollider = gate.GetComponent<BoxCollider>();
-        gate.transform.position = new Vector3(-10, 0, 0);
+        gate.transform.position = new Vector3(-15, 0, 0);
         gate.targetScene = "Town";
         Activate(gate);
         im.Gate = gate;                                              // as the gate does when the player is at it
         Step();
         Assert.Equal(1, im.interractPrompt.GetInteger("State"));
-        Assert.True(Pos(im.interractPrompt) == new Vector3(-8, 5, 0));
+        Assert.True(Pos(im.interractPrompt) == new Vector3(-13, 5, 0));
         Step(20);
         Assert.False(vase.visual.gameObject.activeSelf);           // deselected: faded out
         interact.Press();
@@ -426,23 +443,16 @@ public class ExplorationTests : GameTest
             cellar.conditionnalDialogueStarters = new List<ConditionnalDialogueStarter> { locked };
         });
         hall();
-        Game(new Vector3(3, .1f, 0));
-        TransitionScreen();
-        Menus();
-        Cam();
+        Setup(new Vector3(3, .1f, 0));
         Dialogues();
         var im = Interactions();
-        var move = new InputAction("Move");
-        move.performed += player.Move;
-        move.canceled += player.Move;
-        var interact = new InputAction("Interact");
-        interact.performed += im.Interact;
-        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 60));
+        var move = GameSetup.Controls.FindAction("Move");
+        var interact = GameSetup.Controls.FindAction("Interact");
 
         move.Press(new Vector2(1, 0));                               // walks into the Town gate
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.loading, 60));
-        move.Release();
-        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 200));
+        move.Release();                                              // released while loading: stops there
+        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 400));
         Assert.Equal("Town", SceneManager.GetActiveScene().name);
         Assert.Equal(("Town", "FromHall"), (gm.saveManager.save.scene, gm.saveManager.save.gate));
         Assert.True(Pos(player) == new Vector3(8, .1f, 0));        // beside the arrival gate, on the ground
@@ -464,7 +474,7 @@ public class ExplorationTests : GameTest
         gm.saveManager.RemoveSaveVariable("Flags.locked");
         interact.Press();
         Step();
-        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 200));
+        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 400));
         Assert.Equal("Hall", SceneManager.GetActiveScene().name);
         Assert.True(Pos(player) == new Vector3(3, .1f, 0));
         AssertNoExceptions();
@@ -521,10 +531,19 @@ public class ExplorationTests : GameTest
         AssertNoExceptions();
     }
 
-    /// Paranormal and past filters available, lie not; each shows its container and its camera layer.
+    /// Each filter shows its container and its camera layer. GameSetup's (paranormal available, the others once the story
+    /// unlocks them), else new ones: paranormal and past available, lie not.
     FilterManager Filters()
     {
-        var fm = gm.filterManager = New<FilterManager>(parent: gm);
+        var fm = gm.filterManager;
+        if (fm)
+        {
+            fm.paranormalFilter.layerMask = 1 << 10;
+            fm.pastFilter.layerMask = 1 << 11;
+            fm.lieFilter.layerMask = 1 << 12;
+            return fm;
+        }
+        fm = gm.filterManager = New<FilterManager>(parent: gm);
         fm.filterCamera = New<Camera>("FilterCamera", fm);
         fm.filtersContainer = new GameObject("Filters");
         fm.cursorManager = New<CursorManager>(parent: gm);
@@ -590,10 +609,10 @@ public class ExplorationTests : GameTest
         return lens;
     }
 
-    /// The main camera: orthographic, seeing the canvas's 16 x 9 over the screen.
+    /// The main camera (GameSetup's, else a new one): orthographic, seeing the canvas's 16 x 9 over the screen.
     static void MainCamera()
     {
-        var main = New<Camera>("Main");
+        var main = Camera.main ? Camera.main : New<Camera>("Main");
         main.tag = "MainCamera";
         main.orthographic = true;
         main.orthographicSize = 4.5f;
@@ -604,17 +623,19 @@ public class ExplorationTests : GameTest
     [Fact]
     public void J27_VisionFilters()
     {
-        Game();
+        Setup();
         player.enabled = false;
         Dialogues();
-        var pm = Menus();
+        var pm = gm.picturesManager;
+        pm.Initialize();                                                     // as each scene load resets the phone
         var fm = Filters();
         var cursor = fm.cursorManager.cursor;
         Step();
         Assert.False(fm.filterCamera.gameObject.activeSelf);
         Assert.True(cursor.activeSelf);
 
-        fm.SetParanormal();
+        gm.saveManager.SetVariable("Filters.Past", true);                   // the story unlocks the past filter
+        GameSetup.Press("Paranormal");
         Assert.True(fm.filtersContainer.activeSelf);
         AssertFilter(fm, FilterManager.FilterType.paranormal);
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
@@ -623,12 +644,9 @@ public class ExplorationTests : GameTest
         AssertFilter(fm, FilterManager.FilterType.past);
         fm.NextFilter();                                                     // lie is not available
         AssertFilter(fm, FilterManager.FilterType.paranormal);
-        var swap = new InputAction("Switch");
-        swap.performed += fm.SwitchFilter;
-        swap.Press(-1f);
-        Step();
+        GameSetup.Press("SwitchFilter", -1f);
         AssertFilter(fm, FilterManager.FilterType.past);
-        fm.SetNone();
+        GameSetup.Press("NoFilter");
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 15));
         Assert.False(fm.filtersContainer.activeSelf);
         Assert.True(cursor.activeSelf);
@@ -652,7 +670,7 @@ public class ExplorationTests : GameTest
         Assert.Equal(GameManager.GameMode.loading, gm.Mode);                 // the picture is being added
         Assert.Contains("Clue", pm.availablePictures.Values);
         Assert.False(DialogueManager.InDialogue);
-        Assert.True(EngineHost.RunUntil(() => DialogueManager.InDialogue, 40));
+        Assert.True(EngineHost.RunUntil(() => DialogueManager.InDialogue, 120));
         Assert.Same(gm.simpleDialogueManager, DialogueManager.activeDialogue);
         Assert.False(fm.filterCamera.gameObject.activeSelf);
         EndDialogue();

@@ -53,7 +53,6 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         GameSetup.RegisterScenes();
         SceneManager.LoadScene(GameSetup.TitleScene);
         gm = GameSetup.BuildGameManager();
-        foreach (var slot in gm.saveLoadMenu.saveSlots) slot.locationStringTable = new LocalizedStringTable("Locations");
         Assert.True(Wait(() => gm.Mode == GameMode.menu && Selected != null));
     }
 
@@ -65,7 +64,7 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         Step(2);
         Assert.True(GameSetup.Click(slot));
         Step(2);
-        Assert.Equal("Yes", Selected);
+        Assert.Equal(("Yes", "Save in this slot?"), (Selected, gm.validationBox.message.text));
         GameSetup.Click("Yes");
         Assert.True(menu.SaveInProgressBox.GetBool("Open"));
         // The file is written by a real asynchronous write: frames are stepped while real time lets it end.
@@ -294,8 +293,6 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         Boot();
         var screen = gm.transitionScreenManager;
         var animator = screen.animator;
-        // The open clip's event starts the scene's music.
-        animator.AddReaction("Open", a => { if (a.GetBool("Open")) screen.StartMusic(); });
 
         // A fade drives the animator; only the slide clips carry the OnOpen/OnClose events.
         var fading = screen.CloseScreen(TransitionScreenManager.TransitionType.Fade);
@@ -345,7 +342,6 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         loadButton.button = loadButton.gameObject.AddComponent<Button>();
         Activate(loadButton);
         Assert.False(loadButton.button.interactable);
-        LocalizationSettings.StringDatabase.AddEntry("Locations", "en", GameSetup.NewGameScene, "Garden");
         gm.saveManager.SetVariable("Clues.Found", 3);
         var menu = gm.saveLoadMenu;
 
@@ -354,6 +350,7 @@ public class ScenesAndMenusTests : GameTest, IDisposable
         Step(2);
         GameSetup.Click("Autosave");
         Step(2);
+        Assert.Equal("Save the game", menu.title.GetComponent<TMP_Text>().text);
         Assert.True(menu.autosaveSlot.animator.GetBool("Error"));
         Assert.False(gm.validationBox.animator.GetBool("Open"));
 
@@ -403,6 +400,7 @@ public class ScenesAndMenusTests : GameTest, IDisposable
 
         GameSetup.Click("Slot1");
         Step(2);
+        Assert.Equal(("Load a game", "Load this save?"), (menu.title.GetComponent<TMP_Text>().text, gm.validationBox.message.text));
         GameSetup.Click("Yes");
         Assert.True(Wait(() => gm.Mode == GameMode.exploration));
         Assert.Equal("Crypt", SceneManager.GetActiveScene().name);
