@@ -85,7 +85,8 @@ public class LineLayoutGroup : LayoutGroup
 
 			// A line is as tall as its tallest child.
 			LastLine.size.y = Mathf.Max(LastLine.size.y, child.rect.size.y);
-			LastLine.size.x = horizontalOffset;
+			// The width ends at the previous child's right edge, without the spacing after it.
+			LastLine.size.x = horizontalOffset - horizontalSpacing;
 			// A child wraps when its right edge passes maxWidth; the first child never wraps, even
 			// if wider.
 			horizontalOffset += child.rect.size.x;
@@ -117,7 +118,7 @@ public class LineLayoutGroup : LayoutGroup
 		{
 			totalHeight += LastLine.size.y;
 
-			LastLine.size.x = horizontalOffset;
+			LastLine.size.x = horizontalOffset - horizontalSpacing;
 		}
 		// Collapsing the vertical anchors makes sizeDelta.y the height; the same height is
 		// reported as min and preferred.

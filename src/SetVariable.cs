@@ -64,6 +64,8 @@ public class SetVariable : DialogueElement
 
     public void RunSetVariable()
     {
+        if (isConditionnal && condition != null && !condition.Result)
+            return;
         switch (type)
         {
             case VariableType.Null:

@@ -46,7 +46,6 @@ public class SplineLineRenderer : MonoBehaviour
     }
     void UpdateLine()
     {
-        UpdatePreviousValues();
         if (spline == null)
         {
             Debug.Log("Spline not set");
@@ -57,6 +56,7 @@ public class SplineLineRenderer : MonoBehaviour
             Debug.Log("LineRenderer not set");
             return;
         }
+        UpdatePreviousValues();
         var points = PointsFromSpline();
         meshLineRenderer.points = points;
     }

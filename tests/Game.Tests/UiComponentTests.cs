@@ -263,15 +263,16 @@ public class UiComponentTests : GameTest
     {
         // Columns balanced 2, 2, 1; the group fits their height.
         var columns = Columns(ColumnLayoutGroup.Alignment.Left, out var c);
-        // Wrapped lines: two to a line, the next line 5 lower.
+        // Wrapped lines: two to a line, the next line 5 lower; right-aligned, each line ends at the right edge.
         var lines = Lines(LineLayoutGroup.Alignment.left, out var l);
+        var linesRight = Lines(LineLayoutGroup.Alignment.right, out var lr);
         // A curve: stacked 100-high children pushed right the further they are from the middle.
         var curved = Curved(CurvedVerticalLayoutGroup.ConvexSide.left, out var curve);
         List<Vector2> reported = null;
         curved.onChildrenChange.AddListener(p => reported = p);
         // Cells stretched so that three columns fill 400 wide (padding 10 and 10, spacing 20).
         var grid = Grid(GridLayoutGroup.Constraint.FixedColumnCount, new RectOffset(10, 10, 0, 0), new Vector2(20, 0), out var g);
-        Activate(columns, lines, curved, grid);
+        Activate(columns, lines, linesRight, curved, grid);
         Step(2);
 
         At(c[0], 50, -25); At(c[1], 50, -85); At(c[2], 160, -25); At(c[3], 160, -85); At(c[4], 270, -25);
@@ -280,6 +281,7 @@ public class UiComponentTests : GameTest
 
         At(l[0], 40, -15); At(l[1], 130, -10); At(l[2], 40, -50); At(l[3], 115, -50);
         Assert.Equal(65, lines.preferredHeight);
+        At(lr[1], 160, -10); At(lr[3], 175, -50);
 
         At(curve[0], 25 + 200 * 4 / 9f, -50); At(curve[1], 25, -150); At(curve[2], 25 + 200 * 4 / 9f, -250);
         Assert.Equal(100, curve[0].rect.height);
@@ -434,11 +436,20 @@ public class UiComponentTests : GameTest
         (line.width, line.edgeLoops, line.widthCurve) = (2, 1, new AnimationCurve(new Keyframe(0, 1, -1, -1), new Keyframe(1, 0, -1, -1)));
         line.gradient.SetKeys(new[] { new GradientColorKey(Color.red, 0), new GradientColorKey(Color.blue, 1) }, new GradientAlphaKey[0]);
         var sampler = line.gameObject.AddComponent<SplineLineRenderer>();
-        (sampler.spline, sampler.meshLineRenderer) = (container, line);
+        sampler.meshLineRenderer = line;
+        var logs = new List<string>();
+        Action<LogType, string> log = (_, message) => logs.Add(message);
+        Debug.Logged += log;
+        Activate(line);                                                   // no spline yet: logged, nothing drawn
+        Step();
+        Debug.Logged -= log;
+        Assert.Equal(new[] { "Spline not set", "Spline not set" }, logs);
+        AssertNoExceptions();
+        sampler.spline = container;
         var follower = New<SplineToPosition>();
         (follower.spline, follower.t, follower.offset) = (container, 0.5f, new Vector3(1, 0.5f, 0));
         Activate(container, line, follower);
-        Step();
+        Step(2);                                                          // the line redraws a frame after its points
         Assert.Equal(5, line.points.Length);
         Near(new Vector3(1.5f, 1, 0), line.points[3]);
         var mesh = line.meshFilter.sharedMesh;
@@ -772,9 +783,9 @@ public class UiComponentTests : GameTest
         At(j[2], 175, -25);
         Assert.Equal(110, j[2].rect.width, 3);
         At(r[0], 80, -25);
-        At(lc[0], 50, -15); At(lc[2], 65, -50);
-        At(ls[1], 150, -10); At(ls[3], 165, -50);
-        At(lj[1], 150, -10); At(lj[3], 115, -50);
+        At(lc[0], 55, -15); At(lc[2], 70, -50);
+        At(ls[1], 160, -10); At(ls[3], 175, -50);
+        At(lj[1], 160, -10); At(lj[3], 115, -50);
         At(cv[1], 225, -150); At(cv[0], 25 + 1000 / 9f, -50);
         Assert.Equal(130, grid.cellSize.y, 3);
         At(g[1], 75, -75); At(g[2], 25, -225);
