@@ -370,8 +370,9 @@ public class DialogueTests : GameTest
         ui.onHideDialogueUI.AddListener(() => cues += "H");
         save.SetVariable("gone");
 
-        // Variables change (not by a conditional set whose condition fails); a false test goes on, a true one jumps to a relay, which jumps to a node of the same tree; its
-        // waits wait, hiding the bubble then the whole box; its output relays to a node of another tree.
+        // Variables change (not by a conditional set whose condition fails); a false test goes on, a true one jumps to a
+        // relay, which jumps to a node of the same tree; its waits wait, hiding the bubble then the whole box; its output
+        // relays to a node of another tree.
         var far = Node("Far", null, Line("far", "Far away"));
         far.saveNodeVisit = true;
         var other = Tree("Other", far);
@@ -383,7 +384,10 @@ public class DialogueTests : GameTest
         var start = Node("Start", null,
             Set(N, "n", "6"), Set(N, "n", "4", SetVariable.NumberOperation.add), Set(N, "n", "1", SetVariable.NumberOperation.substract),
             Set(N, "n", "2", SetVariable.NumberOperation.multiply), Set(N, "n", "3", SetVariable.NumberOperation.divide),
-            So<SetVariable>(null, v => { v.variable = "n"; v.value = "99"; v.isConditionnal = true; v.condition = Test(N, "n", Condition.TestType.greater, "100"); }),
+            So<SetVariable>(null, v =>
+            {
+                v.variable = "n"; v.value = "99"; v.isConditionnal = true; v.condition = Test(N, "n", Condition.TestType.greater, "100");
+            }),
             Set(VariableType.String, "s", "\"ab\""), So<SetVariable>(null, v =>
             {
                 v.type = VariableType.String; v.variable = "s"; v.value = "\"cd\""; v.stringOperation = SetVariable.StringOperation.append;

@@ -85,7 +85,7 @@ public class ExplorationTests : GameTest
         Assert.Equal(.4f, Pos(player).y, 2);                              // on top of the step
         Assert.Equal(-1, player.visual.transform.localScale.x);
         Step(100);
-        Assert.InRange(Pos(player).x, -6.51f, -6.35f);                     // stopped by the wall
+        Assert.InRange(Pos(player).x, -6.51f, -6.35f);                    // stopped by the wall
         Assert.Equal(.1f, Pos(player).y, 2);
         move.Release();
 
@@ -288,15 +288,13 @@ public class ExplorationTests : GameTest
         Assert.True(EngineHost.RunUntil(() => !DialogueManager.InDialogue, 10));
     }
 
-    /// GameSetup's (reaching x 0..2 ahead of the player), else a new one reaching x 0..3 ahead.
     InterractionManager Interactions()
     {
-        if (gm.interractionManager) return gm.interractionManager;
         var im = gm.interractionManager = New<InterractionManager>(parent: gm);
         im.interractPrompt = New<Animator>("Prompt", im);
         im.characterControl = player;
         im.origin = new Vector2(.5f, .5f);
-        im.interractionBox = new Box(new Vector3(1.5f, .5f, 0), new Vector3(3, 1, 1));
+        im.interractionBox = new Box(new Vector3(1.5f, .5f, 0), new Vector3(3, 1, 1));   // x 0..3 ahead of the player
         Activate(im.interractPrompt, im);
         return im;
     }
@@ -319,7 +317,7 @@ public class ExplorationTests : GameTest
         player.enabled = false;
         player.LookDirection = IMovable.Direction.right;
         Dialogues();
-        var im = Interactions();
+        var im = gm.interractionManager;                             // reaching x 0..2 ahead of the player
         var far = Npc("Far", -2.6f);                                 // box x -3.1..-2.1, nearer the world's origin
         var bob = Npc("Bob", -3.5f);                                 // box x -4..-3, nearer the player
         bob.mouthPosition = new Vector2(.3f, 1);
@@ -445,7 +443,7 @@ public class ExplorationTests : GameTest
         hall();
         Setup(new Vector3(3, .1f, 0));
         Dialogues();
-        var im = Interactions();
+        var im = gm.interractionManager;
         var move = GameSetup.Controls.FindAction("Move");
         var interact = GameSetup.Controls.FindAction("Interact");
 
