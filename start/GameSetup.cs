@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using SaveSystem;
+using Spookypedia;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -40,7 +41,7 @@ public static class GameSetup
     {
         Controls = ScriptableObject.CreateInstance<InputActionAsset>();
         var map = Controls.AddActionMap("Game");
-        foreach (var a in new[] { "Move", "Submit", "Cancel", "Pause", "Interact", "Phone", "Paranormal", "Past", "Lie", "SwitchFilter", "NoFilter" })
+        foreach (var a in new[] { "Move", "Submit", "Cancel", "Pause", "Interact", "Phone", "Paranormal", "Past", "Lie", "SwitchFilter", "NoFilter", "Cast" })
             map.AddAction(a);
         foreach (var code in new[] { "en", "fr" })
             if (LocalizationSettings.AvailableLocales.GetLocale(code) == null) LocalizationSettings.AvailableLocales.AddLocale(Locale.CreateLocale(code));
@@ -81,7 +82,7 @@ public static class GameSetup
 
         var filters = gm.filterManager = Add<FilterManager>(root);
         filters.filterCamera = Add<Camera>(filters.gameObject, "FilterCamera");
-        filters.filtersContainer = Child(filters.gameObject, "Filters");
+        filters.filtersContainer = Child(camera.cam.gameObject, "Filters");   // over the camera's view
         filters.filterMovementGameModes = GameModeMask.filter;        // a lens follows the aim in filter mode
         filters.paranormalFilter.container = Child(filters.filtersContainer, "Paranormal");
         filters.pastFilter.container = Child(filters.filtersContainer, "Past");
@@ -90,6 +91,15 @@ public static class GameSetup
         filters.paranormalFilter.isAvailable = new SavableBool(true, "Filters.Paranormal");
         filters.pastFilter.isAvailable = new SavableBool(false, "Filters.Past");
         filters.lieFilter.isAvailable = new SavableBool(false, "Filters.Lie");
+        // The detection lens (2 x 2) on a canvas as big as the view at the starting zoom.
+        var canvas = Add<RectTransform>(filters.filtersContainer, "LensCanvas");
+        canvas.sizeDelta = new Vector2(2 * camera.cam.orthographicSize * camera.cam.aspect, 2 * camera.cam.orthographicSize);
+        var lensRect = Add<RectTransform>(canvas.gameObject, "Lens");
+        lensRect.anchorMin = lensRect.anchorMax = Vector2.zero;
+        lensRect.sizeDelta = new Vector2(2, 2);
+        var lens = lensRect.gameObject.AddComponent<FilterPosition>();
+        lens.canvas = canvas;
+        lens.filterManager = filters;
 
         var ui = gm.UIContainer = Child(root, "UI");
         ui.AddComponent<Canvas>();
@@ -161,6 +171,8 @@ public static class GameSetup
         Receiver(root,
             ("Move", GameModeMask.exploration, player.Move),
             ("Move", GameModeMask.everything & ~GameModeMask.exploration, _ => player.StopMoving()),
+            ("Move", GameModeMask.filter, lens.MoveFilter),
+            ("Cast", GameModeMask.filter, lens.FilterEventCast),
             ("Interact", GameModeMask.exploration | GameModeMask.phoneMenu, interaction.Interact),
             ("Pause", GameModeMask.everything, pause.Pause),
             ("Pause", GameModeMask.menu, pause.UnPause),
@@ -179,12 +191,23 @@ public static class GameSetup
         return gm;
     }
 
-    /// <summary>The phone, with the pictures and cards apps that its "State" shows.</summary>
+    /// <summary>The phone: its main page and the pictures, cards and Spookypedia apps that its "State" shows.</summary>
     static void BuildPhone(GameManager gm, GameObject ui)
     {
         var phone = gm.poltrManager = Add<PoltrManager>(ui, "Poltr");
         phone.animator = phone.gameObject.AddComponent<Animator>();
         phone.canvasGraphicRaycaster = phone.gameObject.AddComponent<GraphicRaycaster>();
+
+        // A button per app, usable from the start; its Enabling clip makes a newly unlocked one usable.
+        var home = Child(phone.gameObject, "MainPage");
+        home.SetActive(false);
+        phone.menuButtons = new List<PoltrManager.MenuButton>();
+        foreach (var app in new[] { "Pictures", "Cards", "Spookypedia" })
+        {
+            var button = Button(home, app, () => phone.SetMode(app.ToLowerInvariant()));
+            button.gameObject.AddComponent<Animator>().AddReaction(phone.enablingParameter, _ => button.interactable = true);
+            phone.menuButtons.Add(new PoltrManager.MenuButton { button = button, interactable = new SavableBool(true, "Poltr." + app) });
+        }
 
         var pictures = gm.picturesManager = Add<PicturesManager>(phone.gameObject, "Pictures");
         pictures.gameObject.SetActive(false);
@@ -214,13 +237,101 @@ public static class GameSetup
         cards.backButton = Button(c, "CardsBack", cards.BackButton, "Back");
         Receiver(c, ("Cancel", GameModeMask.everything, cards.BackButton));
 
+        var spookypedia = BuildSpookypedia(phone.gameObject);
+
         phone.animator.AddReaction("State", a =>
         {
             int state = a.GetInteger("State");
+            home.SetActive(state == 1);
             pictures.gameObject.SetActive(state == 2);
             cards.gameObject.SetActive(state == 3);
+            spookypedia.gameObject.SetActive(state == 4);
+            if (state == 1) phone.SetFirstSelected();               // as the main page's clip does
             if (state == 2) pictures.OnOpenMenu();
         });
+    }
+
+    /// <summary>
+    /// The Spookypedia app: its main page (a category of buttons per article type, the miscellaneous ones each in a
+    /// row that their sub-category indents, a three-state button per tag) and its article page. No articles.
+    /// </summary>
+    static SpookypediaManager BuildSpookypedia(GameObject phone)
+    {
+        var app = Add<SpookypediaManager>(phone, "Spookypedia");
+        app.gameObject.SetActive(false);
+        app.articlesList = ScriptableObject.CreateInstance<SpookypediaArticlesList>();
+        Button(app.gameObject, "SpookypediaBack", app.CloseButton, "Back");
+        Receiver(app.gameObject, ("Cancel", GameModeMask.everything, app.CloseButton));
+
+        var main = app.mainPageManager = Add<MainPageManager>(app.gameObject, "MainPage");
+        main.scrollRect = Add<ScrollRect>(main.gameObject, "Scroll");
+        main.scrollRect.verticalScrollbar = Add<Scrollbar>(main.gameObject, "MainPageScrollbar");
+        MainPageManager.Category Category(string name, UnityAction<int> display)
+        {
+            var category = new MainPageManager.Category { container = Child(main.gameObject, name) };
+            category.buttons = Enumerable.Range(0, 3).Select(i =>
+            {
+                var parent = name == "Miscellaneous" ? Add<HorizontalLayoutGroup>(category.container, "Row").gameObject : category.container;
+                var button = Button(parent, name + i, () => display(i));
+                button.gameObject.SetActive(false);                         // shown for the articles that it lists
+                button.localizeStringEvent = button.label.gameObject.AddComponent<LocalizeStringEvent>();
+                button.localizeStringEvent.OnUpdateString.AddListener(value => button.label.text = value);
+                return button;
+            }).ToArray();
+            return category;
+        }
+        main.miscellaneous = Category("Miscellaneous", app.DisplayMiscellaneousArticle);
+        main.spirits = Category("Spirit", app.DisplaySpiritArticle);
+        main.ghosts = Category("Ghost", app.DisplayGhostArticle);
+        main.poltergeists = Category("Poltergeist", app.DisplayPoltergeistArticle);
+        var setters = new UnityAction<StateButton>[] { main.SetTagEctoplasm, main.SetTagTangible, main.SetCanHaunt,
+            main.SetTagIllusion, main.SetTagPsychicInfluence, main.SetTagTerritorial, main.SetTagElectomagnetism };
+        main.tagButtons = System.Enum.GetValues<SpookypediaTag>().Select(tag =>
+        {
+            var button = Add<StateButton>(main.gameObject, tag.ToString());  // the tutorial knows a tag's button by name
+            button.stateCount = 3;                                          // any, with, without
+            button.onClick.AddListener(setters[(int)tag]);
+            return button;
+        }).ToArray();
+        // The tag tutorial's settings are the story's; left as a new component has them (no tag counts).
+        main.tutorialConditionA = new Condition { variableA = "" };
+        main.tutorialConditionB = new Condition { variableA = "" };
+        main.tutorialConditionC = new Condition { variableA = "" };
+        main.tutorialTag = new SavableString("", "Spookypedia.Tutorial.Tag");
+
+        var page = app.articleDisplayManager = Add<ArticleDisplayManager>(app.gameObject, "Article");
+        page.gameObject.SetActive(false);
+        page.scrollRect = Add<ScrollRect>(page.gameObject, "Scroll");
+        page.scrollRect.verticalScrollbar = Add<Scrollbar>(page.gameObject, "ArticleScrollbar");
+        page.firstSelected = new Selectable[] { page.scrollRect.verticalScrollbar };
+        page.illustrationContainer = Child(page.gameObject, "IllustrationBox");
+        page.illustration = Add<Image>(page.illustrationContainer, "Illustration");
+        page.illustrationAspectRatioFitter = page.illustration.gameObject.AddComponent<AspectRatioFitter>();
+        page.titleText = Add<TextMeshProUGUI>(page.gameObject, "Title");
+        page.typeText = Add<TextMeshProUGUI>(page.gameObject, "Type");
+        page.otherNamesContainer = Child(page.gameObject, "OtherNames");
+        page.otherNamesText = Add<TextMeshProUGUI>(page.otherNamesContainer, "Text");
+        page.otherNamesLabel = Text("OtherNames", "Other names", "Autres noms");
+        page.tagsContainer = Child(page.gameObject, "Tags");
+        page.tag1 = Add<TextMeshProUGUI>(page.tagsContainer, "Tag1");
+        page.tag2 = Add<TextMeshProUGUI>(page.tagsContainer, "Tag2");
+        page.tag3 = Add<TextMeshProUGUI>(page.tagsContainer, "Tag3");
+        page.ectoplasm = Text("Tag.ectoplasm", "Ectoplasm", "Ectoplasme");
+        page.tangible = Text("Tag.tangible", "Tangible", "Tangible");
+        page.canHaunt = Text("Tag.canHaunt", "Can haunt", "Peut hanter");
+        page.illusion = Text("Tag.illusion", "Illusion", "Illusion");
+        page.psychicInfluence = Text("Tag.psychicInfluence", "Psychic influence", "Influence psychique");
+        page.territorial = Text("Tag.territorial", "Territorial", "Territorial");
+        page.electomagnetism = Text("Tag.electomagnetism", "Electromagnetism", "Électromagnétisme");
+        page.paragraphContainers = Enumerable.Range(0, 3).Select(i =>
+        {
+            var paragraph = Add<SpookypediaParagraph>(page.gameObject, "Paragraph" + i);
+            paragraph.titleContainer = Add<TextMeshProUGUI>(paragraph.gameObject, "Title");
+            paragraph.textContainer = Add<TextMeshProUGUI>(paragraph.gameObject, "Text");
+            return paragraph;
+        }).ToArray();
+        (page.subtitleOpenningTag, page.subtitleClosingTag) = ("<b>", "</b>");
+        return app;
     }
 
     static void BuildSaveLoadMenu(GameManager gm, GameObject ui)

@@ -386,26 +386,6 @@ public class ExplorationTests : GameTest
         Activate(ts);
     }
 
-    /// The phone menus a scene load resets, and the picture obtention animation (0.5 s, then its animation event).
-    PicturesManager Menus()
-    {
-        gm.charactersManager = New<CharactersManager>(parent: gm);
-        gm.charactersManager.characterList = ScriptableObject.CreateInstance<CharacterList>();
-        gm.cardsAppManager = New<CardsAppManager>(parent: gm);
-        gm.cardsAppManager.characterListDisplayer = New<CharacterListDisplayer>(parent: gm);
-        var pm = gm.picturesManager = New<PicturesManager>(parent: gm);
-        pm.folders = new PictureFolderManager[0];
-        pm.pictureList = ScriptableObject.CreateInstance<PictureList>();
-        pm.availablePictures = new SavableStringList { domain = "Pictures", initialValues = new List<string>() };
-        pm.addPictureImage = New<UnityEngine.UI.Image>(parent: pm);
-        pm.addPictureAspectRatioFitter = New<UnityEngine.UI.AspectRatioFitter>(parent: pm);
-        pm.addPictureAnimator = New<Animator>("PictureObtention", gm);
-        pm.addPictureAnimator.gameObject.AddComponent<PictureObtentionAnimationEvent>();
-        pm.addPictureAnimator.AddReaction("addPicture", a => a.gameObject.SendMessage("OnDoneAddingPicture"), .5f);
-        Activate(pm.addPictureAnimator, pm);
-        return pm;
-    }
-
     static SceneGate Gate(string name, float x, string scene, string target, bool interact = false)
     {
         var gate = New<SceneGate>(name);
@@ -591,33 +571,6 @@ public class ExplorationTests : GameTest
         clue.addPicture = true;
     }
 
-    /// The 2 x 2 lens on a 16 x 9 canvas centred on the origin, shown with the filters.
-    static FilterPosition Lens(FilterManager fm)
-    {
-        var canvas = New<RectTransform>("Canvas");
-        canvas.sizeDelta = new Vector2(16, 9);
-        canvas.transform.SetParent(fm.filtersContainer.transform);
-        var rect = New<RectTransform>("Lens", canvas);
-        rect.anchorMin = rect.anchorMax = Vector2.zero;
-        rect.sizeDelta = new Vector2(2, 2);
-        var lens = rect.gameObject.AddComponent<FilterPosition>();
-        lens.canvas = canvas;
-        lens.filterManager = fm;
-        Activate(canvas, lens);
-        return lens;
-    }
-
-    /// The main camera (GameSetup's, else a new one): orthographic, seeing the canvas's 16 x 9 over the screen.
-    static void MainCamera()
-    {
-        var main = Camera.main ? Camera.main : New<Camera>("Main");
-        main.tag = "MainCamera";
-        main.orthographic = true;
-        main.orthographicSize = 4.5f;
-        main.transform.position = new Vector3(0, 0, -10);
-        Activate(main);
-    }
-
     [Fact]
     public void J27_VisionFilters()
     {
@@ -654,17 +607,16 @@ public class ExplorationTests : GameTest
         clue.differentDialogueWhenPictureAlreadyObtained = true;
         clue.secondDialogue.dialogueType = DialogueType.CenterBox;
         Talk(clue.secondDialogue);
-        var lens = Lens(fm);
-        var cast = new InputAction("Cast");
-        cast.performed += lens.FilterEventCast;
-        Input.MoveMouse(new Vector3(1440, 540));                             // 3/4 across the screen: x 4 on the canvas
+        var lens = fm.filtersContainer.GetComponentInChildren<FilterPosition>(true);
+        Input.MoveMouse(new Vector3(1392, 540));                             // x 4 on the canvas over the camera's 17.8 x 10 view
 
         fm.SetParanormal();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
         Step();
-        Assert.True(Pos(lens) == new Vector3(4, 0, 0));
-        cast.Press();
-        Step(2);
+        Assert.Equal(4, Pos(lens).x, 3);
+        Assert.Equal(0, Pos(lens).y, 3);
+        GameSetup.Press("Cast");
+        Step();
         Assert.Equal(GameManager.GameMode.loading, gm.Mode);                 // the picture is being added
         Assert.Contains("Clue", pm.availablePictures.Values);
         Assert.False(DialogueManager.InDialogue);
@@ -672,10 +624,8 @@ public class ExplorationTests : GameTest
         Assert.Same(gm.simpleDialogueManager, DialogueManager.activeDialogue);
         Assert.False(fm.filterCamera.gameObject.activeSelf);
         EndDialogue();
-        cast.Release();
 
-        MainCamera();                                                        // the mouse click goes through it
-        fm.SetParanormal();
+        fm.SetParanormal();                                                  // a mouse click goes through the main camera
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
         Input.ReleaseMouseButton(0);
         Step(2);
@@ -821,27 +771,26 @@ public class ExplorationTests : GameTest
     [Fact]
     public void FilterPosition_StickCastAndClickRules()
     {
-        Game();
+        Setup();
         player.enabled = false;
         Dialogues();
-        var pm = Menus();
+        var pm = gm.picturesManager;
+        pm.Initialize();
         var fm = Filters();
         Clue("Far", -.9f, FilterManager.FilterType.paranormal, DialogueType.CenterBox);
         Clue("Near", .6f, FilterManager.FilterType.paranormal, DialogueType.SimpleDialogue);
         Clue("Other", .2f, FilterManager.FilterType.past, DialogueType.Dialogue);  // its collider is off under paranormal
-        var lens = Lens(fm);
-        MainCamera();
+        var lens = fm.filtersContainer.GetComponentInChildren<FilterPosition>(true);
         var cast = new InputAction("Cast");
         cast.performed += lens.FilterEventCast;
-        var aim = new InputAction("Aim");
-        aim.performed += lens.MoveFilter;
+        var aim = GameSetup.Controls.FindAction("Move");                         // moves the lens in filter mode
         Step();
         gm.InputType = GameManager.InputTypeEnum.gamepad;
 
         fm.SetParanormal();
         cast.Press();                                                            // too soon after the lens shows
         Step();
-        Assert.True(Pos(lens) == Vector3.zero);                                  // a pad starts it at the centre
+        Assert.True((Vector2)Pos(lens) == Vector2.zero);                         // a pad starts it at the view's centre
         Assert.False(DialogueManager.InDialogue);
         cast.Release();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
@@ -859,7 +808,7 @@ public class ExplorationTests : GameTest
         Step(5);
         Assert.InRange(Pos(lens).x, .05f, 1);                                   // eases in
         Step(60);
-        Assert.Equal(8 - 5f / Screen.width, Pos(lens).x, 4);                     // stays on the canvas
+        Assert.Equal(lens.canvas.rect.width / 2 - 5f / Screen.width, Pos(lens).x, 4);  // stays on the canvas
         fm.SetNone();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 15));
         Input.MoveMouse(new Vector3(852, 540));                                  // over the far clue
@@ -874,7 +823,7 @@ public class ExplorationTests : GameTest
         fm.SetParanormal();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
         found.OnClick();
-        Step(60);
+        Step(120);
         Assert.Contains("Found", pm.availablePictures.Values);
         Assert.False(DialogueManager.InDialogue);
         Assert.False(fm.filterCamera.gameObject.activeSelf);

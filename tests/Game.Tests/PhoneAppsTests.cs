@@ -102,30 +102,6 @@ public class PhoneAppsTests : GameTest
         return tree;
     }
 
-    /// <summary>
-    /// The main page, shown at State 1 (its clip then focuses the first usable button), with a button per app whose
-    /// Enabling clip makes it usable.
-    /// </summary>
-    static ButtonPlus[] MainPage(PoltrManager phone, Action onEnabling, params (string name, bool unlocked)[] buttons)
-    {
-        phone.gameObject.SetActive(false);
-        var page = Child(phone, "MainPage", false);
-        phone.animator.AddReaction("State", a =>
-        {
-            page.SetActive(a.GetInteger("State") == 1);
-            if (page.activeSelf) phone.SetFirstSelected();
-        });
-        var result = buttons.Select(b =>
-        {
-            var button = Add<ButtonPlus>(page, b.name);
-            button.gameObject.AddComponent<Animator>().AddReaction(phone.enablingParameter, _ => { button.interactable = true; onEnabling(); });
-            phone.menuButtons.Add(new PoltrManager.MenuButton { button = button, interactable = new SavableBool(b.unlocked, "Poltr." + b.name) });
-            return button;
-        }).ToArray();
-        phone.gameObject.SetActive(true);
-        return result;
-    }
-
     static Character Person(string name, string displayName, Sprite picture = null)
     {
         var c = Asset<Character>(name);
@@ -276,76 +252,22 @@ public class PhoneAppsTests : GameTest
     static Condition Always => new Condition { testType = Condition.TestType.notEqual, variableA = "Unset" };
 
     /// <summary>
-    /// The Spookypedia page (shown at State 4) and its Back button. Main page: four categories of three article buttons
-    /// (miscellaneous ones each in a horizontal row), a three-state button per tag, the tag tutorial on ectoplasm,
-    /// tangible and illusion (events logged). Article page: illustration, texts, tags, two paragraph blocks. Opened.
+    /// GameSetup's Spookypedia with the articles and the tag tutorial on ectoplasm, tangible and illusion (events
+    /// logged), opened from the phone's main page.
     /// </summary>
     static SpookypediaManager Spookypedia(GameManager gm, List<string> events, params SpookypediaArticle[] articles)
     {
-        var phone = gm.poltrManager;
-        var app = Add<SpookypediaManager>(phone, "Spookypedia");
-        app.gameObject.SetActive(false);
-        phone.animator.AddReaction("State", a => app.gameObject.SetActive(a.GetInteger("State") == 4));
-        app.articlesList = Asset<SpookypediaArticlesList>("Articles");
+        var app = gm.poltrManager.GetComponentInChildren<SpookypediaManager>(true);
         app.articlesList.itemList.AddRange(articles);
-        Add<ButtonPlus>(app, "SpookypediaBack").onClick.AddListener(app.CloseButton);
-
-        var main = app.mainPageManager = Add<MainPageManager>(app, "MainPage");
-        main.scrollRect = Add<ScrollRect>(main, "Scroll");
-        main.scrollRect.verticalScrollbar = Add<Scrollbar>(main, "Bar");
-        MainPageManager.Category Category(string name, UnityAction<int> display)
-        {
-            var c = new MainPageManager.Category { container = Child(main, name) };
-            c.buttons = Enumerable.Range(0, 3).Select(i =>
-            {
-                var b = Add<ButtonPlus>(name == "Misc" ? Add<HorizontalLayoutGroup>(c.container, "Row") : c.container, name + i);
-                b.localizeStringEvent = b.gameObject.AddComponent<LocalizeStringEvent>();
-                b.onClick.AddListener(() => display(i));
-                return b;
-            }).ToArray();
-            return c;
-        }
-        (main.miscellaneous, main.spirits) = (Category("Misc", app.DisplayMiscellaneousArticle), Category("Spirit", app.DisplaySpiritArticle));
-        (main.ghosts, main.poltergeists) = (Category("Ghost", app.DisplayGhostArticle), Category("Poltergeist", app.DisplayPoltergeistArticle));
-        var setters = new UnityAction<StateButton>[] { main.SetTagEctoplasm, main.SetTagTangible, main.SetCanHaunt,
-            main.SetTagIllusion, main.SetTagPsychicInfluence, main.SetTagTerritorial, main.SetTagElectomagnetism };
-        main.tagButtons = Enum.GetValues<Tag>().Select(t =>
-        {
-            var b = Add<StateButton>(main, t.ToString());
-            b.stateCount = 3;
-            b.onClick.AddListener(setters[(int)t]);
-            return b;
-        }).ToArray();
+        var main = app.mainPageManager;
         (main.tutorialTagA, main.tutorialTagB, main.tutorialTagC) = (Tag.ectoplasm, Tag.tangible, Tag.illusion);
         (main.tutorialConditionA, main.tutorialConditionB, main.tutorialConditionC) = (Always, Always, Always);
         main.tutorialTag = new SavableString("ectoplasm", "Spookypedia.Tutorial.Tag");
         Log(events, ("valid first", main.validFirstTagTutorialEvent), ("invalid first", main.invalidFirstTagTutorialEvent), ("second", main.secondTagTutorialEvent),
             ("last", main.lastTagTutorialEvent), ("quit", app.tutorialQuitEvent), ("see article", app.tutorialSeeArticle));
-
-        var page = app.articleDisplayManager = Add<ArticleDisplayManager>(app, "Article");
-        page.scrollRect = Add<ScrollRect>(page, "Scroll");
-        page.scrollRect.verticalScrollbar = Add<Scrollbar>(page, "Bar");
-        page.illustrationContainer = Child(page, "IllustrationBox");
-        page.illustration = Add<Image>(page.illustrationContainer, "Illustration");
-        page.illustrationAspectRatioFitter = page.illustration.gameObject.AddComponent<AspectRatioFitter>();
-        (page.titleText, page.typeText) = (Add<TextMeshProUGUI>(page, "Title"), Add<TextMeshProUGUI>(page, "Type"));
-        page.otherNamesContainer = Child(page, "OtherNames");
-        (page.otherNamesText, page.otherNamesLabel) = (Add<TextMeshProUGUI>(page.otherNamesContainer, "Text"), Text("OtherNames", "Other names"));
-        page.tagsContainer = Child(page, "Tags");
-        var t = Enumerable.Range(0, 3).Select(i => Add<TextMeshProUGUI>(page.tagsContainer, "Tag" + i)).ToArray();
-        (page.tag1, page.tag2, page.tag3) = (t[0], t[1], t[2]);
-        var n = Enum.GetValues<Tag>().Select(t => Text("Tag." + t, t.ToString().ToUpper())).ToArray();
-        (page.ectoplasm, page.tangible, page.canHaunt, page.illusion, page.psychicInfluence, page.territorial, page.electomagnetism) = (n[0], n[1], n[2], n[3], n[4], n[5], n[6]);
-        page.paragraphContainers = Enumerable.Range(0, 2).Select(i =>
-        {
-            var p = Add<SpookypediaParagraph>(page, "Paragraph" + i);
-            (p.titleContainer, p.textContainer) = (Add<TextMeshProUGUI>(p, "Title"), Add<TextMeshProUGUI>(p, "Text"));
-            return p;
-        }).ToArray();
-        (page.subtitleOpenningTag, page.subtitleClosingTag) = ("<b>", "</b>");
-        page.firstSelected = new Selectable[] { Add<Button>(page, "ArticleTop") };
-        phone.OpenPhoneMenu(true);
-        phone.SetMode("spookypedia");
+        gm.poltrManager.OpenPhoneMenu(true);
+        Step();
+        Click("Spookypedia");
         Step(3);
         return app;
     }
@@ -356,9 +278,11 @@ public class PhoneAppsTests : GameTest
     public void J28_Phone()
     {
         int enabling = 0, rings = 0;
-        ButtonPlus[] buttons = null;
-        var gm = Boot(gm => buttons = MainPage(gm.poltrManager, () => enabling++, ("Pictures", true), ("Cards", false)));
+        var gm = Boot();
         var phone = gm.poltrManager;
+        var buttons = phone.menuButtons.Select(b => b.button).ToArray();
+        gm.saveManager.SetVariable("Poltr.Cards", false);                  // the story has not unlocked the cards
+        buttons[1].animator.AddReaction(phone.enablingParameter, _ => enabling++);
         phone.animator.AddReaction("Ring", _ => rings++);
         Assert.True(phone.animator.GetBool("GameModeAllowPrompt"));
 
@@ -369,8 +293,9 @@ public class PhoneAppsTests : GameTest
         Assert.Same(buttons[0].gameObject, Selected);
         Assert.False(buttons[1].interactable);
 
-        // Each State shows its app panel (running its OnEnable); the phone input does not close an app page.
-        phone.SetMode("pictures");
+        // A main page button opens its app; each State shows its app panel (running its OnEnable); the phone input
+        // does not close an app page.
+        Click("Pictures");
         Step();
         Assert.True(gm.picturesManager.gameObject.activeSelf);
         GameSetup.Press("Phone");
@@ -435,9 +360,10 @@ public class PhoneAppsTests : GameTest
     [Fact]
     public void Phone_FocusLockingAndClosing()
     {
-        ButtonPlus[] b = null;
-        var gm = Boot(gm => b = MainPage(gm.poltrManager, () => { }, ("Pictures", false), ("Cards", true), ("Spookypedia", true)));
+        var gm = Boot();
         var phone = gm.poltrManager;
+        var b = phone.menuButtons.Select(x => x.button).ToArray();
+        gm.saveManager.SetVariable("Poltr.Pictures", false);
 
         // Focus skips locked buttons, then returns to the last highlighted one.
         phone.OpenPhoneMenu(true);
@@ -669,7 +595,6 @@ public class PhoneAppsTests : GameTest
         Assert.Equal(new[] { true, true, false }, Shown(main.spirits));
         var rows = main.miscellaneous.buttons.Select(b => b.GetComponentInParent<HorizontalLayoutGroup>().padding);
         Assert.Equal(new[] { (0, 0), (0, 25), (50, 0) }, rows.Select(r => (r.left, r.top)));
-        Assert.Same(main.spirits.buttons[0].gameObject, Selected);
         Assert.Equal(1f, main.scrollRect.verticalScrollbar.value);
 
         // A tag's button cycles any / with / without, filtering spirits, ghosts and poltergeists.
@@ -688,11 +613,11 @@ public class PhoneAppsTests : GameTest
         Assert.Equal((false, true), (main.gameObject.activeSelf, page.gameObject.activeSelf));
         Assert.Equal((wisp.illustration, 3f), (page.illustration.sprite, page.illustrationAspectRatioFitter.aspectRatio));
         Assert.Equal(("* Wisp *", "<b>Other names:</b> Will-o'-the-wisp", "Esprit"), (page.titleText.text, page.otherNamesText.text, page.typeText.text));
-        Assert.Equal(("ECTOPLASM", "ILLUSION", false), (page.tag1.text, page.tag2.text, page.tag3.gameObject.activeSelf));
+        Assert.Equal(("Ectoplasm", "Illusion", false), (page.tag1.text, page.tag2.text, page.tag3.gameObject.activeSelf));
         var paragraphs = page.paragraphContainers;
         Assert.Equal(("Origins", "Born of light.\n<b>Sightings</b>\nAt night."), (paragraphs[0].Title, paragraphs[0].Content));
         Assert.Equal(("-", false), (paragraphs[1].Content, paragraphs[1].gameObject.activeSelf));
-        Assert.Equal("ArticleTop", Selected.name);
+        Assert.Same(page.scrollRect.verticalScrollbar.gameObject, Selected);
 
         // Back: to the main page (the article's button focused again), then to the phone.
         Click("SpookypediaBack");
@@ -702,9 +627,11 @@ public class PhoneAppsTests : GameTest
         Step();
         Assert.Equal((1, false), (gm.poltrManager.animator.GetInteger("State"), app.gameObject.activeSelf));
 
-        // The tag tutorial: an event at two of its tags set, another at three, then saved as over.
-        gm.poltrManager.SetMode("spookypedia");
+        // Opened again: the first listed article focused. The tag tutorial: an event at two of its tags set, another
+        // at three, then saved as over.
+        Click("Spookypedia");
         Step(3);
+        Assert.Same(main.spirits.buttons[0].gameObject, Selected);
         Click("ectoplasm", "tangible");
         Assert.Equal(new[] { "second" }, events);
         Assert.Equal(GameMode.tutorial, gm.Mode);
