@@ -19,9 +19,8 @@ using Tag = Spookypedia.SpookypediaTag;
 using Type = Spookypedia.SpookypediaArticle.Type;
 
 /// <summary>
-/// The phone and its apps over GameSetup's game. Added here as a scene or prefab would hold them: the phone's main
-/// page and buttons, the Pictures folders, the Cards tiles, toggles, cards and meanings, the whole Spookypedia page
-/// (shown at State 4), the assets the apps read.
+/// The phone and its apps over GameSetup's game. Added here as a scene or prefab would hold them: the Pictures
+/// folders, the Cards tiles, toggles, cards and meanings, the assets the apps read (characters, pictures, articles).
 /// </summary>
 public class PhoneAppsTests : GameTest
 {
@@ -63,11 +62,10 @@ public class PhoneAppsTests : GameTest
         foreach (var n in names) Assert.True(GameSetup.Click(n), n);
     }
 
-    /// <summary>The game (with what the prefab adds), once its transition screen has opened on exploration.</summary>
-    static GameManager Boot(Action<GameManager> prefab = null)
+    /// <summary>The game, once its transition screen has opened on exploration.</summary>
+    static GameManager Boot()
     {
         var gm = GameSetup.BuildGameManager();
-        prefab?.Invoke(gm);
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameMode.exploration));
         return gm;
     }
