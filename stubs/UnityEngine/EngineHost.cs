@@ -108,7 +108,7 @@ namespace UnityEngine
             context.Drain();
 
             BeforeLateUpdate?.Invoke();
-            foreach (var b in LiveBehaviours()) if (b.isActiveAndEnabled) Call(b, "LateUpdate");
+            foreach (var b in LiveBehaviours()) if (b.isActiveAndEnabled) { StartIfNeeded(b); Call(b, "LateUpdate"); }
             RunPhase(LoopPhase.PostLateUpdate);
 
             BeforeEndOfFrame?.Invoke();

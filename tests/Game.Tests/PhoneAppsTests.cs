@@ -585,6 +585,7 @@ public class PhoneAppsTests : GameTest
         wisp.paragraphs = new[] { new SpookypediaArticle.ParentParagraph { title = origins.title, content = origins.content, subParagraphs = new[] { Par("Sightings", "At night.") } } };
         var app = Spookypedia(gm, events, articles);
         var main = app.mainPageManager;
+        Assert.Same(main.spirits.buttons[0].gameObject, Selected);
 
         // The category lists sorted by path; miscellaneous rows indented by sub-category, a gap before a new group.
         Assert.Equal(new[] { "Banshee", "Wisp" }, main.spirits.articles.Select(a => a.name));
@@ -625,7 +626,7 @@ public class PhoneAppsTests : GameTest
         Step();
         Assert.Equal((1, false), (gm.poltrManager.animator.GetInteger("State"), app.gameObject.activeSelf));
 
-        // Opened again: the first listed article focused. The tag tutorial: an event at two of its tags set, another
+        // Opened again: the first listed article focused again. The tag tutorial: an event at two of its tags set, another
         // at three, then saved as over.
         Click("Spookypedia");
         Step(3);
