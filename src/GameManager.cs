@@ -75,7 +75,9 @@ public class GameManager : MonoBehaviour
                 if(gameMode != value) {
                     gameMode = value;
                     // The event fires synchronously inside the setter, so listeners see the new
-                    // Mode immediately.
+                    // Mode immediately; the per-frame poll takes the change as seen and does not
+                    // raise it again.
+                    lastMode = value;
                     GameModeChangeEvent?.Invoke();
                 }
             }
@@ -110,8 +112,8 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Polled every frame. The first call only records the mode. It raises GameModeChangeEvent only
-    /// when the mode differs from the last frame, which catches writes to the backing field that
-    /// skip the setter, such as the one in Awake.
+    /// when the mode differs from the last one seen (the setter records its own changes), which
+    /// catches writes to the backing field that skip the setter, such as the one in Awake.
     /// </summary>
     void CheckModeForEvent() {
         if (!intialized) {

@@ -44,8 +44,10 @@ public class J01_BootTests : GameTest
         gm.SetGameMode("dialogue");
         Assert.Equal(GameMode.dialogue, gm.Mode);
         Assert.Equal(GameMode.dialogue, seen);
-
         seen = null;
+        Step(); // the per-frame poll does not raise the same change again
+        Assert.Null(seen);
+
         gm.SetGameMode("exploration");
         Assert.Null(seen);
         AssertNoExceptions();
