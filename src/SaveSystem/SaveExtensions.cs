@@ -87,29 +87,27 @@ namespace SaveSystem
 
 
         /// <summary>
-        /// The value parameter is a by-value copy, so the assignment stays local and the caller's
-        /// variable is unchanged.
+        /// The value is passed by reference, so the caller's variable receives the stored value; it
+        /// is left unchanged when no entry of the matching type exists.
         /// </summary>
-        public static void LoadFromSaveValue(this float value, string variableName)
+        public static void LoadFromSaveValue(this ref float value, string variableName)
         {
-            // Only entries typed Bool pass this check, for every overload here, including non-bool
-            // targets.
-            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
+            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Number)
             {
                 value = storedValue.asFloat;
             }
         }
         
-        public static void LoadFromSaveValue(this int value, string variableName)
+        public static void LoadFromSaveValue(this ref int value, string variableName)
         {
-            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
+            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Number)
             {
                 // The stored float is truncated toward zero when cast, e.g. 2.9 becomes 2.
                 value = (int)storedValue.asFloat;
             }
         }
         
-        public static void LoadFromSaveValue(this bool value, string variableName)
+        public static void LoadFromSaveValue(this ref bool value, string variableName)
         {
             if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
             {
@@ -117,33 +115,35 @@ namespace SaveSystem
             }
         }
         
-        public static void LoadFromSaveValue(this string value, string variableName)
+        // A string cannot be the receiver of a ref extension, so this one is called as
+        // SaveExtensions.LoadFromSaveValue(ref text, variableName).
+        public static void LoadFromSaveValue(ref string value, string variableName)
         {
-            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
+            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.String)
             {
                 value = storedValue.asString;
             }
         }
         
-        public static void LoadFromSaveValue(this Vector2 value, string variableName)
+        public static void LoadFromSaveValue(this ref Vector2 value, string variableName)
         {
-            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
+            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Vector)
             {
                 value = storedValue.asVector;
             }
         }
         
-        public static void LoadFromSaveValue(this Vector3 value, string variableName)
+        public static void LoadFromSaveValue(this ref Vector3 value, string variableName)
         {
-            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
+            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Vector)
             {
                 value = storedValue.asVector;
             }
         }
         
-        public static void LoadFromSaveValue(this Vector4 value, string variableName)
+        public static void LoadFromSaveValue(this ref Vector4 value, string variableName)
         {
-            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Bool)
+            if (GameManager.Instance.saveManager.HasVariable(variableName,out var storedValue) && storedValue.type == VariableType.Vector)
             {
                 value = storedValue.asVector;
             }

@@ -59,6 +59,11 @@ public class SaveDataTests : GameTest
         Assert.True(back.HasVector("pos", out var pos) && pos == new Vector4(1.5f, -2, 3, 0));
         Assert.True(back.HasVector("quat", out var quat) && quat.w == 4.25f);
         Assert.True(back.HasVariable("Nodes.Intro.n1", out node) && node.type == VT.Null);
+        float loadedGold = 0;
+        var loadedPos = Vector3.zero;
+        loadedGold.LoadFromSaveValue("gold");
+        loadedPos.LoadFromSaveValue("pos");
+        Assert.Equal((12.5f, new Vector3(1.5f, -2, 3)), (loadedGold, loadedPos));
 
         var coins = new SavableInt(3, "coins");
         Assert.Equal(3, (int)coins);
