@@ -135,7 +135,7 @@ namespace SaveSystem
             value.SaveAsSaveValue(saveLocation);
         }
 
-        public SavableFloat(int initialValue, string saveLocation)
+        public SavableFloat(float initialValue, string saveLocation)
         {
             this.initialValue = initialValue;
             this.saveLocation = saveLocation;
@@ -259,9 +259,9 @@ namespace SaveSystem
             value.SaveAsSaveValue(saveLocation);
         }
 
-        public SavableVector4(Vector2 initialValue, string saveLocation)
+        public SavableVector4(Vector4 initialValue, string saveLocation)
         {
-            this.initialValue = initialValue; //Default conversion Vector2 -> Vector4 exists: https://docs.unity3d.com/ScriptReference/Vector4-operator_CastFrom().html
+            this.initialValue = initialValue;
             this.saveLocation = saveLocation;
         }
 
@@ -322,7 +322,7 @@ namespace SaveSystem
             // When saving is off, reads return the inner savable's initialValue and writes are
             // dropped.
             if (save)
-                return base.GetValue();
+                return savable.GetValue();
             return savable.initialValue;
         }
 

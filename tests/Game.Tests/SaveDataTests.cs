@@ -265,6 +265,7 @@ public class SaveDataTests : GameTest
         Assert.Equal("", new SavableString("x", "n").Value);
         Assert.Equal(0f, new SavableFloat(5, "s").Value);
         Assert.Equal(Vector3.zero, new SavableVector3(Vector3.one, "n").Value);
+        Assert.Equal(2, new TogglableSavable<SavableInt, int> { save = true, savable = new SavableInt(3, "n") }.Value);
 
         var list = new SavableStringList { domain = "Pictures", initialValues = new List<string> { "cat", "dog" } };
         list.Initialize();
