@@ -24,8 +24,8 @@ public class Condition
     public Condition(string name = "") { suffixe = name; }
 
     /// <summary>
-    /// Copies the simple fields, the operator and conditionB; conditionA is not copied, so a copy
-    /// of a complex condition reads as simple. A null source leaves every field at its default.
+    /// Copies the simple fields, the vector component flags, the operator and both conditions; a
+    /// null source leaves every field at its default.
     /// </summary>
     public Condition(Condition source)
     {
@@ -38,6 +38,9 @@ public class Condition
             testType = source.testType;
             variableB = source.variableB;
             logicalOperator = source.logicalOperator;
+            (x, y, z, w) = (source.x, source.y, source.z, source.w);
+            // A null conditionA stays null, so a copy of a simple condition stays simple.
+            if (source.conditionA != null) conditionA = new Condition(source.conditionA);
             // A null source.conditionB still yields a new empty Condition here, so every copy
             // gains a non-null conditionB.
             conditionB = new Condition(source.conditionB);
@@ -220,8 +223,7 @@ public class Condition
         }
         else
         {
-            // The copy constructor skips conditionA, so the nested node keeps only the old
-            // conditionA's own test and its conditionB, not its left subtree.
+            // The nested node is a copy of the old conditionA with its whole subtree.
             conditionA.conditionA = new Condition(conditionA);
             conditionA.logicalOperator = logicalOperator;
             conditionA.conditionB = conditionB;
@@ -341,6 +343,11 @@ public class Condition
     {
         var a = ExpressionSolver.SolveVectorExpression(variableA);
         var b = ExpressionSolver.SolveVectorExpression(variableB);
+        // Components whose flag is unticked are left out of the comparison.
+        if (!x) a.x = b.x;
+        if (!y) a.y = b.y;
+        if (!z) a.z = b.z;
+        if (!w) a.w = b.w;
         switch (testType)
         {
             case TestType.equal:

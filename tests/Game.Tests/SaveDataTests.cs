@@ -363,12 +363,25 @@ public class SaveDataTests : GameTest
         Assert.True(Simple(VT.Vector, "pos", TT.equal, "[1;2;3]"));
         Assert.True(Simple(VT.Vector, "pos", TT.notEqual, "pos*2"));
         Assert.False(Simple(VT.Vector, "pos", TT.less, "pos*2"));
+        var xz = Simple(VT.Vector, "pos", TT.equal, "[1;5;3]");
+        xz.y = false;
+        Assert.True(xz);
 
         Condition yes = Simple(VT.Bool, "true"), no = Simple(VT.Bool, "false");
         Assert.False(Complex(yes, LogicalOperator.and, no));
         Assert.True(Complex(no, LogicalOperator.or, yes));
         Assert.True(Complex(yes, LogicalOperator.xor, no));
         Assert.False(Complex(yes, LogicalOperator.xor, yes));
+
+        // Elements added one by one: ((false or true) and true) and true.
+        var chain = Simple(VT.Bool, "false");
+        chain.AddConditionElement();
+        (chain.logicalOperator, chain.conditionB) = (LogicalOperator.or, yes);
+        chain.AddConditionElement();
+        chain.conditionB = yes;
+        chain.AddConditionElement();
+        chain.conditionB = yes;
+        Assert.True(chain);
     }
 
     [Fact]
