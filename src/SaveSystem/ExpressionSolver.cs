@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -147,8 +148,9 @@ namespace SaveSystem
         {
             expression = TrimAroundOperationSigns(expression);
             // Finds a ')' or ']' followed by a non-operator, or a non-operator followed by '(' or
-            // '['. Example: "2(3)" becomes "2*(3)", and ")(" becomes ")*(".
-            Regex regex = new Regex(@"(?:(:?\]|\))[^\+\-\*\/\)])|(?:[^\+\-\*\/\(](:?\[|\())");
+            // '['. Example: "2(3)" becomes "2*(3)", and ")(" becomes ")*(". A vector literal's
+            // '[', ';' and ']' count as operators, so "[(1+2);3]" is left as it is.
+            Regex regex = new Regex(@"(?:(:?\]|\))[^\+\-\*\/\);\]])|(?:[^\+\-\*\/\(\[;](:?\[|\())");
             // Each pass inserts one '*' just after the first character of the match, then the
             // string is checked again until nothing matches.
             while (regex.IsMatch(expression))
@@ -195,7 +197,7 @@ namespace SaveSystem
             newExpression = FloatExpressionAddAndSubstract(newExpression);
             
             // we return the float or 0 if it is not possible
-            return float.TryParse(newExpression, out var result) ? result : 0f;
+            return float.TryParse(newExpression.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var result) ? result : 0f;
         }
 
         private static string FloatExpressionGetSaveValues(string expression)
@@ -212,10 +214,10 @@ namespace SaveSystem
                 return "0";
             }
 
-            // The '.' is swapped for ',' before parsing, so a decimal literal parses the way the
-            // float helpers below also parse it.
+            // The '.' is swapped for ',' before parsing with a comma-decimal culture, so a decimal
+            // literal parses the way the float helpers below also parse it.
             var newKey = key.Replace('.', ',');
-            if (float.TryParse(newKey, out var result))
+            if (float.TryParse(newKey, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var result))
             {
                 return newKey;
             }
@@ -277,13 +279,13 @@ namespace SaveSystem
                 float result = 0;
                 if (match.Groups[2].Value == "*")
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ',')) *
-                             float.Parse(match.Groups[3].Value.Replace('.', ','));
+                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) *
+                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
                 }
                 else
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ',')) /
-                             float.Parse(match.Groups[3].Value.Replace('.', ','));
+                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) /
+                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
                 }
 
                 // Replace with count 1 only rewrites the first match, which is the one evaluated
@@ -305,13 +307,13 @@ namespace SaveSystem
                 float result = 0;
                 if (match.Groups[2].Value == "+")
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ',')) +
-                             float.Parse(match.Groups[3].Value.Replace('.', ','));
+                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) +
+                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
                 }
                 else
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ',')) -
-                             float.Parse(match.Groups[3].Value.Replace('.', ','));
+                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) -
+                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
                 }
 
                 expression = regex.Replace(expression, result.ToString(), 1);
@@ -465,11 +467,11 @@ namespace SaveSystem
             bool not = false;
             bool result = false;
             key = key.Trim();
-            // One or more leading '!' are all stripped but only flip the result once, so "!!x" is
-            // the same as "!x".
+            // One or more leading '!' are all stripped, each flipping the result, so "!!x" is the
+            // same as "x".
             if (key[0] == '!')
             {
-                not = true;
+                not = (key.Length - key.TrimStart('!').Length) % 2 == 1;
                 key = key.TrimStart('!');
             }
 

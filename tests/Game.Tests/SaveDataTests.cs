@@ -337,6 +337,7 @@ public class SaveDataTests : GameTest
             ["2[1;2]"] = new Vector4(2, 4, 0, 0), ["[1;2]+[3;4]*[2;2]"] = new Vector4(7, 10, 0, 0),
             ["([1;2]+[1;1])*2"] = new Vector4(4, 6, 0, 0), ["[1;-2]+[1;1]"] = new Vector4(2, -1, 0, 0),
             ["[4;6]/[0;2]"] = new Vector4(0, 3, 0, 0), ["-[1;2]+[3;3]"] = new Vector4(2, 1, 0, 0),
+            ["[(1+2);3]"] = new Vector4(3, 3, 0, 0), ["[1;(2+3)]"] = new Vector4(1, 5, 0, 0),
         };
         foreach (var c in cases) Assert.True(c.Value == SolveVectorExpression(c.Key), c.Key);
     }
