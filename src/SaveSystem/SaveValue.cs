@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -169,9 +170,11 @@ namespace SaveSystem
             {
                 case VariableType.Number:
                     {
-                        // float.Parse uses the current culture, while GetStringValue wrote with
-                        // that same culture.
-                        asFloat = float.Parse(value);
+                        // GetStringValue wrote with the writer's culture, so "1.5" and "1,5" are
+                        // both read as 1.5: dots become commas, parsed with a comma-decimal culture.
+                        // A string of another type's encoding (the type changed in the inspector)
+                        // gives 0.
+                        float.TryParse(value.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out asFloat);
                         break;
                     }
 
@@ -183,7 +186,8 @@ namespace SaveSystem
 
                 case VariableType.Bool:
                     {
-                        asBool = bool.Parse(value);
+                        // Another type's encoding gives false.
+                        bool.TryParse(value, out asBool);
                         break;
                     }
 

@@ -242,6 +242,7 @@ public class SaveDataTests : GameTest
         var json = JsonUtility.ToJson(sm.save);
         Assert.Contains("\"1,2346\"", json);
         Assert.True(new Save(json).HasNumber("ratio", out f) && f == 1.2346f);
+        Assert.True(new Save(json.Replace("1,2346", "1.2346")).HasNumber("ratio", out f) && f == 1.2346f);
     }
 
     enum Mood { Calm, Angry, Sad }
