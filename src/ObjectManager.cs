@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using Sirenix.Serialization;
 using SaveSystem;
 
@@ -174,8 +175,8 @@ public class ObjectManager : MonoBehaviour
         items[itemName].Position = position;
     }
     /// <summary>
-    /// Expects "name;x;y;z", e.g. "Crate;1.5;0;-2". Dots become commas before parsing with the
-    /// current culture's float format, and any failure leaves the object unchanged.
+    /// Expects "name;x;y;z", e.g. "Crate;1.5;0;-2". Dots become commas before parsing with a
+    /// comma-decimal culture's float format, and any failure leaves the object unchanged.
     /// </summary>
     public void SetPosition(string parameter)
     {
@@ -190,17 +191,17 @@ public class ObjectManager : MonoBehaviour
         string xString = parameters[1].Trim().Replace('.',',');
         string yString = parameters[2].Trim().Replace('.', ',');
         string zString = parameters[3].Trim().Replace('.', ',');
-        if (!float.TryParse(xString, out var x))
+        if (!float.TryParse(xString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var x))
         {
             Debug.LogWarning("Set Visible requires a float as a second argument and " + xString + " couldn't be parsed as a float");
             return;
         }
-        if (!float.TryParse(yString, out var y))
+        if (!float.TryParse(yString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var y))
         {
             Debug.LogWarning("Set Visible requires a float as a third argument and " + yString + " couldn't be parsed as a float");
             return;
         }
-        if (!float.TryParse(zString, out var z))
+        if (!float.TryParse(zString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var z))
         {
             Debug.LogWarning("Set Visible requires a float as a fourth argument and " + zString + " couldn't be parsed as a float");
             return;
