@@ -150,6 +150,9 @@ public class GameManager : MonoBehaviour
     public System.Action InputTypeChangeEvent;
 
     public async void MoveToScene(string sceneName, string gateName = ""){
+        // A request made while a load runs is dropped, as Load drops it, and leaves the save's
+        // scene and gate to the running load.
+        if (IsLoading) return;
         saveManager.save.scene = sceneName;
         saveManager.save.gate = gateName;
         await Load();
@@ -157,6 +160,7 @@ public class GameManager : MonoBehaviour
 
     public Task MoveToScene(string parameters){
         // Expects "scene" or "scene,gate". Any text after a second comma is ignored.
+        if (IsLoading) return Task.CompletedTask;
         var p = parameters.Split(',');     
         saveManager.save.scene = p[0];
         if (p.Length > 1) {
@@ -186,7 +190,7 @@ public class GameManager : MonoBehaviour
     public async Task Load(Task awaitTask = null)
     {   
         // A reentrant call while a load is already running returns at once. The requested scene is
-        // not queued, but the save fields set by the caller stay overwritten.
+        // not queued; MoveToScene leaves the save's scene and gate alone then.
         if (IsLoading) {
             Debug.Log("Loading in process");
             return;
