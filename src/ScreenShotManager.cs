@@ -85,8 +85,7 @@ public class ScreenShotManager : MonoBehaviour
 
         Texture2D screenshotTexture = new Texture2D(width, height, TextureFormat.ARGB32, false);
         Rect rect = new Rect(0, 0, width, height);
-        // Reads from the bottom-left corner; when the requested size is larger than the screen, as
-        // with a size factor above one, the read covers more than the screen holds.
+        // Reads from the bottom-left corner, so the requested size must fit the screen.
         screenshotTexture.ReadPixels(rect, 0, 0);
         screenshotTexture.Apply();
 
@@ -112,7 +111,8 @@ public class ScreenShotManager : MonoBehaviour
 
         Color[] pixelsToKeep = screenshotTexture.GetPixels(0, 0, rectWidth, rectHeight);
         // The cropped texture gets SetPixels but no Apply, which only matters for GPU use;
-        // EncodeToPNG reads the CPU copy.
+        // EncodeToPNG reads the CPU copy. The full read is destroyed as the crop replaces it.
+        Destroy(screenshotTexture);
         screenshotTexture = new Texture2D(rectWidth, rectHeight, TextureFormat.ARGB32, false);
         screenshotTexture.SetPixels(pixelsToKeep);
 
@@ -145,8 +145,23 @@ public class ScreenShotManager : MonoBehaviour
     public void SaveScreenshotSize(string name = "Screenshot", float sizeFactor = 2)
     {
         UnityAction<Texture2D> textureAction = screenshotTexture => SaveTexture(screenshotTexture, ValidPath(name, "png"));
-        // A factor of 2 on a 1920x1080 screen gives a 3840x2160 texture.
-        UnityAction screenshotAction = () => TakeScreenshot((int)(Screen.width * sizeFactor), (int)(Screen.height * sizeFactor), textureAction);
+        // A factor of 2 on a 1920x1080 screen gives a 3840x2160 texture. The screen is read at its
+        // own size, and each pixel of the scaled texture takes the screen pixel it covers.
+        UnityAction<Texture2D> scaleAction = screenTexture =>
+        {
+            int width = Mathf.Max((int)(Screen.width * sizeFactor), 1);
+            int height = Mathf.Max((int)(Screen.height * sizeFactor), 1);
+            Color[] screenPixels = screenTexture.GetPixels();
+            Color[] scaledPixels = new Color[width * height];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    scaledPixels[y * width + x] = screenPixels[y * screenTexture.height / height * screenTexture.width + x * screenTexture.width / width];
+            Destroy(screenTexture);
+            var scaledTexture = new Texture2D(width, height, TextureFormat.ARGB32, false);
+            scaledTexture.SetPixels(scaledPixels);
+            textureAction(scaledTexture);
+        };
+        UnityAction screenshotAction = () => TakeScreenshot(Screen.width, Screen.height, scaleAction);
         StartAtEndOfFrame(screenshotAction);
     }
 

@@ -443,13 +443,17 @@ public class SaveDataTests : GameTest
         var m = NewScreenShotManager();
         m.SaveScreenshot(new Rect(10, 5, 30, 20), "Crop.png");
         m.SaveScreenshotSize("Half", 0.5f);
+        m.SaveScreenshotSize("Double");
         Step();
         var crop = Png("Crop.png");
         Assert.Equal((30, 20), (crop.width, crop.height));
         Assert.Equal(new Color32(10, 5, 7, 255), (Color32)crop.GetPixels(0, 0, 1, 1)[0]);
         var half = Png("Half.png");
         Assert.Equal((Screen.width / 2, Screen.height / 2), (half.width, half.height));
-        Assert.Equal(new Color32(44, 33, 7, 255), (Color32)half.GetPixels(300, 33, 1, 1)[0]);
+        Assert.Equal(new Color32(88, 66, 7, 255), (Color32)half.GetPixels(300, 33, 1, 1)[0]);
+        var twice = Png("Double.png");
+        Assert.Equal((Screen.width * 2, Screen.height * 2), (twice.width, twice.height));
+        Assert.Equal(new Color32(200, 100, 7, 255), (Color32)twice.GetPixels(401, 201, 1, 1)[0]);
 
         // In filter mode an overlay button first leaves the filter manager's own filter.
         GameManager.Instance.Mode = GameManager.GameMode.filter;
