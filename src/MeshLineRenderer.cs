@@ -39,9 +39,8 @@ public class MeshLineRenderer : MonoBehaviour
         previousRepetition = repetion;
         previousUvType = uvType;
         previousUvDistanceSpace = uvDistanceSpace;
-        // Holds the same array reference, so editing points in place is not detected as a change;
-        // only assigning a new array is.
-        previousPoints = points;
+        // A copy, so editing points in place is detected as a change too.
+        previousPoints = points.ToArray();
         previousGradient = GradientUtility.Copy(gradient);
     }
 
@@ -115,7 +114,7 @@ public class MeshLineRenderer : MonoBehaviour
                     switch (uvType)
                     {
                         case UvType.stretch:
-                            uv.x *= width;
+                            // Divided by the whole length below, once it is known.
                             break;
                         case UvType.matchWidth:
                             uv.x /= width;
@@ -123,6 +122,13 @@ public class MeshLineRenderer : MonoBehaviour
                     }
                     uvs[index + j] = uv;
                     vertexColors[index + j] = vertexColor;
+                }
+            }
+            if (uvType == UvType.stretch)
+            {
+                for (int i = 0; i < uvs.Length; i++)
+                {
+                    uvs[i].x /= distance;
                 }
             }
             // Sized larger than the quads written below; the extra entries stay 0 and only form
@@ -226,6 +232,8 @@ public class MeshLineRenderer : MonoBehaviour
         UpdatePreviousValues();
         if (meshFilter != null)
         {
+            // The mesh built before is destroyed as the new one replaces it.
+            DestroyImmediate(meshFilter.sharedMesh);
             meshFilter.mesh = LineMesh();
         }
     }

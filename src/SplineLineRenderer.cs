@@ -26,7 +26,10 @@ public class SplineLineRenderer : MonoBehaviour
     {
         get
         {
-            return previousMeshLineRenderer != meshLineRenderer || !previousSpline.Knots.SequenceEqual(spline.Spline.Knots)
+            // An unset spline, or one not read yet because a field was unset, counts as a change, so
+            // UpdateLine logs what is missing instead of reading a null spline.
+            return previousMeshLineRenderer != meshLineRenderer || spline == null || previousSpline == null
+            || !previousSpline.Knots.SequenceEqual(spline.Spline.Knots)
             || previousSegmentLength != segmentLength || previousRange != range;
         }
     }

@@ -13,7 +13,8 @@ public class SplineToPosition : MonoBehaviour
         if (spline != null)
         {
             var axis = Vector3.forward;
-            var tan = (Vector3)spline.EvaluateTangent(t);
+            // Normalized, so the offsets are distances whatever the spline's speed at t.
+            var tan = ((Vector3)spline.EvaluateTangent(t)).normalized;
             // The normal is the tangent turned -90 degrees about z, so offset.x moves sideways
             // within the XY plane.
             var nor = Quaternion.AngleAxis(-90, axis) * tan;

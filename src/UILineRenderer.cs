@@ -601,9 +601,9 @@ public class UILineRenderer : MaskableGraphic
   }
 
   /// <summary>
-  /// Stretched maps distance linearly to 0..1. Caped maps the first CapSize to 0..0.5 and the last
-  /// CapSize to 0.5..1. The middle is pinned at 0.5. Length 200 and cap 25 give 10→0.2, 100→0.5,
-  /// 190→0.8.
+  /// Stretched maps distance linearly to 0..1. Caped maps the first CapSize, at most half the
+  /// length, to 0..0.5 and the last CapSize to 0.5..1. The middle is pinned at 0.5. Length 200 and
+  /// cap 25 give 10→0.2, 100→0.5, 190→0.8; length 40 caps at 20, which gives 0.5.
   /// </summary>
   float UVTime(Tuple<float, Vector2> pointData, float lineLength)
   {
@@ -613,12 +613,13 @@ public class UILineRenderer : MaskableGraphic
         return pointData.Item1 / lineLength;
 
       case UVModeEnum.Caped:
+        float capSize = Mathf.Min(CapSize, lineLength / 2);
 
-        if (pointData.Item1 < CapSize)
-          return pointData.Item1 / CapSize * 0.5f;
+        if (pointData.Item1 < capSize)
+          return pointData.Item1 / capSize * 0.5f;
 
-        if (pointData.Item1 > lineLength - CapSize)
-          return (pointData.Item1 - lineLength + CapSize) / CapSize * 0.5f + 0.5f;
+        if (pointData.Item1 > lineLength - capSize)
+          return (pointData.Item1 - lineLength + capSize) / capSize * 0.5f + 0.5f;
 
         return 0.5f;
     }

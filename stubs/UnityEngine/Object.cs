@@ -37,6 +37,10 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineHost.ScheduleDestroy(obj, t);
         }
+        public static void DestroyImmediate(Object obj)
+        {
+            if (!IsNull(obj)) EngineHost.DestroyNow(obj);
+        }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -462,13 +462,17 @@ public class UiComponentTests : GameTest
         Assert.Equal(new Vector2(1, 0.5f), mesh.uv[7]);
 
         // Moving a knot redraws the line; the follower sits beside the middle of the spline, turned along it.
-        Near(new Vector3(2, -1, 0), follower.transform.position);
+        Near(new Vector3(1.5f, 0, 0), follower.transform.position);
         Near(Vector3.left, follower.transform.up);
         container.Spline[1] = new BezierKnot(new float3(4, 0, 0), new float3(-4 / 3f, 0, 0), default, quaternion.identity);
         Step(2);
         Assert.Equal(9, line.points.Length);
         Assert.NotSame(mesh, line.meshFilter.sharedMesh);
         Assert.Equal(27, line.meshFilter.sharedMesh.vertexCount);
+        var unwired = New<SplineLineRenderer>();                          // no line renderer yet: logged, nothing read
+        unwired.spline = container;
+        Activate(unwired);
+        Step();
         AssertNoExceptions();
     }
 
@@ -808,6 +812,7 @@ public class UiComponentTests : GameTest
             .Select(v => MathF.Round(uv ? v.uv0.y : v.position.y, 3)).ToArray();
         var extended = Line(2, l => l.LineEnd = UILineRenderer.LineEndType.ExtendByWidth);
         var capped = Line(3, l => l.UVMode = UILineRenderer.UVModeEnum.Caped);
+        var shortCapped = Line(2, l => (l.UVMode, l.Points) = (UILineRenderer.UVModeEnum.Caped, new() { Vector2.zero, new(0, 40) }));
         var fraction = Line(3, l => (l.SectionMode, l.FractionSection) = (UILineRenderer.SectionModeEnum.Fraction, new(0.25f, 0.75f)));
         var indexes = Line(4, l => (l.SectionMode, l.IndexSection) = (UILineRenderer.SectionModeEnum.Indexes, new(0.5f, 2.25f)));
         var empty = Line(2, l => l.FractionSection = new(0.8f, 0.3f));
@@ -816,6 +821,7 @@ public class UiComponentTests : GameTest
         Assert.Equal(18, extended.GetComponent<CanvasRenderer>().indices.Length);
         Assert.Equal(new[] { 0f, 25, 100, 175, 200 }, Ys(capped));
         Assert.Equal(new[] { 0f, 0.5f, 0.5f, 0.5f, 1 }, Ys(capped, true));
+        Assert.Equal(new[] { 0f, 0.5f, 1 }, Ys(shortCapped, true));
         Assert.Equal(new[] { 50f, 100, 150 }, Ys(fraction));
         Assert.Equal(new[] { 0f, 0.5f, 1 }, Ys(fraction, true));
         Assert.Equal(new[] { 50f, 100, 200, 225 }, Ys(indexes));
@@ -839,6 +845,13 @@ public class UiComponentTests : GameTest
         line.width = 3;
         Step();
         Assert.NotSame(mesh, line.meshFilter.sharedMesh);
+        Assert.False(mesh);                                               // the mesh it replaces is destroyed
+        line.points[1] = new Vector3(4, 0, 0);                            // a point moved in place
+        Step();
+        Near(new Vector3(4, 1.5f, 0), line.meshFilter.sharedMesh.vertices[2]);
+        line.uvType = MeshLineRenderer.UvType.stretch;                    // u runs 0 to 1 along the whole line
+        Step();
+        Assert.Equal(1, line.meshFilter.sharedMesh.uv[3].x, 5);
         AssertNoExceptions();
     }
 }
