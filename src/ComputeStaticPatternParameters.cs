@@ -43,9 +43,9 @@ public class ComputeStaticPatternParameters : MonoBehaviour
   /// </summary>
   public void GetBaseRotation()
   {
-    // MedianZRotation already includes baseZRotation, so each call adds to it. An average of 30
-    // degrees gives 30 on the first call and 60 on the second.
-    baseZRotation = MedianZRotation;
+    // MedianZRotation already includes baseZRotation, so it is taken off: an average of 30
+    // degrees gives 30 however often this is called.
+    baseZRotation = MedianZRotation - baseZRotation;
   }
 
   public Vector3 MedianPosition

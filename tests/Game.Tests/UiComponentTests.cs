@@ -538,6 +538,9 @@ public class UiComponentTests : GameTest
         Assert.Equal(new Vector4(2, 1, 0, 0), r.material.GetVector("_ObjectPos"));
         Assert.Equal(30, r.material.GetFloat("_ObjectRot"), 3);
         Assert.Equal(0, asset.GetFloat("_ObjectRot"));
+        pattern.GetBaseRotation();                                        // set from the transforms' tilt, however often taken
+        pattern.GetBaseRotation();
+        Assert.Equal(30, pattern.baseZRotation, 3);
         AssertNoExceptions();
     }
 
