@@ -65,7 +65,7 @@ public class FootIK : MonoBehaviour
         legPosition = Vector3.Lerp(thigh.position, footPosition, thighTotalLengthRatio);
         if (!totalLenghtPassed)
         {
-            var direction = Vector3.Cross(EnumDirectionExtensions.GetLocalDirection(thighUpward, defaultThighRotation * Quaternion.Inverse(thigh.parent.rotation), true), footDirection).normalized;
+            var direction = Vector3.Cross(EnumDirectionExtensions.GetLocalDirection(thighUpward, thigh.parent.rotation * defaultThighRotation, true), footDirection).normalized;
             var distanceToThigh = Vector3.Distance(thigh.position, legPosition);
             // Pushes the knee sideways until the thigh segment has its real length: thigh 1 and
             // 0.6 along the line give a 0.8 offset. The leg segment then comes out of that

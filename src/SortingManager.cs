@@ -61,6 +61,11 @@ public class SortingManager : MonoBehaviour
     }
     void Sort()
     {
+        // Renderers destroyed since Awake are dropped, so the others are still sorted.
+        if (System.Array.Exists(renderers, item => item == null))
+        {
+            renderers = System.Array.FindAll(renderers, item => item != null);
+        }
         switch (mode)
         {
             case Mode.none:

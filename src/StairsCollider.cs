@@ -32,9 +32,8 @@ public class StairsCollider : MonoBehaviour
 
 		for( var i = 0; i < steps; i++ )
 		{
-			// This divides by steps - 1. With a single step that is a division by zero, and the
-			// float result is not finite.
-			var stepPos = (float)i / ( steps - 1 );
+			// This divides by steps - 1, at least 1, so a single step stays at a and b.
+			var stepPos = (float)i / Mathf.Max( steps - 1, 1 );
 			var aStep = Vector3.Lerp( a, cStep, stepPos );
 			var bStep = Vector3.Lerp( b, dStepB, stepPos );
 			var aStepUp = aStep + stepHeight;
@@ -97,7 +96,7 @@ public class StairsCollider : MonoBehaviour
 		var prevBStepUp = new Vector3();
 		for( int i = 0; i < steps; i++ )
 		{
-			float stepPos = (float)i / ( steps - 1 );
+			float stepPos = (float)i / Mathf.Max( steps - 1, 1 );
 			var aStep = Vector3.Lerp( a, cStep, stepPos );
 			var bStep = Vector3.Lerp( b, dStepB, stepPos );
 			var aStepUp = aStep + stepHeight;

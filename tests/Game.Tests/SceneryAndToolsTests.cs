@@ -113,6 +113,7 @@ public class SceneryAndToolsTests : GameTest
         Assert.Equal(30, mesh.triangles.Length);
         Near(new Vector3(-1, 2 / 3f, 1), mesh.vertices[4]);
         Near(stairs.D, mesh.vertices[11]);
+        Near(new[] { stairs.A, stairs.B, new Vector3(-1, 2, 0), new Vector3(1, 2, 0) }, StairsCollider.CreateStairsMesh(stairs.A, stairs.B, stairs.C, stairs.D, 1).vertices);
         stairs.GetComponent<MeshCollider>().sharedMesh = mesh;
         Activate(stairs);
         Assert.Equal(2 / 3f, HitY(0, 0.5f), 4);
@@ -414,6 +415,12 @@ public class SceneryAndToolsTests : GameTest
         var toward = new Vector3(1, -2, 0).normalized;
         Near(new Vector3(0, 1, 0) + toward * 0.5f, leg.leg.position);
         Near(new Vector3(0, 1, 0) + toward, leg.foot.position);
+        // A character turned a quarter turn bends its knee to the same side of itself.
+        var turned = Node(Vector3.zero);
+        turned.rotation = Quaternion.Euler(0, 90, 0);
+        var bent = Leg(turned, 0);
+        bent.SetIK(new Vector3(0, 0.2f, 0));
+        Near(new Vector3(0, 0.6f, -0.3f), bent.leg.position);
 
         // With ABTransition 1 the root follows the raised right foot, and the left foot, above its ground, is left alone.
         var stair = At<BoxCollider>(new Vector3(0.3f, 0.15f, 0));
