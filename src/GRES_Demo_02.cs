@@ -1,3 +1,4 @@
+	using System.Globalization;
 	using UnityEngine;
 
 	public class GRES_Demo_02 : MonoBehaviour
@@ -43,8 +44,9 @@
 			
 			// The sine value is inserted into the expression as text, so it is rebuilt and
 			// prepared every step; the outer ^2 then ^0.5 gives the absolute value, and the *5
-			// factor matches the b/5 used for the colour below.
-			bounce.SetExpression("((" + sineSolver.Evaluate() + "/2^((($x/5)^($x/5)-1.57)/3.14))^2)^0.5*5");
+			// factor matches the b/5 used for the colour below. The text has a '.' and no
+			// exponent, whatever the culture, as the expression reads numbers.
+			bounce.SetExpression("((" + sineSolver.Evaluate().ToString("F9", CultureInfo.InvariantCulture) + "/2^((($x/5)^($x/5)-1.57)/3.14))^2)^0.5*5");
 			bounce.Prepare();
 			bounce.SetVariable(x);
 
