@@ -160,12 +160,16 @@ public class FilterEvent : MonoBehaviour
         ManageCollider(GameManager.Instance.filterManager.Filter);
     }
 
+    /// <summary>
+    /// The listener is off while disabled, so the colliders catch up with the filter on enable.
+    /// </summary>
     void OnEnable()
     {
         GameManager.Instance.filterManager.OnFilterChange.AddListener(ManageCollider);
+        ManageCollider(GameManager.Instance.filterManager.Filter);
     }
 
-    void OnDisnable()
+    void OnDisable()
     {
         GameManager.Instance.filterManager.OnFilterChange.RemoveListener(ManageCollider);
     }

@@ -56,15 +56,18 @@ public class FilterManager : SavableMonobehaviour
 
     private FilterType filter;
     private float allowSwtich = 0;
+    private int useFilterRequest = 0;
 
     /// <summary>
     /// Camera and containers switch at once, but the mode change waits one end of frame, 0.1 s,
     /// then another end of frame. This keeps the click that caused the change from also being
     /// handled in the new mode. Leaving gives exploration only if the mode is still filter then.
+    /// A later call during the wait supersedes this one.
     /// </summary>
     private async void SetUseFilter(bool value)
     {
         Debug.Log(string.Format("Set use filter to: {0}", value));
+        int request = ++useFilterRequest;
         filterCamera.gameObject.SetActive(value);
         filtersContainer.gameObject.SetActive(value);
 
@@ -77,6 +80,12 @@ public class FilterManager : SavableMonobehaviour
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
             await UniTask.WaitForSeconds(.1f);
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
+
+            // A later call switched the lens meanwhile; it sets the mode and the cursor.
+            if (request != useFilterRequest)
+            {
+                return;
+            }
 
             if (value)
             {
@@ -103,8 +112,11 @@ public class FilterManager : SavableMonobehaviour
         pastFilter.container.SetActive(false);
         lieFilter.container.SetActive(false);
         filterCamera.cullingMask = paranormalFilter.layerMask;
+        OnFilterChange.Invoke(FilterType.paranormal);
         filter = FilterType.paranormal;
 
+        // Supersedes a SetUseFilter still waiting.
+        useFilterRequest++;
         filterCamera.gameObject.SetActive(true);
         filtersContainer.gameObject.SetActive(true);
 

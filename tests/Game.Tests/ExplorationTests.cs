@@ -765,6 +765,23 @@ public class ExplorationTests : GameTest
             Step();
             AssertFilter(fm, type);
         }
+
+        var clue = Clue("Clue", 4, FilterManager.FilterType.paranormal, DialogueType.SimpleDialogue).GetComponent<Collider2D>();
+        fm.SetPast();
+        fm.SetParanormalWithourHidingCursor();                                   // the quick setter tells the clues too
+        Assert.True(clue.enabled);
+        clue.gameObject.SetActive(false);                                        // a disabled clue no longer listens
+        fm.SetPast();
+        Assert.True(clue.enabled);
+        clue.gameObject.SetActive(true);                                         // and catches up when enabled again
+        Assert.False(clue.enabled);
+        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
+        fm.SetNone();                                                            // off, then on again within the delay
+        Step(2);
+        fm.SetParanormal();
+        Step(20);
+        Assert.Equal(GameManager.GameMode.filter, gm.Mode);
+        Assert.True(fm.filterCamera.gameObject.activeSelf);
         AssertNoExceptions();
     }
 
