@@ -203,9 +203,8 @@ public class CharacterControl : MonoBehaviour, IMovable
                 // counts, anything under is treated as standing still.
                 Vector3 newPos = EvaluatedPosition(inputMovement * speed * Time.deltaTime, out _, out Vector3 lastDirection);
                 newPos = GroundSnapVector(newPos);
-                // Vector2.Distance drops the z axis, so only x and y travel drive the animator
-                // speed.
-                float movDist = Vector2.Distance(newPos, transform.position);
+                // Travel along every axis, depth included, drives the animator speed.
+                float movDist = Vector3.Distance(newPos, transform.position);
 
                 transform.position = newPos;
                 AnimatorSpeed = Mathf.Abs(movDist);
@@ -488,8 +487,8 @@ public class CharacterControl : MonoBehaviour, IMovable
         if (isGrounded)
         {
             // A grounded position becomes the respawn point only when the box does not overlap
-            // collisionMask geometry.
-            if (!boxCollider.CheckBox(transform.position, collisionMask))
+            // collisionMask geometry or a respawnMask volume.
+            if (!boxCollider.CheckBox(transform.position, collisionMask | respawnMask))
             {
                 respawnPosition = transform.position;
             }

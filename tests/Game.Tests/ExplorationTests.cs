@@ -59,6 +59,7 @@ public class ExplorationTests : GameTest
         Block(new Vector3(-3.5f, .15f, 0), new Vector3(1, .3f, 10));      // step 0.3 high
         Block(new Vector3(-7.5f, 2.5f, 0), new Vector3(1, 5, 10));        // wall, face at -7
         Block(new Vector3(15, -5, 0), new Vector3(10, 2, 10), 8);         // kill volume under the pit
+        Block(new Vector3(0, .15f, 4), new Vector3(20, .3f, 2), 8);       // kill volume lying on the ground, z 3..5
         Setup();
         player.LookDirection = IMovable.Direction.left;
         var move = GameSetup.Controls.FindAction("Move");
@@ -79,6 +80,11 @@ public class ExplorationTests : GameTest
         Assert.Equal(.1f, Pos(player).y, 3);
         Step(10);
         Assert.Equal(0, player.animator.GetFloat("speed"), 3);
+        move.Press(new Vector2(0, 1));                                    // into the depth: walks, not idle
+        Step(6);
+        Assert.True(player.animator.GetFloat("speed") > 0);
+        Step(60);
+        Assert.InRange(Pos(player).z, 2, 2.7f);                           // kept at the volume lying on the ground
 
         move.Press(new Vector2(-1, 0));
         Assert.True(EngineHost.RunUntil(() => Pos(player).x < -3.5f, 200));
