@@ -66,7 +66,7 @@ public class InputReceiver : MonoBehaviour
         }
         foreach (var action in map.actions) {
             // Actions are matched by name. A renamed action returns null, and OnEnable and
-            // OnDisable will then throw on it.
+            // OnDisable then skip its entry.
             if (action.name == input.action) {
                 return action;
             }
@@ -102,7 +102,8 @@ public class InputReceiver : MonoBehaviour
 
         public System.Collections.Generic.List<ModalActionEvent> events;
         public void Perform(InputAction.CallbackContext context) {
-            var gameMode = GameManager.Instance.Mode;
+            // Without a GameManager no mode is set, and every event's mode mask lets it through.
+            var gameMode = GameManager.Instance ? GameManager.Instance.Mode : default;
             foreach (var actionEvent in events) {
                 actionEvent.Perform(context, gameMode);
             }
@@ -122,6 +123,9 @@ public class InputReceiver : MonoBehaviour
     private void OnEnable() {
         foreach (var input in inputs) {
             var action = GetAction(input);
+            if (action == null) {
+                continue;
+            }
             // Started, performed and canceled all call the same handler, so listeners receive
             // every phase and must check context.phase themselves.
             action.performed += input.Perform;
@@ -132,6 +136,9 @@ public class InputReceiver : MonoBehaviour
     private void OnDisable() {
         foreach (var input in inputs) {
             var action = GetAction(input);
+            if (action == null) {
+                continue;
+            }
             action.performed -= input.Perform;
             action.started -= input.Perform;
             action.canceled -= input.Perform;

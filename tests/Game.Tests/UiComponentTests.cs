@@ -71,6 +71,7 @@ public class UiComponentTests : GameTest
         var receiver = New<InputReceiver>();
         receiver.actionAsset = asset;
         receiver.actionMap = "UI";
+        receiver.inputs.Add(new InputReceiver.Input { action = "Renamed", events = new() });   // not in the map: skipped
         receiver.inputs.Add(new InputReceiver.Input { action = "Pause", events = new() {
             new() { gameMode = GameModeMask.exploration, actionEvent = Ev<InputAction.CallbackContext>(c => phases.Add(c.phase)) },
             new() { inputType = InputTypeMaskEnum.gamepad, actionEvent = Ev<InputAction.CallbackContext>(c => padOnly++) } } });
