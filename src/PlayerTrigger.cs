@@ -31,18 +31,19 @@ public abstract class PlayerTrigger : MonoBehaviour
 		get
 		{
 			Rect result = new Rect(rectTrigger);
-			// Uses the transform's x and y only; rotation and depth are ignored.
-			result.center += (Vector2)transform.position;
 			// A negative or zero lossy scale gives a flipped or empty rect, and a zero scale in
 			// the setter divides by zero.
 			result.size *= (Vector2)transform.lossyScale;
+			// Uses the transform's x and y only; rotation and depth are ignored. Set after the
+			// size, so the rect is scaled about its centre.
+			result.center = rectTrigger.center + (Vector2)transform.position;
 			return result;
 		}
 		set
 		{
 			rectTrigger = value;
-			rectTrigger.center -= (Vector2)transform.position;
 			rectTrigger.size /= (Vector2)transform.lossyScale;
+			rectTrigger.center = value.center - (Vector2)transform.position;
 		}
 	}
 

@@ -169,6 +169,15 @@ public class ExplorationTests : GameTest
         Assert.Equal(3, cam.orthographicSize);
         Assert.True(Pos(cam) == new Vector3(26 - 3 * cam.aspect, 3, -10));
 
+        player.transform.position = new Vector3(-28, -8, 0);
+        var wide = New<CameraTrigger>("Wide");                                     // rect -5..5 doubled about (-20, 0)
+        wide.transform.position = new Vector3(-20, 0, 0);
+        wide.transform.localScale = new Vector3(2, 2, 1);
+        wide.changeLimits = false;
+        wide.zoom = 6;
+        Activate(wide);                                                            // the player starts inside
+        Assert.Equal(6, cam.orthographicSize);
+
         player.transform.position = new Vector3(40, 0, 0);
         var hall = New<CameraTrigger_3D>("Hall");                                  // the player starts inside
         hall.transform.position = new Vector3(40, 0, 0);
