@@ -118,13 +118,15 @@ public class CameraMovement : MonoBehaviour
     }
 
     /// <summary>
-    /// One unscaled step per call; speed grows with the gap, e.g. size 5 toward 8 with defaults
-    /// moves .5 + 3*3 = 9.5, capped to land on 8.
+    /// One step per call, scaled by frame time; speed grows with the gap, e.g. size 5 toward 8
+    /// with defaults moves (.5 + 3*3) * .02 = .19 in a .02 s step.
     /// </summary>
     public void SmoothSetZoomStep(float zoom, float baseSmoothness = .5f, float distanceFactor = 3)
     {
         float dif = Mathf.Abs(cam.orthographicSize - zoom);
         float speed = baseSmoothness + (dif * distanceFactor);
+
+        speed *= Time.deltaTime;
 
         cam.orthographicSize = Mathf.MoveTowards(cam.orthographicSize, zoom, speed);
         if (otherCameras != null && otherCameras.Count > 0)

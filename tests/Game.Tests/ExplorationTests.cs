@@ -165,9 +165,11 @@ public class ExplorationTests : GameTest
         Step();
         Assert.Equal(2, cam.orthographicSize);
         player.transform.position = new Vector3(24, 4, 0);
-        Step(60);
+        Step(3);
+        Assert.InRange(cam.orthographicSize, 2.01f, 2.99f);                       // eases in
+        Step(57);
         Assert.Equal(3, cam.orthographicSize);
-        Assert.True(Pos(cam) == new Vector3(26 - 3 * cam.aspect, 3, -10));
+        Assert.True(EngineHost.RunUntil(() => Pos(cam) == new Vector3(26 - 3 * cam.aspect, 3, -10), 60));
 
         player.transform.position = new Vector3(-28, -8, 0);
         var wide = New<CameraTrigger>("Wide");                                     // rect -5..5 doubled about (-20, 0)
@@ -196,7 +198,8 @@ public class ExplorationTests : GameTest
         Assert.Equal(6, cam.orthographicSize, 3);                                  // 3/4 of the way from 3 to 7
         player.transform.position = new Vector3(61, 0, 0);
         Step(2);
-        Assert.Equal(7, cam.orthographicSize, 3);
+        Assert.InRange(cam.orthographicSize, 6.01f, 6.99f);                       // eases along the path
+        Assert.True(EngineHost.RunUntil(() => cam.orthographicSize == 7, 60));
         AssertNoExceptions();
     }
 
