@@ -97,7 +97,7 @@ public class FilterPosition : FollowCursor
 
     public override void LateUpdate()
     {
-        if (GameManager.Instance.filterManager.filterMovementGameModes.HasFlag(GameManager.Instance.ModeMask) && GameManager.Instance && GameManager.Instance.InputType == GameManager.InputTypeEnum.mouseKeyboard)
+        if (GameManager.Instance && GameManager.Instance.filterManager.filterMovementGameModes.HasFlag(GameManager.Instance.ModeMask) && GameManager.Instance.InputType == GameManager.InputTypeEnum.mouseKeyboard)
         {
             base.LateUpdate();
         }
@@ -133,19 +133,18 @@ public class FilterPosition : FollowCursor
             float distance = Mathf.Infinity;
             FilterEvent shortestDistanceFilterEvent = null;
 
-            // Picks the nearest collider inside the zone. The nearest distance is recorded even
-            // when that collider has no matching FilterEvent, so a nearer non-matching collider
-            // can hide a farther matching one.
+            // Picks the nearest collider inside the zone whose FilterEvent matches the filter;
+            // other colliders are passed over.
             for (int i = 0; i < colliders.Length; i++)
             {
                 Vector2 colliderCloctestPoint = colliders[i].ClosestPoint(transform.position);
                 float newDistance = Vector2.Distance(transform.position, colliderCloctestPoint);
                 if (newDistance < distance)
                 {
-                    distance = newDistance;
                     FilterEvent filterEvent = colliders[i].GetComponent<FilterEvent>();
                     if (filterEvent && filterEvent.FilterTypeIsMatch)
                     {
+                        distance = newDistance;
                         shortestDistanceFilterEvent = filterEvent;
                     }
                 }

@@ -38,10 +38,12 @@ public class FollowCursor : MonoBehaviour
             canvas.GetWorldCorners(corners);
         }
 
-        // The margin in pixels is divided by the screen size and then used as a world offset. For
-        // example, 5 / 1920 comes to about 0.0026 world units.
-        position.x = Mathf.Clamp(position.x, corners[0].x + horizontalMargin / Screen.width, corners[2].x - horizontalMargin / Screen.width);
-        position.y = Mathf.Clamp(position.y, corners[0].y + verticalMargin / Screen.height, corners[2].y - verticalMargin / Screen.height);
+        // The margin in pixels is divided by the screen size, then scaled to the canvas's world
+        // size as the mouse is. For example, 5 / 1920 of a canvas 200 wide is about 0.52.
+        float horizontalOffset = horizontalMargin / Screen.width * (corners[2].x - corners[0].x);
+        float verticalOffset = verticalMargin / Screen.height * (corners[2].y - corners[0].y);
+        position.x = Mathf.Clamp(position.x, corners[0].x + horizontalOffset, corners[2].x - horizontalOffset);
+        position.y = Mathf.Clamp(position.y, corners[0].y + verticalOffset, corners[2].y - verticalOffset);
 
         return position;
     }

@@ -43,6 +43,12 @@ public class PlaneSwitch_Background : PlayerTrigger_3D
             // Checks if the foreground has a value
             if (foreground != null)
             {
+                // Unlinks the new partner's old partner, so it is tied to this one only.
+                if (foreground.background != null)
+                {
+                    foreground.background.foreground = null;
+                }
+
                 // Set the background variables
                 foreground.background = this;
                 foreground.SetTriggerZone(TriggerZone);

@@ -40,6 +40,12 @@ public class PlaneSwitch_Foreground : PlayerTrigger_3D
             // Checks if the background has a value
             if (background != null)
             {
+                // Unlinks the new partner's old partner, so it is tied to this one only.
+                if (background.foreground != null)
+                {
+                    background.foreground.background = null;
+                }
+
                 // Set the foreground variables
                 background.foreground = this;
                 background.SetTriggerZone(TriggerZone);

@@ -843,7 +843,7 @@ public class ExplorationTests : GameTest
         Step(5);
         Assert.InRange(Pos(lens).x, .05f, 1);                                   // eases in
         Step(60);
-        Assert.Equal(lens.canvas.rect.width / 2 - 5f / Screen.width, Pos(lens).x, 4);  // stays on the canvas
+        Assert.Equal(lens.canvas.rect.width * (.5f - 5f / Screen.width), Pos(lens).x, 4);  // stays on the canvas
         fm.SetNone();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 15));
         Input.MoveMouse(new Vector3(852, 540));                                  // over the far clue

@@ -488,7 +488,7 @@ public class UiComponentTests : GameTest
         Near(new Vector3(-50, -25, 5), lens.transform.position);
         Input.MoveMouse(new Vector3(-100, 2000));
         Step();
-        Near(new Vector3(-100 + 5 / 1920f, 50 - 5 / 1080f, 5), lens.transform.position);
+        Near(new Vector3(-100 + 200 * 5 / 1920f, 50 - 100 * 5 / 1080f, 5), lens.transform.position);
 
         // Enabled canvases get the game camera.
         gm.cameraMovement = New<CameraMovement>();
