@@ -59,6 +59,7 @@ public class ExplorationTests : GameTest
         Block(new Vector3(-3.5f, .15f, 0), new Vector3(1, .3f, 10));      // step 0.3 high
         Block(new Vector3(-7.5f, 2.5f, 0), new Vector3(1, 5, 10));        // wall, face at -7
         Block(new Vector3(15, -5, 0), new Vector3(10, 2, 10), 8);         // kill volume under the pit
+        Block(new Vector3(0, .15f, 4), new Vector3(20, .3f, 2), 8);       // kill volume lying on the ground, z 3..5
         Setup();
         player.LookDirection = IMovable.Direction.left;
         var move = GameSetup.Controls.FindAction("Move");
@@ -79,6 +80,11 @@ public class ExplorationTests : GameTest
         Assert.Equal(.1f, Pos(player).y, 3);
         Step(10);
         Assert.Equal(0, player.animator.GetFloat("speed"), 3);
+        move.Press(new Vector2(0, 1));                                    // into the depth: walks, not idle
+        Step(6);
+        Assert.True(player.animator.GetFloat("speed") > 0);
+        Step(60);
+        Assert.InRange(Pos(player).z, 2, 2.7f);                           // kept at the volume lying on the ground
 
         move.Press(new Vector2(-1, 0));
         Assert.True(EngineHost.RunUntil(() => Pos(player).x < -3.5f, 200));
@@ -159,9 +165,20 @@ public class ExplorationTests : GameTest
         Step();
         Assert.Equal(2, cam.orthographicSize);
         player.transform.position = new Vector3(24, 4, 0);
-        Step(60);
+        Step(3);
+        Assert.InRange(cam.orthographicSize, 2.01f, 2.99f);                       // eases in
+        Step(57);
         Assert.Equal(3, cam.orthographicSize);
-        Assert.True(Pos(cam) == new Vector3(26 - 3 * cam.aspect, 3, -10));
+        Assert.True(EngineHost.RunUntil(() => Pos(cam) == new Vector3(26 - 3 * cam.aspect, 3, -10), 60));
+
+        player.transform.position = new Vector3(-28, -8, 0);
+        var wide = New<CameraTrigger>("Wide");                                     // rect -5..5 doubled about (-20, 0)
+        wide.transform.position = new Vector3(-20, 0, 0);
+        wide.transform.localScale = new Vector3(2, 2, 1);
+        wide.changeLimits = false;
+        wide.zoom = 6;
+        Activate(wide);                                                            // the player starts inside
+        Assert.Equal(6, cam.orthographicSize);
 
         player.transform.position = new Vector3(40, 0, 0);
         var hall = New<CameraTrigger_3D>("Hall");                                  // the player starts inside
@@ -181,7 +198,8 @@ public class ExplorationTests : GameTest
         Assert.Equal(6, cam.orthographicSize, 3);                                  // 3/4 of the way from 3 to 7
         player.transform.position = new Vector3(61, 0, 0);
         Step(2);
-        Assert.Equal(7, cam.orthographicSize, 3);
+        Assert.InRange(cam.orthographicSize, 6.01f, 6.99f);                       // eases along the path
+        Assert.True(EngineHost.RunUntil(() => cam.orthographicSize == 7, 60));
         AssertNoExceptions();
     }
 
@@ -765,6 +783,23 @@ public class ExplorationTests : GameTest
             Step();
             AssertFilter(fm, type);
         }
+
+        var clue = Clue("Clue", 4, FilterManager.FilterType.paranormal, DialogueType.SimpleDialogue).GetComponent<Collider2D>();
+        fm.SetPast();
+        fm.SetParanormalWithourHidingCursor();                                   // the quick setter tells the clues too
+        Assert.True(clue.enabled);
+        clue.gameObject.SetActive(false);                                        // a disabled clue no longer listens
+        fm.SetPast();
+        Assert.True(clue.enabled);
+        clue.gameObject.SetActive(true);                                         // and catches up when enabled again
+        Assert.False(clue.enabled);
+        Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.filter, 15));
+        fm.SetNone();                                                            // off, then on again within the delay
+        Step(2);
+        fm.SetParanormal();
+        Step(20);
+        Assert.Equal(GameManager.GameMode.filter, gm.Mode);
+        Assert.True(fm.filterCamera.gameObject.activeSelf);
         AssertNoExceptions();
     }
 
@@ -808,7 +843,7 @@ public class ExplorationTests : GameTest
         Step(5);
         Assert.InRange(Pos(lens).x, .05f, 1);                                   // eases in
         Step(60);
-        Assert.Equal(lens.canvas.rect.width / 2 - 5f / Screen.width, Pos(lens).x, 4);  // stays on the canvas
+        Assert.Equal(lens.canvas.rect.width * (.5f - 5f / Screen.width), Pos(lens).x, 4);  // stays on the canvas
         fm.SetNone();
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameManager.GameMode.exploration, 15));
         Input.MoveMouse(new Vector3(852, 540));                                  // over the far clue

@@ -71,6 +71,7 @@ public class UiComponentTests : GameTest
         var receiver = New<InputReceiver>();
         receiver.actionAsset = asset;
         receiver.actionMap = "UI";
+        receiver.inputs.Add(new InputReceiver.Input { action = "Renamed", events = new() });   // not in the map: skipped
         receiver.inputs.Add(new InputReceiver.Input { action = "Pause", events = new() {
             new() { gameMode = GameModeMask.exploration, actionEvent = Ev<InputAction.CallbackContext>(c => phases.Add(c.phase)) },
             new() { inputType = InputTypeMaskEnum.gamepad, actionEvent = Ev<InputAction.CallbackContext>(c => padOnly++) } } });
@@ -491,7 +492,7 @@ public class UiComponentTests : GameTest
         Near(new Vector3(-50, -25, 5), lens.transform.position);
         Input.MoveMouse(new Vector3(-100, 2000));
         Step();
-        Near(new Vector3(-100 + 5 / 1920f, 50 - 5 / 1080f, 5), lens.transform.position);
+        Near(new Vector3(-100 + 200 * 5 / 1920f, 50 - 100 * 5 / 1080f, 5), lens.transform.position);
 
         // Enabled canvases get the game camera.
         gm.cameraMovement = New<CameraMovement>();
