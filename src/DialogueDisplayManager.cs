@@ -27,12 +27,20 @@ public class DialogueDisplayManager : MonoBehaviour
             BackgroundDestroyer bd = this.backgroundObject.GetComponent<BackgroundDestroyer>();
             if (bd && bd.animator)
             {
+                GameObject oldBackground = this.backgroundObject;
                 bd.IntitateDestroyBackground();
                 // Waits until the old background's own exit animation destroys it, then creates
                 // the new one.
-                while(this.backgroundObject)
+                while(oldBackground)
                 {
                     await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
+                }
+                // A call made during the wait may have put its own background in; this one
+                // replaces it in turn.
+                if (this.backgroundObject)
+                {
+                    SetBackground(backgroundObject);
+                    return;
                 }
             }
             else

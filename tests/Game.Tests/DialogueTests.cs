@@ -575,6 +575,14 @@ public class DialogueTests : GameTest
         Step(35);
         Assert.Equal(0, visuals.backgroundContainer.childCount);
 
+        // Two changes during one exit clip: each background comes in in turn, the last one stays.
+        visuals.SetBackground(Room("Room3"));
+        visuals.SetBackground(Room("Room4"));
+        visuals.SetBackground(Room("Room5"));
+        Step(70);
+        Assert.Equal("Room5(Clone)", visuals.backgroundObject.name);
+        Assert.Equal(1, visuals.backgroundContainer.childCount);
+
         // The bubble's tail sits on the edge of its 4 x 2 limits toward its target, and turns to face it.
         var bubble = New<BubblePointerPosition>("Bubble");
         bubble.limits = new Vector2(4, 2);
