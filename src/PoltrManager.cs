@@ -387,8 +387,8 @@ public class PoltrManager : SavableMonobehaviour
     public void SetFirstSelected()
     {
         
-        // No selection is made while the canvas ignores raycasts.
-        if (canvasGraphicRaycaster.enabled)
+        // No selection is made while the canvas ignores raycasts, or when no menu button is usable.
+        if (canvasGraphicRaycaster.enabled && FirstSelectedButton != null)
         {
             FirstSelectedButton.Select();
         }

@@ -380,6 +380,11 @@ public class PhoneAppsTests : GameTest
         Assert.Null(Selected);
         phone.MenuButtonsInterractable = true;
         Assert.Equal(new[] { false, true, true }, b.Select(x => x.interactable));
+        // With every button locked, nothing is focused.
+        gm.saveManager.SetVariable("Poltr.Cards", false);
+        gm.saveManager.SetVariable("Poltr.Spookypedia", false);
+        phone.MenuButtonsInterractable = true;
+        Assert.Null(Selected);
 
         // Opening from an app page does nothing; closing without the game mode works from any page.
         phone.SetMode("cards");
