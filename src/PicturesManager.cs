@@ -241,7 +241,9 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
         }
         
-        if (goToLoadingMode)
+        // A call made in loading mode, as while an earlier picture's animation holds it, leaves
+        // the mode to the one that set loading.
+        if (goToLoadingMode && gameModeAtStart != GameManager.GameMode.loading)
         {
             GameManager.Instance.Mode = gameModeAtStart.Value;
         }

@@ -406,7 +406,8 @@ public class PhoneAppsTests : GameTest
     {
         Sprite portrait = Sprite(10, 20), photoSprite = Sprite(40, 20), letterSprite = Sprite(30, 30);
         var gm = PicturesApp(new[] { Person("Ghost", "Casper", portrait), Person("Stranger", "Nobody") },
-            Picture("Photo", "Old photo", "Evidence", photoSprite), Picture("Letter", "Letter", "Evidence", letterSprite));
+            Picture("Photo", "Old photo", "Evidence", photoSprite), Picture("Letter", "Letter", "Evidence", letterSprite),
+            Picture("Key", "Key", "Evidence", letterSprite), Picture("Ring", "Ring", "Evidence", letterSprite));
         var app = gm.picturesManager;
         var phone = gm.poltrManager;
         gm.charactersManager.charactersMetAndCardDrawn.Add("Ghost", false);
@@ -437,6 +438,11 @@ public class PhoneAppsTests : GameTest
         Step(60);
         Assert.Equal(GameMode.loading, gm.Mode);
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameMode.phoneMenu, 60));
+        // Two pictures during one animation: the mode comes back when it ends.
+        Assert.True(app.AddPicture("Key", true) && app.AddPicture("Ring", true));
+        Assert.True(EngineHost.RunUntil(() => !app.PictureIsBeingAdded, 120));
+        Step();
+        Assert.Equal(GameMode.phoneMenu, gm.Mode);
 
         // Back goes to the main page; clicking a picture outside a dialogue starts its dialogue.
         Click("PicturesBack");
