@@ -84,6 +84,15 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
     {
         ClearFolders();
 
+        // Names already obtained are refused by AddPictures, so they are put back in the folders
+        // here, as Initialize does.
+        foreach (string pictureName in pictureNames)
+        {
+            if (availablePictures.Values.Contains(pictureName))
+            {
+                InitialAddPicture(pictureName);
+            }
+        }
         AddPictures(pictureNames);
     }
 

@@ -492,6 +492,9 @@ public class PhoneAppsTests : GameTest
         Assert.Equal(photo, app.bigPicture.sprite);
         Assert.True(app.AddPicture("Map", false));
         Assert.Equal(("Places folder", map), (Label(app.folders[1]), TileSprite(app.folders[1], 0)));
+        // Folders made again from names already obtained hold those pictures.
+        app.CreateList(new() { "Map", "Photo" });
+        Assert.Equal(new[] { map, photo }, app.folders.Select(f => TileSprite(f, 0)));
 
         // Back in a dialogue asking for a picture, with no quit option, skips the choice.
         gm.dialogueManager.StartDialogue(PictureQuestion(false), "Start");
