@@ -62,13 +62,15 @@ public class PictureListDisplayerBase<ButtonType, DisplayInfo> : MonoBehaviour
     {
         if (ContainerHasName(name, out int index))
         {
-            // Shifts later entries left to close the gap. Only name, sprite and onClick move;
-            // highlight handlers and aspect ratios stay where they were.
+            // Shifts later entries left to close the gap: name, sprite and its aspect ratio,
+            // onClick and onHighlight move.
             for (int i = index; i < size - 1; i++)
             {
                 pictureContainers[i].Name = pictureContainers[i + 1].Name;
-                pictureContainers[i].container.targetImage.sprite = pictureContainers[i + 1].container.image.sprite;
+                pictureContainers[i].container.targetImage.sprite = pictureContainers[i + 1].container.targetImage.sprite;
+                pictureContainers[i].container.targetImage.GetComponentInChildren<AspectRatioFitter>(true).SetRatio(pictureContainers[i].container.targetImage.sprite);
                 pictureContainers[i].container.onClick = pictureContainers[i + 1].container.onClick;
+                pictureContainers[i].container.onHighlight = pictureContainers[i + 1].container.onHighlight;
             }
             pictureContainers[size - 1].container.gameObject.SetActive(false);
             pictureContainers[size - 1].Name = string.Empty;

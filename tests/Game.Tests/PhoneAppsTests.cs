@@ -471,8 +471,9 @@ public class PhoneAppsTests : GameTest
     [Fact]
     public void Pictures_RefusedAddsFolderDeletionAndSkippedChoice()
     {
-        Sprite photo = Sprite(20, 10), map = Sprite(30, 10);
-        var gm = PicturesApp(new[] { Person("Ghost", "Casper", Sprite(10, 10)) }, Picture("Photo", "Photo", "Evidence", photo), Picture("Map", "Map", "Places", map));
+        Sprite photo = Sprite(20, 10), map = Sprite(30, 10), note = Sprite(10, 10);
+        var gm = PicturesApp(new[] { Person("Ghost", "Casper", Sprite(10, 10)) }, Picture("Photo", "Photo", "Evidence", photo), Picture("Map", "Map", "Places", map),
+            Picture("Note", "Note", "Evidence", note));
         var app = gm.picturesManager;
         gm.charactersManager.charactersMetAndCardDrawn.Add("Ghost", false);
         gm.poltrManager.SetMode("pictures");
@@ -495,6 +496,13 @@ public class PhoneAppsTests : GameTest
         // Folders made again from names already obtained hold those pictures.
         app.CreateList(new() { "Map", "Photo" });
         Assert.Equal(new[] { map, photo }, app.folders.Select(f => TileSprite(f, 0)));
+
+        // Deleting a picture moves the next one (sprite, ratio, highlight) into its tile.
+        Assert.True(app.AddPicture("Note", false));
+        app.folders[1].DeletePicture("Photo");
+        GameSetup.Select("Tile10");
+        var tile = app.folders[1].pictureContainers[0].container.targetImage;
+        Assert.Equal((note, 1f, note, null), (tile.sprite, tile.GetComponent<AspectRatioFitter>().aspectRatio, app.bigPicture.sprite, TileSprite(app.folders[1], 1)));
 
         // Back in a dialogue asking for a picture, with no quit option, skips the choice.
         gm.dialogueManager.StartDialogue(PictureQuestion(false), "Start");
