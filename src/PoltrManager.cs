@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using Sirenix.OdinInspector;
 using System;
@@ -179,7 +180,7 @@ public class PoltrManager : SavableMonobehaviour
     {
         float delay;
         // A delay that does not parse rings at once instead of failing.
-        if (float.TryParse(delayArg, out delay))
+        if (float.TryParse(delayArg.Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out delay))
         {
           StartCoroutine(RingPromptRoutine(delay));
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -148,15 +149,15 @@ namespace ObjectMovement
             // watcher.
             int indexer = 3;
 
-            if (parameters.Length > 2 && float.TryParse(parameters[2], out var result1))
+            if (parameters.Length > 2 && float.TryParse(parameters[2].Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out var result1))
             {
                 baseSpeed = result1;
                 indexer++;
-                if (parameters.Length > 3 && float.TryParse(parameters[3], out var result2))
+                if (parameters.Length > 3 && float.TryParse(parameters[3].Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out var result2))
                 {
                     movementSpeed = result2;
                     indexer++;
-                    if (parameters.Length > 4 && float.TryParse(parameters[4], out var result3))
+                    if (parameters.Length > 4 && float.TryParse(parameters[4].Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out var result3))
                     {
                         indexer++;
                         accelerationSpeed = result3;

@@ -493,6 +493,11 @@ public class ExplorationTests : GameTest
         Assert.True(EngineHost.RunUntil(() => push.IsCompleted, 300));
         Assert.True(Vector3.Distance(Pos(crate.transform), new Vector3(-6, 0, 0)) <= .1f);
         Assert.Equal(IMovable.Direction.left, player.LookDirection);
+        mover.positions["Near"] = new ObjectMover.Position { position = new Vector3(-5, 0, 0) };
+        var slow = mover.MoveTo("Crate, Near, 0.5, 0.5");                     // speeds written with a dot
+        Step(60);
+        Assert.InRange(Pos(crate.transform).x, -5.6f, -5.4f);
+        Assert.True(EngineHost.RunUntil(() => slow.IsCompleted, 100));
 
         mover.LookTo("Bob, right");
         Assert.Equal(1, bob.visual.transform.localScale.x);
