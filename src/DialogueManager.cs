@@ -886,10 +886,10 @@ public partial class DialogueManager : MonoBehaviour
         if (reserveDialogueStarter == null)
             return;
 
-        reserveDialogueStarter.StartDialogue();
-        // Cleared after the start call. Starting is asynchronous, so a reserve set during that
-        // call is wiped here.
+        // Cleared before the start call, so a reserve set while it starts is kept.
+        DialogueStarter dialogueStarter = reserveDialogueStarter;
         reserveDialogueStarter = null;
+        dialogueStarter.StartDialogue();
     }
     #endregion
     #region debug
