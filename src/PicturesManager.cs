@@ -84,6 +84,15 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
     {
         ClearFolders();
 
+        // Names already obtained are refused by AddPictures, so they are put back in the folders
+        // here, as Initialize does.
+        foreach (string pictureName in pictureNames)
+        {
+            if (availablePictures.Values.Contains(pictureName))
+            {
+                InitialAddPicture(pictureName);
+            }
+        }
         AddPictures(pictureNames);
     }
 
@@ -241,7 +250,9 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
             await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
         }
         
-        if (goToLoadingMode)
+        // A call made in loading mode, as while an earlier picture's animation holds it, leaves
+        // the mode to the one that set loading.
+        if (goToLoadingMode && gameModeAtStart != GameManager.GameMode.loading)
         {
             GameManager.Instance.Mode = gameModeAtStart.Value;
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using Sirenix.OdinInspector;
 using System;
@@ -179,7 +180,7 @@ public class PoltrManager : SavableMonobehaviour
     {
         float delay;
         // A delay that does not parse rings at once instead of failing.
-        if (float.TryParse(delayArg, out delay))
+        if (float.TryParse(delayArg.Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out delay))
         {
           StartCoroutine(RingPromptRoutine(delay));
         }
@@ -387,8 +388,8 @@ public class PoltrManager : SavableMonobehaviour
     public void SetFirstSelected()
     {
         
-        // No selection is made while the canvas ignores raycasts.
-        if (canvasGraphicRaycaster.enabled)
+        // No selection is made while the canvas ignores raycasts, or when no menu button is usable.
+        if (canvasGraphicRaycaster.enabled && FirstSelectedButton != null)
         {
             FirstSelectedButton.Select();
         }

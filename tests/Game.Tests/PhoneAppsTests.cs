@@ -380,6 +380,11 @@ public class PhoneAppsTests : GameTest
         Assert.Null(Selected);
         phone.MenuButtonsInterractable = true;
         Assert.Equal(new[] { false, true, true }, b.Select(x => x.interactable));
+        // With every button locked, nothing is focused.
+        gm.saveManager.SetVariable("Poltr.Cards", false);
+        gm.saveManager.SetVariable("Poltr.Spookypedia", false);
+        phone.MenuButtonsInterractable = true;
+        Assert.Null(Selected);
 
         // Opening from an app page does nothing; closing without the game mode works from any page.
         phone.SetMode("cards");
@@ -401,7 +406,8 @@ public class PhoneAppsTests : GameTest
     {
         Sprite portrait = Sprite(10, 20), photoSprite = Sprite(40, 20), letterSprite = Sprite(30, 30);
         var gm = PicturesApp(new[] { Person("Ghost", "Casper", portrait), Person("Stranger", "Nobody") },
-            Picture("Photo", "Old photo", "Evidence", photoSprite), Picture("Letter", "Letter", "Evidence", letterSprite));
+            Picture("Photo", "Old photo", "Evidence", photoSprite), Picture("Letter", "Letter", "Evidence", letterSprite),
+            Picture("Key", "Key", "Evidence", letterSprite), Picture("Ring", "Ring", "Evidence", letterSprite));
         var app = gm.picturesManager;
         var phone = gm.poltrManager;
         gm.charactersManager.charactersMetAndCardDrawn.Add("Ghost", false);
@@ -432,6 +438,11 @@ public class PhoneAppsTests : GameTest
         Step(60);
         Assert.Equal(GameMode.loading, gm.Mode);
         Assert.True(EngineHost.RunUntil(() => gm.Mode == GameMode.phoneMenu, 60));
+        // Two pictures during one animation: the mode comes back when it ends.
+        Assert.True(app.AddPicture("Key", true) && app.AddPicture("Ring", true));
+        Assert.True(EngineHost.RunUntil(() => !app.PictureIsBeingAdded, 120));
+        Step();
+        Assert.Equal(GameMode.phoneMenu, gm.Mode);
 
         // Back goes to the main page; clicking a picture outside a dialogue starts its dialogue.
         Click("PicturesBack");
@@ -460,8 +471,9 @@ public class PhoneAppsTests : GameTest
     [Fact]
     public void Pictures_RefusedAddsFolderDeletionAndSkippedChoice()
     {
-        Sprite photo = Sprite(20, 10), map = Sprite(30, 10);
-        var gm = PicturesApp(new[] { Person("Ghost", "Casper", Sprite(10, 10)) }, Picture("Photo", "Photo", "Evidence", photo), Picture("Map", "Map", "Places", map));
+        Sprite photo = Sprite(20, 10), map = Sprite(30, 10), note = Sprite(10, 10);
+        var gm = PicturesApp(new[] { Person("Ghost", "Casper", Sprite(10, 10)) }, Picture("Photo", "Photo", "Evidence", photo), Picture("Map", "Map", "Places", map),
+            Picture("Note", "Note", "Evidence", note));
         var app = gm.picturesManager;
         gm.charactersManager.charactersMetAndCardDrawn.Add("Ghost", false);
         gm.poltrManager.SetMode("pictures");
@@ -481,6 +493,16 @@ public class PhoneAppsTests : GameTest
         Assert.Equal(photo, app.bigPicture.sprite);
         Assert.True(app.AddPicture("Map", false));
         Assert.Equal(("Places folder", map), (Label(app.folders[1]), TileSprite(app.folders[1], 0)));
+        // Folders made again from names already obtained hold those pictures.
+        app.CreateList(new() { "Map", "Photo" });
+        Assert.Equal(new[] { map, photo }, app.folders.Select(f => TileSprite(f, 0)));
+
+        // Deleting a picture moves the next one (sprite, ratio, highlight) into its tile.
+        Assert.True(app.AddPicture("Note", false));
+        app.folders[1].DeletePicture("Photo");
+        GameSetup.Select("Tile10");
+        var tile = app.folders[1].pictureContainers[0].container.targetImage;
+        Assert.Equal((note, 1f, note, null), (tile.sprite, tile.GetComponent<AspectRatioFitter>().aspectRatio, app.bigPicture.sprite, TileSprite(app.folders[1], 1)));
 
         // Back in a dialogue asking for a picture, with no quit option, skips the choice.
         gm.dialogueManager.StartDialogue(PictureQuestion(false), "Start");
