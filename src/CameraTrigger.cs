@@ -44,15 +44,16 @@ public class CameraTrigger : PlayerTrigger
         get
         {
             Rect ret = new Rect(CameraLimits);
-            ret.center += (Vector2)transform.position;
+            // Set after the size, so the rect is scaled about its centre.
             ret.size *= (Vector2)transform.lossyScale;
+            ret.center = CameraLimits.center + (Vector2)transform.position;
             return ret;
         }
         set
         {
             Rect lossyLimits = value;
-            lossyLimits.center -= (Vector2)transform.position;
             lossyLimits.size /= (Vector2)transform.lossyScale;
+            lossyLimits.center = value.center - (Vector2)transform.position;
 
             CameraLimits = lossyLimits;
         }

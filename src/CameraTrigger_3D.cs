@@ -19,15 +19,16 @@ public class CameraTrigger_3D : PlayerTrigger_3D
         get
         {
             Rect ret = new Rect(cameraLimits);
-            ret.center += (Vector2)transform.position;
+            // Set after the size, so the rect is scaled about its centre.
             ret.size *= (Vector2)transform.lossyScale;
+            ret.center = cameraLimits.center + (Vector2)transform.position;
             return ret;
         }
         set
         {
             Rect lossyLimits = value;
-            lossyLimits.center -= (Vector2)transform.position;
             lossyLimits.size /= (Vector2)transform.lossyScale;
+            lossyLimits.center = value.center - (Vector2)transform.position;
 
             cameraLimits = lossyLimits;
         }

@@ -175,10 +175,10 @@ public class ExplorationTests : GameTest
         var wide = New<CameraTrigger>("Wide");                                     // rect -5..5 doubled about (-20, 0)
         wide.transform.position = new Vector3(-20, 0, 0);
         wide.transform.localScale = new Vector3(2, 2, 1);
-        wide.changeLimits = false;
         wide.zoom = 6;
         Activate(wide);                                                            // the player starts inside
         Assert.Equal(6, cam.orthographicSize);
+        Assert.Equal(new Rect(-28, -8, 16, 16), cm.limits);                        // limits -4..4 doubled about it too
 
         player.transform.position = new Vector3(40, 0, 0);
         var hall = New<CameraTrigger_3D>("Hall");                                  // the player starts inside
