@@ -64,10 +64,9 @@ public class ButtonPlus : Button, IPointerEnterHandler, ISelectionGroupSelectabl
 		// Skipped when already selected, so moving within the button doesn't replay the highlight.
 		if(interactable && EventSystem.current.currentSelectedGameObject != gameObject)
 		{
-			Select();
-			// Called again with the pointer data so the pointer check in OnSelect plays the
+			// Selected with the pointer data, so OnSelect runs once and its pointer check plays the
 			// highlight sound.
-			OnSelect(eventData);
+			EventSystem.current.SetSelectedGameObject(gameObject, eventData);
 		}
 
 	}

@@ -149,6 +149,7 @@ public class UiComponentTests : GameTest
             if (s is TogglePlus tp) (tp.highlightSound, tp.clickSound) = (hl, click);
         }
         a.onHighlight.AddListener(() => highlights++);
+        b.onHighlight.AddListener(() => highlights += 10);
         a.onClick.AddListener(() => clicks++);
         state.onClick.AddListener(s => states.Add(s.State));
         toggle.onHighlight.AddListener(toggleHighlights.Add);
@@ -162,9 +163,10 @@ public class UiComponentTests : GameTest
         Send(b, Ptr(), ExecuteEvents.pointerEnterHandler);
         Assert.Same(b.gameObject, Selected);
         Assert.Equal(new[] { "hl" }, played);
+        Assert.Equal(11, highlights);
         Move(MoveDirection.Left);
         Assert.Same(a.gameObject, Selected);
-        Assert.Equal(2, highlights);
+        Assert.Equal(12, highlights);
         Assert.Equal(2, played.Count);
 
         // Click and submit: onClick with the click sound.
