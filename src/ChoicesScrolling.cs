@@ -72,7 +72,7 @@ public class ChoicesScrolling : MonoBehaviour, IScrollHandler
             // Maps each active panel to a fractional slot in positions. Panels before the focus
             // are squeezed into slots 0 to 1, each focused panel gets a whole slot, and panels
             // past the last inner slot are compressed again after it.
-            float availableSpaceLimit = activePanels.Count - 2 - scrollLevel;
+            float availableSpaceLimit = activePanels.Count - FocusedPannelsCount - scrollLevel;
 
             int focusedCount = FocusedPannelsCount;
             int firstIndexInFocus = activePanels.Count - focusedCount;

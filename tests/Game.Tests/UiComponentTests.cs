@@ -317,18 +317,18 @@ public class UiComponentTests : GameTest
         return wheel;
     }
 
-    /// Dialogue choices: four panels over five positions 100 apart downwards, two in focus.
-    static ChoicesScrolling Choices()
+    /// Dialogue choices: four panels over five positions 100 apart downwards, two in focus (one more of each per focus).
+    static ChoicesScrolling Choices(int focus = 2)
     {
-        var positions = Enumerable.Range(0, 5).Select(k => new ChoicesScrolling.Position
+        var positions = Enumerable.Range(0, focus + 3).Select(k => new ChoicesScrolling.Position
             { bubble = new GameObject().transform, pointer = new GameObject().transform }).ToArray();
-        for (int k = 0; k < 5; k++) positions[k].bubble.position = new Vector3(0, -100 * k);
+        for (int k = 0; k < focus + 3; k++) positions[k].bubble.position = new Vector3(0, -100 * k);
         var choices = UI<ChoicesScrolling>();
         choices.positions = positions;
-        choices.focusedRange = new Vector2Int(1, 3);
-        choices.panels = Enumerable.Range(0, 4).Select(i => new ChoicesScrolling.Panel
+        choices.focusedRange = new Vector2Int(1, 1 + focus);
+        choices.panels = Enumerable.Range(0, focus + 2).Select(i => new ChoicesScrolling.Panel
             { bubble = UI<RectTransform>(choices), pointer = new GameObject().transform }).ToArray();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < focus + 2; i++)
         {
             int k = i;
             choices.panels[i].Button = UI<ButtonPlus>(choices.panels[i].bubble);
@@ -404,6 +404,9 @@ public class UiComponentTests : GameTest
         Assert.True(EngineHost.RunUntil(() => choices.ScrollLevel == 0, 120));
         Assert.Same(choices.panels[1].Button.gameObject, Selected);
         Assert.Equal(1, choices.Selected);
+        // Three in focus: the first panel on the first focused position, the last squeezed below the third.
+        var three = Choices(3);
+        Assert.Equal(new[] { -100f, -200, -300, -400, -450 }, three.panels.Select(p => p.bubble.position.y));
         AssertNoExceptions();
     }
 
