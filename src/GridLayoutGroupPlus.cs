@@ -80,12 +80,11 @@ public class GridLayoutGroupPlus : GridLayoutGroup
 		float referenceSize = 0;
 		if (axis == 0)
 		{
-			// sizeDelta matches the rect size only when the anchors coincide on that axis.
-			referenceSize = rectTransform.sizeDelta.x;
+			referenceSize = rectTransform.rect.size.x;
 		}
 		else
 		{
-			referenceSize = rectTransform.sizeDelta.y;
+			referenceSize = rectTransform.rect.size.y;
 		}
 
 		// we remove the margin

@@ -274,7 +274,13 @@ public class UiComponentTests : GameTest
         curved.onChildrenChange.AddListener(p => reported = p);
         // Cells stretched so that three columns fill 400 wide (padding 10 and 10, spacing 20).
         var grid = Grid(GridLayoutGroup.Constraint.FixedColumnCount, new RectOffset(10, 10, 0, 0), new Vector2(20, 0), out var g);
-        Activate(columns, lines, linesRight, curved, grid);
+        // The same grid stretched across a 400 x 300 parent.
+        var parent = UI<RectTransform>(null, 0, 0, 400, 300);
+        var stretched = Grid(GridLayoutGroup.Constraint.FixedColumnCount, new RectOffset(10, 10, 0, 0), new Vector2(20, 0), out _);
+        stretched.transform.SetParent(parent.transform, false);
+        var rt = (RectTransform)stretched.transform;
+        (rt.anchorMin, rt.anchorMax, rt.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
+        Activate(columns, lines, linesRight, curved, grid, parent, stretched);
         Step(2);
 
         At(c[0], 50, -25); At(c[1], 50, -85); At(c[2], 160, -25); At(c[3], 160, -85); At(c[4], 270, -25);
@@ -290,6 +296,7 @@ public class UiComponentTests : GameTest
         Assert.True(new Vector2(-75 + 200 * 4 / 9f, 100) == reported[0]);
 
         Assert.True(new Vector2(340 / 3f, 40) == grid.cellSize);
+        Assert.Equal(340 / 3f, stretched.cellSize.x, 3);
         At(g[0], 10 + 170 / 3f, -20); At(g[2], 10 + 2 * (340 / 3f + 20) + 170 / 3f, -20); At(g[3], 10 + 170 / 3f, -60);
         Assert.Equal(340 / 3f, g[3].rect.width, 3);
         AssertNoExceptions();
