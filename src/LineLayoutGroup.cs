@@ -83,8 +83,6 @@ public class LineLayoutGroup : LayoutGroup
 			ChildInfo childInfo = childrenInfos[i];
 			childInfo.leftPosition = horizontalOffset;
 
-			// A line is as tall as its tallest child.
-			LastLine.size.y = Mathf.Max(LastLine.size.y, child.rect.size.y);
 			// The width ends at the previous child's right edge, without the spacing after it.
 			LastLine.size.x = horizontalOffset - horizontalSpacing;
 			// A child wraps when its right edge passes maxWidth; the first child never wraps, even
@@ -108,6 +106,8 @@ public class LineLayoutGroup : LayoutGroup
 				horizontalOffset += child.rect.size.x;
 			}
 
+			// A line is as tall as its tallest child, measured once the child's line is known.
+			LastLine.size.y = Mathf.Max(LastLine.size.y, child.rect.size.y);
 			childInfo.lineIndex = lastLineIndex;
 
 			// Add margin
@@ -203,7 +203,7 @@ public class LineLayoutGroup : LayoutGroup
 			position.x += childInfo.leftPosition;
 			position.x += child.rect.size.x * child.pivot.x;
 			// Converts the left edge into the pivot position.
-			position.y -= child.rect.size.y * child.pivot.y;
+			position.y -= child.rect.size.y * (1 - child.pivot.y);
 
 			child.anchoredPosition = position;
 		}

@@ -230,12 +230,12 @@ public class UiComponentTests : GameTest
         return g;
     }
 
-    /// Children 80, 80, 80 and 50 wide, spaced 10, in lines 200 wide, 5 apart.
-    static LineLayoutGroup Lines(LineLayoutGroup.Alignment a, out RectTransform[] l)
+    /// Children 80, 80, 80 and 50 wide (or of the sizes given), spaced 10, in lines 200 wide, 5 apart.
+    static LineLayoutGroup Lines(LineLayoutGroup.Alignment a, out RectTransform[] l, params (float w, float h)[] sizes)
     {
         var g = UI<LineLayoutGroup>(null, 0, 0, 200, 10);
         (g.horizontalSpacing, g.verticalSpacing, g.alignment) = (10, 5, a);
-        l = Children(g, (80, 30), (80, 20), (80, 30), (50, 30));
+        l = Children(g, sizes.Length > 0 ? sizes : new (float, float)[] { (80, 30), (80, 20), (80, 30), (50, 30) });
         foreach (var r in l) r.anchorMin = r.anchorMax = Vector2.up;
         return g;
     }
@@ -268,6 +268,9 @@ public class UiComponentTests : GameTest
         // Wrapped lines: two to a line, the next line 5 lower; right-aligned, each line ends at the right edge.
         var lines = Lines(LineLayoutGroup.Alignment.left, out var l);
         var linesRight = Lines(LineLayoutGroup.Alignment.right, out var lr);
+        // A taller child wraps: the first line keeps its height; a bottom pivot still hangs from the line's top.
+        var linesTall = Lines(LineLayoutGroup.Alignment.left, out var lt, (80, 20), (80, 20), (80, 40), (50, 30));
+        lt[3].pivot = new Vector2(0.5f, 0);
         // A curve: stacked 100-high children pushed right the further they are from the middle.
         var curved = Curved(CurvedVerticalLayoutGroup.ConvexSide.left, out var curve);
         List<Vector2> reported = null;
@@ -280,7 +283,7 @@ public class UiComponentTests : GameTest
         stretched.transform.SetParent(parent.transform, false);
         var rt = (RectTransform)stretched.transform;
         (rt.anchorMin, rt.anchorMax, rt.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
-        Activate(columns, lines, linesRight, curved, grid, parent, stretched);
+        Activate(columns, lines, linesRight, linesTall, curved, grid, parent, stretched);
         Step(2);
 
         At(c[0], 50, -25); At(c[1], 50, -85); At(c[2], 160, -25); At(c[3], 160, -85); At(c[4], 270, -25);
@@ -290,6 +293,8 @@ public class UiComponentTests : GameTest
         At(l[0], 40, -15); At(l[1], 130, -10); At(l[2], 40, -50); At(l[3], 115, -50);
         Assert.Equal(65, lines.preferredHeight);
         At(lr[1], 160, -10); At(lr[3], 175, -50);
+        At(lt[2], 40, -45); At(lt[3], 115, -55);
+        Assert.Equal(65, linesTall.preferredHeight);
 
         At(curve[0], 25 + 200 * 4 / 9f, -50); At(curve[1], 25, -150); At(curve[2], 25 + 200 * 4 / 9f, -250);
         Assert.Equal(100, curve[0].rect.height);
