@@ -235,14 +235,12 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
     }
 
     /// <summary>
-    /// Largest scroll time at which the last option reaches the final pose. For example, with 6
-    /// options, visibleRange (1, 3) and 5 poses: 5 - 1 - 1 = 3. It never goes below 0.
+    /// Largest scroll time, at which the last option reaches the last visible slot. For example,
+    /// with 6 options and visibleRange (1, 3): 5 - 2 = 3. It never goes below 0.
     /// </summary>
     int MaxScrollTime { get {
             int maxScrollTime = activeOptionContainers.Count - 1;
-            maxScrollTime -= visibleRange.x;
-            int setsToMove = (transformDatas.Length - 1) - visibleRange.y;
-            maxScrollTime -= setsToMove;
+            maxScrollTime -= visibleRange.y - visibleRange.x;
             maxScrollTime = Mathf.Max(0, maxScrollTime);
             return maxScrollTime;
         } }

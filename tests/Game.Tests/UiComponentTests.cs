@@ -576,6 +576,12 @@ public class UiComponentTests : GameTest
         data.scrollDelta = new Vector2(0, 80);
         Send(six[0], data, ExecuteEvents.scrollHandler);
         Assert.True(EngineHost.RunUntil(() => wheel.ScrollTime == 0));
+        // With the view off the poses' centre (1 to 2 of 0 to 4), the last option still reaches its last slot.
+        wheel.visibleRange = new Vector2Int(1, 2);
+        data.scrollDelta = new Vector2(0, -80);
+        Send(six[0], data, ExecuteEvents.scrollHandler);
+        Step(300);
+        Assert.Equal(4, wheel.ScrollTime);
 
         // Choices wheeled far down stop at the last level (2 of 4 with 2 in focus); the focus goes to the top one shown.
         var choices = Choices();
