@@ -96,8 +96,8 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
     public ButtonPlus FirstActiveButton => activeOptionContainers.Count > 0 ? activeOptionContainers[0].button : null;
 
     /// <summary>
-    /// Waits until maxDuration has passed and the button is active before selecting it. If the
-    /// button starts inactive, the loop is skipped and it is selected at once.
+    /// Waits until maxDuration has passed and the button is active before selecting it, also when
+    /// the button starts inactive.
     /// </summary>
     public async void SelectFirstActiveButton(float maxDuration)
     {
@@ -106,13 +106,10 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
         float time = 0f;
         ButtonPlus firstActiveButton = FirstActiveButton;
 
-        if (firstActiveButton.isActiveAndEnabled)
+        while(firstActiveButton != null && (!firstActiveButton.isActiveAndEnabled || time <= maxDuration))
         {
-            while(firstActiveButton != null && (!firstActiveButton.isActiveAndEnabled || time <= maxDuration))
-            {
-                await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
-                time += Time.deltaTime;
-            }
+            await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
+            time += Time.deltaTime;
         }
 
         firstActiveButton.Select();

@@ -377,11 +377,14 @@ public class UiComponentTests : GameTest
         Send(b[3], Ptr(0, 20), ExecuteEvents.endDragHandler);
         Assert.True(EngineHost.RunUntil(() => wheel.ScrollTime == 3));
         Assert.Equal(250, b[2].transform.position.y, 3);
-        // Shown again, it starts over from the top.
+        // Shown again, it starts over from the top; asked while hidden, it selects its first option once shown.
         wheel.gameObject.SetActive(false);
+        int firstHighlights = 0;
+        b[0].onHighlight.AddListener(() => firstHighlights++);
+        wheel.SelectFirstActiveButton(0);
         wheel.gameObject.SetActive(true);
-        b[0].Select();
         Step(3);
+        Assert.Equal(1, firstHighlights);
         Assert.Equal(0, wheel.ScrollTime);
         Assert.Equal(125, b[0].transform.position.y, 3);
 
