@@ -86,8 +86,9 @@ public class StateButton : Selectable, IPointerClickHandler, ISubmitHandler, ISe
   {
     base.Start();
 
-    // Assigned directly, so neither the animator nor onClick is updated here.
+    // Assigned directly, so onClick is not raised; the animator is shown the start state.
     state = startState;
+    DoIntStateTransition();
   }
 
   protected override void OnEnable()

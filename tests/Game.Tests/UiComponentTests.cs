@@ -655,6 +655,7 @@ public class UiComponentTests : GameTest
         Activate(button);
         Step();
         Assert.Equal(1, button.State);
+        Assert.Equal(1, animator.GetInteger("State"));
 
         // Set out of range: clamped, shown, told once; wrapped after the last; quiet from code; pulled in when fewer states.
         button.State = 7;
