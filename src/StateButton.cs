@@ -127,11 +127,12 @@ public class StateButton : Selectable, IPointerClickHandler, ISubmitHandler, ISe
 
   public override void OnPointerEnter(PointerEventData eventData)
   {
-    // Select() may already raise OnSelect with plain event data, which plays no sound. The
-    // explicit call passes the pointer event so the highlight sound plays, and onHighlight can
-    // fire twice per hover.
-    Select();
-    OnSelect(eventData);
+    // Selects with the pointer event, so OnSelect runs once and the highlight sound plays; an
+    // already selected button gets the pointer event directly.
+    if (EventSystem.current.currentSelectedGameObject != gameObject)
+      EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+    else
+      OnSelect(eventData);
   }
   public void OnSubmit(BaseEventData eventData)
   {
