@@ -118,8 +118,8 @@ public class ColumnLayoutGroup : LayoutGroup
 				columnsLeftEnd = padding.left;
 				break;
 			case Alignment.Center:
-				columnsLeftEnd = padding.left - padding.right;
-				// Center shifts the block by half the free width, corrected by the padding
+				columnsLeftEnd = (padding.left - padding.right) / 2f;
+				// Center shifts the block by half the free width, corrected by half the padding
 				// difference.
 				columnsLeftEnd += (rectTransform.rect.width - totalWidth) / 2f;
 				break;

@@ -349,7 +349,7 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
             activeOptionContainers[i].time = evaluation;
 
             activeOptionContainers[i].button.transform.position = EvaluateWorldPosition(transformData);
-            activeOptionContainers[i].button.transform.rotation = transformData.rotation;
+            activeOptionContainers[i].button.transform.rotation = transformData.rotation.normalized;
             activeOptionContainers[i].button.transform.localScale = transformData.scale;
         }
 
