@@ -55,12 +55,15 @@ public class ValidationBox : MonoBehaviour
     public void OnYes()
     {
         animator.SetBool(openParameter, false);
+        // Taken and cleared before the callback, so a box that the callback opens with Set keeps
+        // its own selections.
+        Selectable toSelect = toSelectOnYes;
+        toSelectOnYes = null;
+        toSelectOnNo = null;
         onYes?.Invoke();
         // The callback runs before the follow-up selection, so an explicit toSelectOnYes wins over
         // any selection it makes.
-        toSelectOnYes?.Select();
-        toSelectOnYes = null;
-        toSelectOnNo = null;
+        toSelect?.Select();
     }
     public async void OnNo()
     {
