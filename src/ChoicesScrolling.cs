@@ -82,7 +82,7 @@ public class ChoicesScrolling : MonoBehaviour, IScrollHandler
                 float currentIndex = i + availableSpaceLimit; // index of the current panel
 
                 // Calculates the positions & panels
-                if (currentIndex <= firstIndexInFocus)
+                if (currentIndex < firstIndexInFocus)
                     currentIndex /= firstIndexInFocus; // index on the same scale (relative)
                 else
                     currentIndex -= firstIndexInFocus - 1;

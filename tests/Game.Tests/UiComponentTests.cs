@@ -593,6 +593,13 @@ public class UiComponentTests : GameTest
         Assert.Equal(2, choices.ScrollLevel);
         Assert.Equal(2, choices.Selected);
         Assert.Same(choices.panels[2].Button.gameObject, Selected);
+        // Shown again with as many choices as focused positions: both on them.
+        choices.gameObject.SetActive(false);
+        choices.panels[2].bubble.gameObject.SetActive(false);
+        choices.panels[3].bubble.gameObject.SetActive(false);
+        choices.gameObject.SetActive(true);
+        Step();
+        Assert.Equal(new[] { -100f, -200 }, choices.panels.Take(2).Select(p => p.bubble.position.y));
 
         // An entry above the viewport brings the content down (no margin); one inside moves nothing.
         var view = UI<ScrollRect>(null, 0, 0, 100, 100);
