@@ -96,8 +96,8 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
     public ButtonPlus FirstActiveButton => activeOptionContainers.Count > 0 ? activeOptionContainers[0].button : null;
 
     /// <summary>
-    /// Waits until maxDuration has passed and the button is active before selecting it. If the
-    /// button starts inactive, the loop is skipped and it is selected at once.
+    /// Waits until maxDuration has passed and the button is active before selecting it, also when
+    /// the button starts inactive.
     /// </summary>
     public async void SelectFirstActiveButton(float maxDuration)
     {
@@ -106,13 +106,10 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
         float time = 0f;
         ButtonPlus firstActiveButton = FirstActiveButton;
 
-        if (firstActiveButton.isActiveAndEnabled)
+        while(firstActiveButton != null && (!firstActiveButton.isActiveAndEnabled || time <= maxDuration))
         {
-            while(firstActiveButton != null && (!firstActiveButton.isActiveAndEnabled || time <= maxDuration))
-            {
-                await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
-                time += Time.deltaTime;
-            }
+            await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
+            time += Time.deltaTime;
         }
 
         firstActiveButton.Select();
@@ -235,14 +232,12 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
     }
 
     /// <summary>
-    /// Largest scroll time at which the last option reaches the final pose. For example, with 6
-    /// options, visibleRange (1, 3) and 5 poses: 5 - 1 - 1 = 3. It never goes below 0.
+    /// Largest scroll time, at which the last option reaches the last visible slot. For example,
+    /// with 6 options and visibleRange (1, 3): 5 - 2 = 3. It never goes below 0.
     /// </summary>
     int MaxScrollTime { get {
             int maxScrollTime = activeOptionContainers.Count - 1;
-            maxScrollTime -= visibleRange.x;
-            int setsToMove = (transformDatas.Length - 1) - visibleRange.y;
-            maxScrollTime -= setsToMove;
+            maxScrollTime -= visibleRange.y - visibleRange.x;
             maxScrollTime = Mathf.Max(0, maxScrollTime);
             return maxScrollTime;
         } }
@@ -354,7 +349,7 @@ public class ScrollToPosition : MonoBehaviour, IScrollHandler, IBeginDragHandler
             activeOptionContainers[i].time = evaluation;
 
             activeOptionContainers[i].button.transform.position = EvaluateWorldPosition(transformData);
-            activeOptionContainers[i].button.transform.rotation = transformData.rotation;
+            activeOptionContainers[i].button.transform.rotation = transformData.rotation.normalized;
             activeOptionContainers[i].button.transform.localScale = transformData.scale;
         }
 

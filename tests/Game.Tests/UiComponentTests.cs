@@ -150,6 +150,7 @@ public class UiComponentTests : GameTest
             if (s is TogglePlus tp) (tp.highlightSound, tp.clickSound) = (hl, click);
         }
         a.onHighlight.AddListener(() => highlights++);
+        b.onHighlight.AddListener(() => highlights += 10);
         a.onClick.AddListener(() => clicks++);
         state.onClick.AddListener(s => states.Add(s.State));
         toggle.onHighlight.AddListener(toggleHighlights.Add);
@@ -163,9 +164,10 @@ public class UiComponentTests : GameTest
         Send(b, Ptr(), ExecuteEvents.pointerEnterHandler);
         Assert.Same(b.gameObject, Selected);
         Assert.Equal(new[] { "hl" }, played);
+        Assert.Equal(11, highlights);
         Move(MoveDirection.Left);
         Assert.Same(a.gameObject, Selected);
-        Assert.Equal(2, highlights);
+        Assert.Equal(12, highlights);
         Assert.Equal(2, played.Count);
 
         // Click and submit: onClick with the click sound.
@@ -229,12 +231,12 @@ public class UiComponentTests : GameTest
         return g;
     }
 
-    /// Children 80, 80, 80 and 50 wide, spaced 10, in lines 200 wide, 5 apart.
-    static LineLayoutGroup Lines(LineLayoutGroup.Alignment a, out RectTransform[] l)
+    /// Children 80, 80, 80 and 50 wide (or of the sizes given), spaced 10, in lines 200 wide, 5 apart.
+    static LineLayoutGroup Lines(LineLayoutGroup.Alignment a, out RectTransform[] l, params (float w, float h)[] sizes)
     {
         var g = UI<LineLayoutGroup>(null, 0, 0, 200, 10);
         (g.horizontalSpacing, g.verticalSpacing, g.alignment) = (10, 5, a);
-        l = Children(g, (80, 30), (80, 20), (80, 30), (50, 30));
+        l = Children(g, sizes.Length > 0 ? sizes : new (float, float)[] { (80, 30), (80, 20), (80, 30), (50, 30) });
         foreach (var r in l) r.anchorMin = r.anchorMax = Vector2.up;
         return g;
     }
@@ -267,13 +269,22 @@ public class UiComponentTests : GameTest
         // Wrapped lines: two to a line, the next line 5 lower; right-aligned, each line ends at the right edge.
         var lines = Lines(LineLayoutGroup.Alignment.left, out var l);
         var linesRight = Lines(LineLayoutGroup.Alignment.right, out var lr);
+        // A taller child wraps: the first line keeps its height; a bottom pivot still hangs from the line's top.
+        var linesTall = Lines(LineLayoutGroup.Alignment.left, out var lt, (80, 20), (80, 20), (80, 40), (50, 30));
+        lt[3].pivot = new Vector2(0.5f, 0);
         // A curve: stacked 100-high children pushed right the further they are from the middle.
         var curved = Curved(CurvedVerticalLayoutGroup.ConvexSide.left, out var curve);
         List<Vector2> reported = null;
         curved.onChildrenChange.AddListener(p => reported = p);
         // Cells stretched so that three columns fill 400 wide (padding 10 and 10, spacing 20).
         var grid = Grid(GridLayoutGroup.Constraint.FixedColumnCount, new RectOffset(10, 10, 0, 0), new Vector2(20, 0), out var g);
-        Activate(columns, lines, linesRight, curved, grid);
+        // The same grid stretched across a 400 x 300 parent.
+        var parent = UI<RectTransform>(null, 0, 0, 400, 300);
+        var stretched = Grid(GridLayoutGroup.Constraint.FixedColumnCount, new RectOffset(10, 10, 0, 0), new Vector2(20, 0), out _);
+        stretched.transform.SetParent(parent.transform, false);
+        var rt = (RectTransform)stretched.transform;
+        (rt.anchorMin, rt.anchorMax, rt.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
+        Activate(columns, lines, linesRight, linesTall, curved, grid, parent, stretched);
         Step(2);
 
         At(c[0], 50, -25); At(c[1], 50, -85); At(c[2], 160, -25); At(c[3], 160, -85); At(c[4], 270, -25);
@@ -283,12 +294,15 @@ public class UiComponentTests : GameTest
         At(l[0], 40, -15); At(l[1], 130, -10); At(l[2], 40, -50); At(l[3], 115, -50);
         Assert.Equal(65, lines.preferredHeight);
         At(lr[1], 160, -10); At(lr[3], 175, -50);
+        At(lt[2], 40, -45); At(lt[3], 115, -55);
+        Assert.Equal(65, linesTall.preferredHeight);
 
         At(curve[0], 25 + 200 * 4 / 9f, -50); At(curve[1], 25, -150); At(curve[2], 25 + 200 * 4 / 9f, -250);
         Assert.Equal(100, curve[0].rect.height);
         Assert.True(new Vector2(-75 + 200 * 4 / 9f, 100) == reported[0]);
 
         Assert.True(new Vector2(340 / 3f, 40) == grid.cellSize);
+        Assert.Equal(340 / 3f, stretched.cellSize.x, 3);
         At(g[0], 10 + 170 / 3f, -20); At(g[2], 10 + 2 * (340 / 3f + 20) + 170 / 3f, -20); At(g[3], 10 + 170 / 3f, -60);
         Assert.Equal(340 / 3f, g[3].rect.width, 3);
         AssertNoExceptions();
@@ -316,18 +330,18 @@ public class UiComponentTests : GameTest
         return wheel;
     }
 
-    /// Dialogue choices: four panels over five positions 100 apart downwards, two in focus.
-    static ChoicesScrolling Choices()
+    /// Dialogue choices: four panels over five positions 100 apart downwards, two in focus (one more of each per focus).
+    static ChoicesScrolling Choices(int focus = 2)
     {
-        var positions = Enumerable.Range(0, 5).Select(k => new ChoicesScrolling.Position
+        var positions = Enumerable.Range(0, focus + 3).Select(k => new ChoicesScrolling.Position
             { bubble = new GameObject().transform, pointer = new GameObject().transform }).ToArray();
-        for (int k = 0; k < 5; k++) positions[k].bubble.position = new Vector3(0, -100 * k);
+        for (int k = 0; k < focus + 3; k++) positions[k].bubble.position = new Vector3(0, -100 * k);
         var choices = UI<ChoicesScrolling>();
         choices.positions = positions;
-        choices.focusedRange = new Vector2Int(1, 3);
-        choices.panels = Enumerable.Range(0, 4).Select(i => new ChoicesScrolling.Panel
+        choices.focusedRange = new Vector2Int(1, 1 + focus);
+        choices.panels = Enumerable.Range(0, focus + 2).Select(i => new ChoicesScrolling.Panel
             { bubble = UI<RectTransform>(choices), pointer = new GameObject().transform }).ToArray();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < focus + 2; i++)
         {
             int k = i;
             choices.panels[i].Button = UI<ButtonPlus>(choices.panels[i].bubble);
@@ -364,11 +378,14 @@ public class UiComponentTests : GameTest
         Send(b[3], Ptr(0, 20), ExecuteEvents.endDragHandler);
         Assert.True(EngineHost.RunUntil(() => wheel.ScrollTime == 3));
         Assert.Equal(250, b[2].transform.position.y, 3);
-        // Shown again, it starts over from the top.
+        // Shown again, it starts over from the top; asked while hidden, it selects its first option once shown.
         wheel.gameObject.SetActive(false);
+        int firstHighlights = 0;
+        b[0].onHighlight.AddListener(() => firstHighlights++);
+        wheel.SelectFirstActiveButton(0);
         wheel.gameObject.SetActive(true);
-        b[0].Select();
         Step(3);
+        Assert.Equal(1, firstHighlights);
         Assert.Equal(0, wheel.ScrollTime);
         Assert.Equal(125, b[0].transform.position.y, 3);
 
@@ -403,6 +420,9 @@ public class UiComponentTests : GameTest
         Assert.True(EngineHost.RunUntil(() => choices.ScrollLevel == 0, 120));
         Assert.Same(choices.panels[1].Button.gameObject, Selected);
         Assert.Equal(1, choices.Selected);
+        // Three in focus: the first panel on the first focused position, the last squeezed below the third.
+        var three = Choices(3);
+        Assert.Equal(new[] { -100f, -200, -300, -400, -450 }, three.panels.Select(p => p.bubble.position.y));
         AssertNoExceptions();
     }
 
@@ -567,6 +587,12 @@ public class UiComponentTests : GameTest
         data.scrollDelta = new Vector2(0, 80);
         Send(six[0], data, ExecuteEvents.scrollHandler);
         Assert.True(EngineHost.RunUntil(() => wheel.ScrollTime == 0));
+        // With the view off the poses' centre (1 to 2 of 0 to 4), the last option still reaches its last slot.
+        wheel.visibleRange = new Vector2Int(1, 2);
+        data.scrollDelta = new Vector2(0, -80);
+        Send(six[0], data, ExecuteEvents.scrollHandler);
+        Step(300);
+        Assert.Equal(4, wheel.ScrollTime);
 
         // Choices wheeled far down stop at the last level (2 of 4 with 2 in focus); the focus goes to the top one shown.
         var choices = Choices();
@@ -575,6 +601,13 @@ public class UiComponentTests : GameTest
         Assert.Equal(2, choices.ScrollLevel);
         Assert.Equal(2, choices.Selected);
         Assert.Same(choices.panels[2].Button.gameObject, Selected);
+        // Shown again with as many choices as focused positions: both on them.
+        choices.gameObject.SetActive(false);
+        choices.panels[2].bubble.gameObject.SetActive(false);
+        choices.panels[3].bubble.gameObject.SetActive(false);
+        choices.gameObject.SetActive(true);
+        Step();
+        Assert.Equal(new[] { -100f, -200 }, choices.panels.Take(2).Select(p => p.bubble.position.y));
 
         // An entry above the viewport brings the content down (no margin); one inside moves nothing.
         var view = UI<ScrollRect>(null, 0, 0, 100, 100);
@@ -637,6 +670,7 @@ public class UiComponentTests : GameTest
         Activate(button);
         Step();
         Assert.Equal(1, button.State);
+        Assert.Equal(1, animator.GetInteger("State"));
 
         // Set out of range: clamped, shown, told once; wrapped after the last; quiet from code; pulled in when fewer states.
         button.State = 7;
