@@ -72,10 +72,12 @@ public class ValidationBox : MonoBehaviour
         // not handled twice.
         await UniTask.WaitForSeconds(0.1f);
         await UniTask.WaitForEndOfFrame();
-        onNo?.Invoke();
-        toSelectOnNo?.Select();
+        // Taken and cleared before the callback, as in OnYes.
+        Selectable toSelect = toSelectOnNo;
         toSelectOnYes = null;
         toSelectOnNo = null;
+        onNo?.Invoke();
+        toSelect?.Select();
     }
     public void OnNo(InputAction.CallbackContext context)
     {
