@@ -18,8 +18,8 @@ public class CharacterListDisplayer : PictureListDisplayerBase<CharacterSelector
     /// Returns false when no button has that name, letting callers fall back to another choice.
     /// </summary>
     public bool SelectCharacterButton(string name) {
-        if(pictureContainers.ContainsName(name,out var temp)) {
-            temp.container.Select();
+        if(pictureContainers.ContainsName(name,out var pictureContainer)) {
+            pictureContainer.container.Select();
             return true;
         }
         Debug.Log("Character not found");

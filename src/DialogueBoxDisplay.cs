@@ -123,14 +123,14 @@ public class DialogueBoxDisplay : MonoBehaviour
 
     private int GetCharacterSpeed(char character, out string soundName)
     {
-        SpecialCharacter simpledata=Array.Find(specialCharacters, element => element.name == character);
+        SpecialCharacter specialCharacter=Array.Find(specialCharacters, element => element.name == character);
         soundName = defaultCharacterSoundGroup;
-        if (simpledata!=null)
+        if (specialCharacter!=null)
         {
-            if (simpledata.differentSound)
-                soundName = simpledata.sound;
+            if (specialCharacter.differentSound)
+                soundName = specialCharacter.sound;
             // The multiplier scales the per-character delay, so values below 1 type faster.
-            return Mathf.RoundToInt(textSpeed * simpledata.speedMultiplier);
+            return Mathf.RoundToInt(textSpeed * specialCharacter.speedMultiplier);
         }
         return textSpeed;
     }

@@ -212,14 +212,14 @@ public class DialogueBranchInfo
         
         // The saved form is "_alreadySeen<seen>_visited<visited>"; for example
         // "_alreadySeen|0|2|_visited|2|" gives seen "|0|2|" and visited "|2|".
-        var regex        = new Regex(@"(?:_alreadySeen)(.*)(?:_visited)");
-        var matchResult1 = regex.Match(savedInvestigationVariable);
+        var alreadySeenRegex = new Regex(@"(?:_alreadySeen)(.*)(?:_visited)");
+        var alreadySeenMatch = alreadySeenRegex.Match(savedInvestigationVariable);
         // If the saved text has no match, Groups[1].Value is an empty string rather than null.
-        alreadySeenChoices = matchResult1.Groups[1].Value;
+        alreadySeenChoices = alreadySeenMatch.Groups[1].Value;
         
-        var regex2       = new Regex(@"(?:_visited)(.*)$");
-        var matchResult2 = regex2.Match(savedInvestigationVariable);
-        visitedChoices = matchResult2.Groups[1].Value;
+        var visitedRegex     = new Regex(@"(?:_visited)(.*)$");
+        var visitedMatch     = visitedRegex.Match(savedInvestigationVariable);
+        visitedChoices = visitedMatch.Groups[1].Value;
         
         investigationIndexes = new List<int>();
         var result = GetValidChoices(sourceInvestigationList, index =>

@@ -843,10 +843,10 @@ public partial class DialogueManager : MonoBehaviour
 
         // Actions run in the order added, so the caller's end action, which may change the game
         // mode, runs before commands deferred by the dialogue.
-        foreach (var letter in endDialogueActions)
+        foreach (var endDialogueAction in endDialogueActions)
         {
-            letter.action.Invoke();
-            if (letter.waitForActionToEnd)
+            endDialogueAction.action.Invoke();
+            if (endDialogueAction.waitForActionToEnd)
             {
                 while (!proceed)
                     await UniTask.Yield(PlayerLoopTiming.LastPostLateUpdate);
