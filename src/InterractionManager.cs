@@ -185,7 +185,7 @@ public class InterractionManager : MonoBehaviour
         if (Gate != null)
         {
             PromptState = 1;
-            interractPrompt.transform.position = (Vector2)Gate.WorldPromptPosition;
+            interractPrompt.transform.position = Gate.WorldPromptPosition;
             // Deselect is only sent when the target object changes, not every frame.
             if (previousInterraction != Gate.gameObject)
             {
