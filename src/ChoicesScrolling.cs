@@ -74,8 +74,7 @@ public class ChoicesScrolling : MonoBehaviour, IScrollHandler
             // past the last inner slot are compressed again after it.
             float availableSpaceLimit = activePanels.Count - FocusedPannelsCount - scrollLevel;
 
-            int focusedCount = FocusedPannelsCount;
-            int firstIndexInFocus = activePanels.Count - focusedCount;
+            int firstIndexInFocus = activePanels.Count - FocusedPannelsCount;
 
             for (int i = 0; i < activePanels.Count; i++)
             {

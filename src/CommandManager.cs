@@ -18,8 +18,7 @@ public class TaskEvent
         List<Task> tasks = new List<Task>();
         foreach (var f in functions)
         {
-            Task task = f.Invoke();
-            tasks.Add(task);
+            tasks.Add(f.Invoke());
         }
         // Awaited in list order; a faulted task rethrows here and the tasks after it are not
         // awaited.
@@ -40,8 +39,7 @@ public class TaskEvent<T>
         List<Task> tasks = new List<Task>();
         foreach (var f in functions)
         {
-            Task task = f.Invoke(argument);
-            tasks.Add(task);
+            tasks.Add(f.Invoke(argument));
         }
         foreach (var task in tasks)
         {

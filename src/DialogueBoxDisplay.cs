@@ -154,8 +154,7 @@ public class DialogueBoxDisplay : MonoBehaviour
             Debug.LogError("Can't Proceed with null dialogueManager");
             return;
         }
-        UnityAction onFinish = new UnityAction(dialogueManager.Proceed);
-        ShowText(text, onFinish); // We show the text in the Dialogue Box, the Proceed method is called when it is finished
+        ShowText(text, dialogueManager.Proceed); // We show the text in the Dialogue Box, the Proceed method is called when it is finished
     }
 
     #region  Other methods

@@ -29,8 +29,7 @@ public class DialogueChoice : ScriptableObject, ICopyable<DialogueChoice>
     public string LocalizedChoiceLine(LocalizedStringTable stringTable)
     {
         // ID is the table key and choiceLine is the fallback text passed with it.
-        var localizedChoiceLine = stringTable.GetString(ID, choiceLine);
-        return localizedChoiceLine;
+        return stringTable.GetString(ID, choiceLine);
     }
 
     /// <summary>

@@ -222,11 +222,10 @@ public class DialogueBranchInfo
         visitedChoices = visitedMatch.Groups[1].Value;
         
         investigationIndexes = new List<int>();
-        var result = GetValidChoices(sourceInvestigationList, index =>
+        return GetValidChoices(sourceInvestigationList, index =>
         {
             investigationIndexes.Add(index);
         });
-        return result;
     }
 
     /// <summary>
