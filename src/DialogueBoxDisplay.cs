@@ -123,14 +123,14 @@ public class DialogueBoxDisplay : MonoBehaviour
 
     private int GetCharacterSpeed(char character, out string soundName)
     {
-        SpecialCharacter simpledata=Array.Find(specialCharacters, element => element.name == character);
+        SpecialCharacter specialCharacter=Array.Find(specialCharacters, element => element.name == character);
         soundName = defaultCharacterSoundGroup;
-        if (simpledata!=null)
+        if (specialCharacter!=null)
         {
-            if (simpledata.differentSound)
-                soundName = simpledata.sound;
+            if (specialCharacter.differentSound)
+                soundName = specialCharacter.sound;
             // The multiplier scales the per-character delay, so values below 1 type faster.
-            return Mathf.RoundToInt(textSpeed * simpledata.speedMultiplier);
+            return Mathf.RoundToInt(textSpeed * specialCharacter.speedMultiplier);
         }
         return textSpeed;
     }
@@ -154,8 +154,7 @@ public class DialogueBoxDisplay : MonoBehaviour
             Debug.LogError("Can't Proceed with null dialogueManager");
             return;
         }
-        UnityAction onFinish = new UnityAction(dialogueManager.Proceed);
-        ShowText(text, onFinish); // We show the text in the Dialogue Box, the Proceed method is called when it is finished
+        ShowText(text, dialogueManager.Proceed); // We show the text in the Dialogue Box, the Proceed method is called when it is finished
     }
 
     #region  Other methods
