@@ -151,11 +151,11 @@ public class CardsAppManager : SaveSystem.SavableMonobehaviour
         UnityEvent highlightEvent = new UnityEvent();
         highlightEvent.AddListener(()=>{HighlightCharacter(name);});
 
-        bool boolo = GameManager.Instance.charactersManager.CharacterCardsKnown(name);
+        bool cardsKnown = GameManager.Instance.charactersManager.CharacterCardsKnown(name);
         
         // Small card icons come from each preference type, and are shown only when the cards are
         // known.
-        CharacterDisplayInfo returned = new CharacterDisplayInfo(toSet.name , toSet.picture , clickEvent , highlightEvent , cards[toSet.dialoguePrefrenceA.type].icon , cards[toSet.dialoguePrefrenceB.type].icon , cards[toSet.dialoguePrefrenceC.type].icon , boolo);
+        CharacterDisplayInfo returned = new CharacterDisplayInfo(toSet.name , toSet.picture , clickEvent , highlightEvent , cards[toSet.dialoguePrefrenceA.type].icon , cards[toSet.dialoguePrefrenceB.type].icon , cards[toSet.dialoguePrefrenceC.type].icon , cardsKnown);
         return returned;
     }
     public List<CharacterDisplayInfo> CharacterChoices(List<string> names) {

@@ -371,11 +371,11 @@ public class PoltrManager : SavableMonobehaviour
 
     public void ActivateMenuButton(string buttonName)
     {
-        string theName = buttonName.ToLower();
+        string lowerName = buttonName.ToLower();
         foreach (var button in menuButtons)
         {
             // The name match ignores case.
-            if (button.button.name.ToLower() == theName)
+            if (button.button.name.ToLower() == lowerName)
             {
                 button.interactable.Value = true;
                 button.UpdateInteractable(this, enablingParameter);

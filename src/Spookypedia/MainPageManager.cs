@@ -313,7 +313,7 @@ namespace Spookypedia {
             poltergeists.articles = new();
 
             int previousPadding = 0;
-            HorizontalLayoutGroup previousTransform = null;
+            HorizontalLayoutGroup previousLayoutGroup = null;
 
             for(int i = 0; i < spookypediaArticlesNew.Count; i++) {
                 var article = spookypediaArticlesNew[i];
@@ -336,27 +336,27 @@ namespace Spookypedia {
                             currentPadding--;
                         }
 
-                        var currentTransform = button.transform.parent.GetComponent<HorizontalLayoutGroup>();
-                        if(currentTransform) {
+                        var currentLayoutGroup = button.transform.parent.GetComponent<HorizontalLayoutGroup>();
+                        if(currentLayoutGroup) {
                             // Each indent level shifts the row 50 pixels to the right.
-                            currentTransform.padding.left = currentPadding * 50;
+                            currentLayoutGroup.padding.left = currentPadding * 50;
                         }
 
-                        if(previousTransform) {
+                        if(previousLayoutGroup) {
                             // Adds a 25-pixel gap below the previous row when indentation deepens,
                             // from the third article on, so a new group is set apart from what
                             // came before it.
-                            if(category.articles.Count > 2 && previousTransform && currentPadding > previousPadding) {
-                                previousTransform.padding.top = 25;
+                            if(category.articles.Count > 2 && previousLayoutGroup && currentPadding > previousPadding) {
+                                previousLayoutGroup.padding.top = 25;
                             }
                             else {
-                                previousTransform.padding.top = 0;
+                                previousLayoutGroup.padding.top = 0;
                             }
                         }
 
 
 
-                        previousTransform = currentTransform;
+                        previousLayoutGroup = currentLayoutGroup;
                         previousPadding = currentPadding;
                     }
                 }
