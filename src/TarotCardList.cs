@@ -19,7 +19,7 @@ public class TarotCardList : ScriptableObject
     /// <summary>
     /// Looks up the card whose tag matches the given preference type.
     /// </summary>
-    public TarotCard this[Character.DialoguePreference.Type dialoguePreference] => cards.GetItemFromTag(dialoguePreference) as TarotCard;
+    public TarotCard this[Character.DialoguePreference.Type dialoguePreference] => cards.GetItemFromTag(dialoguePreference);
 
     public TarotCard GetTarrotCard(Character.DialoguePreference.Type type) {
         return this[type];
