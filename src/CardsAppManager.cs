@@ -155,8 +155,7 @@ public class CardsAppManager : SaveSystem.SavableMonobehaviour
         
         // Small card icons come from each preference type, and are shown only when the cards are
         // known.
-        CharacterDisplayInfo returned = new CharacterDisplayInfo(toSet.name , toSet.picture , clickEvent , highlightEvent , cards[toSet.dialoguePrefrenceA.type].icon , cards[toSet.dialoguePrefrenceB.type].icon , cards[toSet.dialoguePrefrenceC.type].icon , cardsKnown);
-        return returned;
+        return new CharacterDisplayInfo(toSet.name , toSet.picture , clickEvent , highlightEvent , cards[toSet.dialoguePrefrenceA.type].icon , cards[toSet.dialoguePrefrenceB.type].icon , cards[toSet.dialoguePrefrenceC.type].icon , cardsKnown);
     }
     public List<CharacterDisplayInfo> CharacterChoices(List<string> names) {
         List<CharacterDisplayInfo> returned = new List<CharacterDisplayInfo>();

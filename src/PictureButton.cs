@@ -15,8 +15,7 @@ public class PictureButton : CustomButton
             display.sprite = picture.sprite;
             // texelSize is 1 / size, so y over x equals width over height. For example, 512×256
             // gives (1/256)/(1/512) = 2.
-            float ratio = picture.sprite.texture.texelSize.y / picture.sprite.texture.texelSize.x;
-            aspectRatioFitter.aspectRatio = ratio;
+            aspectRatioFitter.aspectRatio = picture.sprite.texture.texelSize.y / picture.sprite.texture.texelSize.x;
         }
         else
         {

@@ -213,9 +213,7 @@ public class PicturesManager : SaveSystem.SavableMonobehaviour
             UnityEvent hoverEvent = new Button.ButtonClickedEvent();
             hoverEvent.AddListener(()=> DisplayBigPicture(picture.name) );
 
-			PictureDisplayInfo pictureObject = new PictureDisplayInfo(picture.Name, picture.GetSprite, clickEvent, hoverEvent);
-
-			folder.AddPicture(pictureObject);
+			folder.AddPicture(new PictureDisplayInfo(picture.Name, picture.GetSprite, clickEvent, hoverEvent));
 		}
 	}
 
