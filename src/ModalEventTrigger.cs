@@ -27,7 +27,7 @@ public class ModalEventTrigger : EventTrigger
     void OnGameModeChange() {
         // HasFlag checks whether the current mode's single bit is set in the configured mask. For
         // example, a mask of dialogue|menu (6) matches menu (4) but not exploration (1).
-        if (((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             // This fires on every mode change that lands inside the mask, not only when the mode
             // first enters it. Moving from dialogue to menu with a dialogue|menu mask invokes the
             // event again.
@@ -46,119 +46,119 @@ public class ModalEventTrigger : EventTrigger
         // Every override below repeats this same two-mask gate. The input device is checked as
         // well as the mode, so a handler that is active for mouse can be ignored while a gamepad
         // is the current device.
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnBeginDrag(data);
         }
     }
 
     public override void OnCancel(BaseEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnCancel(data);
         }
     }
 
     public override void OnDeselect(BaseEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnDeselect(data);
         }
     }
 
     public override void OnDrag(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnDrag(data);
         }
     }
 
     public override void OnDrop(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnDrop(data);
         }
     }
 
     public override void OnEndDrag(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnEndDrag(data);
         }
     }
 
     public override void OnInitializePotentialDrag(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnInitializePotentialDrag(data);
         }
     }
 
     public override void OnMove(AxisEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnMove(data);
         }
     }
 
     public override void OnPointerClick(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnPointerClick(data);
         }
     }
 
     public override void OnPointerDown(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnPointerDown(data);
         }
     }
 
     public override void OnPointerEnter(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnPointerEnter(data);
         }
     }
 
     public override void OnPointerExit(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnPointerExit(data);
         }
     }
 
     public override void OnPointerUp(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnPointerUp(data);
         }
     }
 
     public override void OnScroll(PointerEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnScroll(data);
         }
     }
 
     public override void OnSelect(BaseEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnSelect(data);
         }
     }
 
     public override void OnSubmit(BaseEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnSubmit(data);
         }
     }
 
     public override void OnUpdateSelected(BaseEventData data)
     {
-        if (((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask) && ((GameModeMask)gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+        if (inputType.HasFlag(GameManager.Instance.InputTypeMask) && gameMode.HasFlag(GameManager.Instance.ModeMask)) {
             base.OnUpdateSelected(data);
         }
     }

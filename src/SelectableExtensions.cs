@@ -29,9 +29,9 @@ public static class SelectableExtensions
     /// </summary>
     public static T SelectFirstActive<T>(this IEnumerable<T> selectables) where T : Selectable
     {
-        var selected = selectables.GetFirstActive() as Selectable;
+        var selected = selectables.GetFirstActive();
         selected?.Select();
-        return (T)selected;
+        return selected;
 
 
     }
