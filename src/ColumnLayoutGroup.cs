@@ -131,7 +131,7 @@ public class ColumnLayoutGroup : LayoutGroup
                 // padding 10 and 10, spacing 20, 3 columns: (480 - 40) / 3 ≈ 146.7.
                 processedColumnWidth = rectTransform.rect.size.x - padding.left - padding.right;
                 processedColumnWidth -= horizontalSpacing * (columnCount - 1);
-                processedColumnWidth /= (float) columnCount;
+                processedColumnWidth /= columnCount;
                 columnsLeftEnd = padding.left;
 				break;
 			default:

@@ -108,10 +108,10 @@ public class GridLayoutGroupPlus : GridLayoutGroup
 		{
 			spacing = this.spacing.y;
 		}
-		spacing = spacing * (((float)constraintCount) - 1);
+		spacing = spacing * (constraintCount - 1);
 
 		// we calculate the size left
-		float finalSize = (referenceSize - cellSize - spacing) / ((float)constraintCount);
+		float finalSize = (referenceSize - cellSize - spacing) / constraintCount;
 
 
 		// we calculate the maximum cell size
