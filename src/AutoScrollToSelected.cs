@@ -128,27 +128,27 @@ public class AutoScrollToSelected : MonoBehaviour
     /// </summary>
     private void AssignMoveInBoundToChildren()
     {
-        ButtonPlus[] onClicks = scrollRect.content.GetComponentsInChildren<ButtonPlus>(true);
+        ButtonPlus[] buttons = scrollRect.content.GetComponentsInChildren<ButtonPlus>(true);
 
-        for (int i = 0; i < onClicks.Length; i++)
+        for (int i = 0; i < buttons.Length; i++)
         {
-            ButtonPlus child = onClicks[i];
+            ButtonPlus child = buttons[i];
             child.onHighlight.AddListener(() => MoveChildInBound(child.gameObject));
         }
 
-        StateButton[] onStates = scrollRect.content.GetComponentsInChildren<StateButton>(true);
+        StateButton[] stateButtons = scrollRect.content.GetComponentsInChildren<StateButton>(true);
 
-        for (int i = 0; i < onStates.Length; i++)
+        for (int i = 0; i < stateButtons.Length; i++)
         {
-            StateButton child = onStates[i];
+            StateButton child = stateButtons[i];
             child.onHighlight.AddListener((StateButton _) => MoveChildInBound(child.gameObject));
         }
 
-        TogglePlus[] onToggles = scrollRect.content.GetComponentsInChildren<TogglePlus>(true);
+        TogglePlus[] toggles = scrollRect.content.GetComponentsInChildren<TogglePlus>(true);
 
-        for (int i = 0; i < onToggles.Length; i++)
+        for (int i = 0; i < toggles.Length; i++)
         {
-            TogglePlus child = onToggles[i];
+            TogglePlus child = toggles[i];
             child.onHighlight.AddListener((bool _) => MoveChildInBound(child.gameObject));
         }
     }

@@ -188,11 +188,11 @@ public class ColumnLayoutGroup : LayoutGroup
 			child.sizeDelta = new Vector2(processedColumnWidth, processedHeight);
 
 			// We adjust the position based on the pivot
-			Vector2 img = nextPosition;
+			Vector2 position = nextPosition;
 			// Converts the child's top-left corner into its pivot position.
-			img.x = img.x + child.rect.size.x * child.pivot.x;
-			img.y = img.y - child.rect.size.y * (1f - child.pivot.y);
-			child.anchoredPosition = img;
+			position.x = position.x + child.rect.size.x * child.pivot.x;
+			position.y = position.y - child.rect.size.y * (1f - child.pivot.y);
+			child.anchoredPosition = position;
 
 			// Now we update the position for next child
 			nextPosition.y -= child.rect.size.y + verticalSpacing;

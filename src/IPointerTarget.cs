@@ -17,11 +17,11 @@ public interface IPointerTarget
     public static bool InstancesContainsName(string name, out IPointerTarget pointerTarget)
     {
         Debug.Log("search for " + name);
-        foreach (var i in IPointerTarget.Instances)
+        foreach (var instance in IPointerTarget.Instances)
         {
-            if (i.TargetName == name)
+            if (instance.TargetName == name)
             {
-                pointerTarget = i;
+                pointerTarget = instance;
                 return true;
             }
         }

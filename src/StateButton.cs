@@ -101,11 +101,11 @@ public class StateButton : Selectable, IPointerClickHandler, ISubmitHandler, ISe
     // the button is selected at once.
     if(allowPointerEnterOnEnable && EventSystem.current && GameManager.Instance && GameManager.Instance.InputType == GameManager.InputTypeEnum.mouseKeyboard)
     {    
-      PointerEventData pedc = new PointerEventData(EventSystem.current);
-      pedc.position = Input.mousePosition;
+      PointerEventData eventData = new PointerEventData(EventSystem.current);
+      eventData.position = Input.mousePosition;
   
       List<RaycastResult> result = new List<RaycastResult>();
-      EventSystem.current.RaycastAll(pedc, result);
+      EventSystem.current.RaycastAll(eventData, result);
       if(result.Count > 0)
       {
         // Only the topmost raycast hit counts, so a button covered by another graphic is not
