@@ -53,12 +53,12 @@ public class ObjectManager : MonoBehaviour
         {
             // Only a saved Bool is applied; a missing value or one of another type is overwritten
             // with the object's current state.
-            if (!GameManager.Instance.saveManager.HasVariable(VisiblePath, out var varr) || varr.type!=VariableType.Bool)
+            if (!GameManager.Instance.saveManager.HasVariable(VisiblePath, out var savedValue) || savedValue.type!=VariableType.Bool)
             {
                 item.activeSelf.SaveAsSaveValue(VisiblePath);
                 return;
             }
-            item.SetActive(varr.asBool);
+            item.SetActive(savedValue.asBool);
         }
 
         public string PositionPath => Path + ".position";
@@ -92,12 +92,12 @@ public class ObjectManager : MonoBehaviour
         {
             // Only a saved Vector is applied; otherwise the current position is written over
             // whatever was there.
-            if (!GameManager.Instance.saveManager.HasVariable(PositionPath, out var varr) || varr.type!=VariableType.Vector)
+            if (!GameManager.Instance.saveManager.HasVariable(PositionPath, out var savedValue) || savedValue.type!=VariableType.Vector)
             {
                 item.transform.position.SaveAsSaveValue(PositionPath);
                 return;
             }
-            item.transform.position = varr.asVector;
+            item.transform.position = savedValue.asVector;
         }
 
         /// <summary>

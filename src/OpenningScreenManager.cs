@@ -25,10 +25,10 @@ public class OpenningScreenManager : MonoBehaviour
         
         lastSaveSlot = SaveLoadMenu.Instance.GetLastSaveSaveSlot();
         // Continue is offered only when a last slot exists and holds save data.
-        bool boolo = lastSaveSlot!=null && lastSaveSlot.Save!=null;
+        bool canContinue = lastSaveSlot!=null && lastSaveSlot.Save!=null;
         
-        continueButton.interactable = boolo;
-        if(boolo) {
+        continueButton.interactable = canContinue;
+        if(canContinue) {
             continueButton.Select();
         }
         else {
@@ -55,9 +55,9 @@ public class OpenningScreenManager : MonoBehaviour
         LanguageMenu.Instance.Open(toSelectOnClose);
     }
     public void QuitGame(Button toSelectOnNo) {
-        string mess = quitValidationMessage.GetLocalizedString();
-        Debug.Log("Quit message is \""+mess+"\"");
+        string message = quitValidationMessage.GetLocalizedString();
+        Debug.Log("Quit message is \""+message+"\"");
         // Quit runs only if the player confirms; on refusal focus returns to toSelectOnNo.
-        GameManager.Instance.validationBox.Set(mess,false,Application.Quit,null,null,toSelectOnNo);
+        GameManager.Instance.validationBox.Set(message,false,Application.Quit,null,null,toSelectOnNo);
     }
 }

@@ -667,10 +667,10 @@ namespace SaveSystem
 
             // ELSE
             // it is a float: we return a vector with the float value
-            var fl = SolveFloatExpression(expression);
+            var scalar = SolveFloatExpression(expression);
             // A scalar is spread to all four components so that it scales a vector component by
             // component. Example: "2" becomes [2;2;2;2].
-            return new Vector4(fl, fl, fl, fl);
+            return new Vector4(scalar, scalar, scalar, scalar);
         }
 
         private static List<Pair<Vector4, string>> VectorExpressionMultiplyAndDivide(List<Pair<Vector4, string>> list)

@@ -29,9 +29,9 @@ namespace SaveSystem
             variables = new SerializedDictionary<string, SaveValue>();
         }
 
-        public Save(SerializedDictionary<string, SaveValue> v)
+        public Save(SerializedDictionary<string, SaveValue> variables)
         {
-            variables = v;
+            this.variables = variables;
         }
 
         public string jsonString()

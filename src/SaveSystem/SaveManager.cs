@@ -195,11 +195,11 @@ namespace SaveSystem
             await UniTask.Yield(PlayerLoopTiming.PostLateUpdate);
             await UniTask.Yield(PlayerLoopTiming.PostLateUpdate);
 
-            Texture2D a = screenShotCamera.activeTexture.ToTexture2dCPU();
+            Texture2D screenshot = screenShotCamera.activeTexture.ToTexture2dCPU();
 
             screenShotCamera.gameObject.SetActive(false);
             
-            return a;
+            return screenshot;
         }
         
         /// <summary>
