@@ -56,12 +56,12 @@ public class ScreenShotManager : MonoBehaviour
         int number = 1;
         // Index just before the dot of the extension, so the number is placed before it:
         // "Shot.png" becomes "Shot 1.png", then "Shot 2.png".
-        int substring = path.Length - (extension.Length + 1);
+        int numberIndex = path.Length - (extension.Length + 1);
 
         // Ends at the first unused number.
         while (true)
         {
-            string newPath = path.Insert(substring, " " + number);
+            string newPath = path.Insert(numberIndex, " " + number);
             if (!File.Exists(newPath))
                 return newPath;
             number++;

@@ -77,9 +77,9 @@ namespace SaveSystem
             this.saveLocation = saveLocation;
         }
 
-        public static implicit operator bool(SavableBool savableString)
+        public static implicit operator bool(SavableBool savableBool)
         {
-            return savableString.Value;
+            return savableBool.Value;
         }
     }
     #endregion
