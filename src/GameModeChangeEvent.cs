@@ -31,7 +31,7 @@ public class GameModeChangeEvent : MonoBehaviour
         public UnityEvent<GameMode> changeEvent;
         public void Perform (GameManager.GameMode gameMode) {
             // The entry fires when the new mode's bit is included in gameModeMask.
-            if (((GameModeMask)gameModeMask).HasFlag((GameModeMask)gameMode)) {
+            if (gameModeMask.HasFlag((GameModeMask)gameMode)) {
                 changeEvent.Invoke(gameMode);
             }
         }

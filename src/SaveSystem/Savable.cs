@@ -125,7 +125,7 @@ namespace SaveSystem
         {
             if (saveValue.type == VariableType.Number)
             {
-                return (float)saveValue.asFloat;
+                return saveValue.asFloat;
             }
 
             return 0;

@@ -179,7 +179,7 @@ namespace SaveSystem
         {
             if (HasVariable(name, out SaveValue saveValue) && saveValue.type == VariableType.Number)
             {
-                floatValue = (saveValue.asFloat);
+                floatValue = saveValue.asFloat;
                 return true;
             }
 
@@ -191,7 +191,7 @@ namespace SaveSystem
         {
             if (HasVariable(name, out SaveValue saveValue) && saveValue.type == VariableType.String)
             {
-                stringValue = ((string)saveValue.asString);
+                stringValue = saveValue.asString;
                 return true;
             }
 
@@ -203,7 +203,7 @@ namespace SaveSystem
         {
             if (HasVariable(name, out SaveValue saveValue) && saveValue.type == VariableType.Bool)
             {
-                boolValue = ((bool)saveValue.asBool);
+                boolValue = saveValue.asBool;
                 return true;
             }
 
@@ -218,7 +218,7 @@ namespace SaveSystem
         {
             if (HasVariable(name, out SaveValue saveValue) && saveValue.type == VariableType.Vector)
             {
-                vectorValue = ((Vector4)saveValue.asVector);
+                vectorValue = saveValue.asVector;
                 return true;
             }
 
