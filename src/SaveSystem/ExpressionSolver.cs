@@ -202,8 +202,7 @@ namespace SaveSystem
 
         private static string FloatExpressionGetSaveValues(string expression)
         {
-            Func<string, string> MatchFunction = GetFloatValue;
-            return GetSaveValues(expression, MatchFunction);
+            return GetSaveValues(expression, GetFloatValue);
         }
 
         private static string GetFloatValue(string key)

@@ -568,8 +568,7 @@ namespace SaveSystem
             if (Application.isPlaying)
             {
                 var newKey = domain + "." + key;
-                var val = value;
-                val.SaveAsSaveValue(newKey);
+                value.SaveAsSaveValue(newKey);
             }
             else if (!initialValues.ContainsKey(key))
             {

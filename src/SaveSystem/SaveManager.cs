@@ -213,9 +213,7 @@ namespace SaveSystem
                 return null;
             }
 
-            string json =  System.IO.File.ReadAllText(path);
-            
-            return json;
+            return System.IO.File.ReadAllText(path);
         }
 
         private string GetLocation(Scene scene)
