@@ -77,9 +77,9 @@ namespace SaveSystem
             this.saveLocation = saveLocation;
         }
 
-        public static implicit operator bool(SavableBool savableString)
+        public static implicit operator bool(SavableBool savableBool)
         {
-            return savableString.Value;
+            return savableBool.Value;
         }
     }
     #endregion
@@ -125,7 +125,7 @@ namespace SaveSystem
         {
             if (saveValue.type == VariableType.Number)
             {
-                return (float)saveValue.asFloat;
+                return saveValue.asFloat;
             }
 
             return 0;
@@ -568,8 +568,7 @@ namespace SaveSystem
             if (Application.isPlaying)
             {
                 var newKey = domain + "." + key;
-                var val = value;
-                val.SaveAsSaveValue(newKey);
+                value.SaveAsSaveValue(newKey);
             }
             else if (!initialValues.ContainsKey(key))
             {
