@@ -55,8 +55,8 @@ public class SetVariable : DialogueElement
             c.numberOperation = this.numberOperation;
             c.stringOperation = this.stringOperation;
             c.value = this.value;
-            // Copies the condition through Condition's copy constructor, so only its top level and
-            // conditionB survive.
+            // The condition is copied whole, nested conditions included, by Condition's copy
+            // constructor above.
             UnityEngine.Debug.Log("Copy Value");
             return c;
         }
