@@ -63,16 +63,16 @@ public class CharacterIK : MonoBehaviour
     }
     void GetPositions()
     {
-        var aPositionPairToGround = CastPosition(OffsetFootAPosition);
-        var bPositionPairToGround = CastPosition(OffsetFootBPosition);
+        var groundA = CastPosition(OffsetFootAPosition);
+        var groundB = CastPosition(OffsetFootBPosition);
         // Heights are smoothed over frames instead of snapping to the hit, so steps and ledges
         // ease in.
-        heightA = ExtraMath.DistanceBasedMoveToward(heightA, aPositionPairToGround.y, baseSmoothSpeed, distanceFactor, true);
-        aPositionPairToGround.y = heightA;
-        heightB = ExtraMath.DistanceBasedMoveToward(heightB, bPositionPairToGround.y, baseSmoothSpeed, distanceFactor, true);
-        bPositionPairToGround.y = heightB;
-        footATarget = aPositionPairToGround;
-        footBTarget = bPositionPairToGround;
+        heightA = ExtraMath.DistanceBasedMoveToward(heightA, groundA.y, baseSmoothSpeed, distanceFactor, true);
+        groundA.y = heightA;
+        heightB = ExtraMath.DistanceBasedMoveToward(heightB, groundB.y, baseSmoothSpeed, distanceFactor, true);
+        groundB.y = heightB;
+        footATarget = groundA;
+        footBTarget = groundB;
         rootTarget = root.position;
         var ABTransition = animator.GetFloat("ABTransition");
         // The animator float blends the root height between the two feet: 0 follows foot A, 1

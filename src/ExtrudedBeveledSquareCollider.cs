@@ -127,10 +127,10 @@ public class ExtrudedBeveledSquareCollider : MonoBehaviour
 		for( var i = 0; i < baseShapeTop.Count; i++ )
 			baseShapeTop[i] += Vector3.up * height;
 
-		var mesh = new List<Vector3>();
-		mesh.Add( baseShape );
-		mesh.Add( baseShapeTop );
-		return mesh;
+		var points = new List<Vector3>();
+		points.Add( baseShape );
+		points.Add( baseShapeTop );
+		return points;
 	}
 
 	private List<Vector3> BaseShape()
@@ -150,15 +150,15 @@ public class ExtrudedBeveledSquareCollider : MonoBehaviour
 		{
 			// Tilts the footprint by -45 degrees around the X axis. The center moves with it only
 			// when centerOrientation is also slanted.
-			var relPos = Quaternion.Euler( -45, 0, 0 );
-			FR = relPos * FR;
-			FL = relPos * FL;
-			BL = relPos * BL;
-			BR = relPos * BR;
+			var tilt = Quaternion.Euler( -45, 0, 0 );
+			FR = tilt * FR;
+			FL = tilt * FL;
+			BL = tilt * BL;
+			BR = tilt * BR;
 
 			if( centerOrientation == Orientation.slented45 )
 			{
-				center = relPos * center;
+				center = tilt * center;
 			}
 		}
 

@@ -130,9 +130,9 @@ public class FootIK : MonoBehaviour
     {
         // Law of cosines, result in degrees. A side longer than the other two combined puts the
         // Acos argument out of range and gives NaN.
-        float num = Mathf.Acos(((Mathf.Pow(oppositeSideLength, 2) - Mathf.Pow(adjacentSideLengthA, 2) - Mathf.Pow(adjacentSideLenghtB, 2)) / (-2 * adjacentSideLengthA * adjacentSideLenghtB)));
-        num = Mathf.Rad2Deg * num;
-        return num;
+        float angle = Mathf.Acos(((Mathf.Pow(oppositeSideLength, 2) - Mathf.Pow(adjacentSideLengthA, 2) - Mathf.Pow(adjacentSideLenghtB, 2)) / (-2 * adjacentSideLengthA * adjacentSideLenghtB)));
+        angle = Mathf.Rad2Deg * angle;
+        return angle;
     }
     #endregion
     private void OnDrawGizmosSelected()

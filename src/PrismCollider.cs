@@ -123,10 +123,10 @@ public class PrismCollider : MonoBehaviour
 		dimensions.y = Mathf.Max( dimensions.y, 0 );
 		dimensions.z = Mathf.Max( dimensions.z, 0 );
 
-		var halfLenght = dimensions.y / 2;
+		var halfHeight = dimensions.y / 2;
 		// For example, a height of 5 limits pointHeight to the range 0 to 2.5, which keeps the
 		// lower ring below the upper ring.
-		pointHeight = Mathf.Clamp( pointHeight, 0, halfLenght );
+		pointHeight = Mathf.Clamp( pointHeight, 0, halfHeight );
 
 		mesh = GenerateMesh( origin, dimensions, pointHeight );
 
