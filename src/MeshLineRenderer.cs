@@ -85,8 +85,8 @@ public class MeshLineRenderer : MonoBehaviour
                 int index = i * pointEdgeLoops;
                 // Normalized position along the line, 0 at the first point and 1 at the last, used
                 // for the width curve and the gradient.
-                float _scale = (float)i / (points.Length - 1);
-                float currentWidth = widthCurve.Evaluate(_scale) * width;
+                float lineProgress = (float)i / (points.Length - 1);
+                float currentWidth = widthCurve.Evaluate(lineProgress) * width;
 
                 Vector3 from = points[i] + directions[i] * currentWidth / 2;
                 Vector3 to = points[i] - directions[i] * currentWidth / 2;
@@ -104,7 +104,7 @@ public class MeshLineRenderer : MonoBehaviour
                             break;
                     }
                 }
-                Color vertexColor = gradient.Evaluate(_scale);
+                Color vertexColor = gradient.Evaluate(lineProgress);
                 for (int j = 0; j < pointEdgeLoops; j++)
                 {
                     // 0 on one edge and 1 on the other; this also becomes the V coordinate.

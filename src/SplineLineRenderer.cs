@@ -77,17 +77,17 @@ public class SplineLineRenderer : MonoBehaviour
         // count segments need count + 1 points; for example length 1.2 with segment 0.5 gives 3
         // segments and 4 points.
         Vector3[] points = new Vector3[count + 1];
-        float getQuotient = steppedRange / segmentLength;
+        float segmentsInRange = steppedRange / segmentLength;
         for (int i = 0; i < points.Length; i++)
         {
-            float getValue = i;
-            getValue /= getQuotient;
+            float t = i;
+            t /= segmentsInRange;
             // The last step is shorter and is clamped to the range end instead of overshooting.
-            getValue = Mathf.Clamp01(getValue);
-            getValue = Mathf.Lerp(range.x, range.y, getValue);
+            t = Mathf.Clamp01(t);
+            t = Mathf.Lerp(range.x, range.y, t);
             // Points go into this object's local space because the line mesh is drawn in its own
             // transform.
-            points[i] = transform.worldToLocalMatrix.MultiplyPoint(spline.EvaluatePosition(getValue));
+            points[i] = transform.worldToLocalMatrix.MultiplyPoint(spline.EvaluatePosition(t));
         }
         return points;
     }

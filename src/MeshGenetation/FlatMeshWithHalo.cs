@@ -36,29 +36,29 @@ namespace MeshGenetation {
                 /// Top means the maximum y.
                 /// </summary>
                 public Vector2 GetCorner(Vector2 innerMin, Vector2 innerMax, Vector2 outerMin, Vector2 outerMax) {
-                    var origX = innerMin;
-                    var oppX = innerMax;
+                    var min = innerMin;
+                    var max = innerMax;
 
                     switch(sourceShape) {
                         case SourceShape.All:
-                            origX = Vector2.Min(innerMin, outerMin);
-                            oppX = Vector2.Max(innerMax, outerMax);
+                            min = Vector2.Min(innerMin, outerMin);
+                            max = Vector2.Max(innerMax, outerMax);
                             break;
                         case SourceShape.Outer:
-                            origX = outerMin;
-                            oppX = outerMax;
+                            min = outerMin;
+                            max = outerMax;
                             break;
                     }
 
                     switch(corner) {
                         case Corner.TopLeft:
-                            return new(origX.x, oppX.y);
+                            return new(min.x, max.y);
                         case Corner.TopRight:
-                            return new(oppX.x, oppX.y);
+                            return new(max.x, max.y);
                         case Corner.BottomLeft:
-                            return new(origX.x, origX.y);
+                            return new(min.x, min.y);
                         case Corner.BotomRight:
-                            return new(oppX.x, origX.y);
+                            return new(max.x, min.y);
                     }
 
                     return Vector2.zero;
