@@ -65,30 +65,30 @@ public class DebugEventButton : VisualElement
         // invoke it.
         button.clicked += debugEvent.Invoke;
     }
-    private void OnFloatChange(ChangeEvent<string> callback)
+    private void OnFloatChange(ChangeEvent<string> changeEvent)
     {
         // Unparsable text keeps the previous value, and the field is rewritten to it, e.g. "abc"
         // turns back into the last valid number.
-        if(float.TryParse(callback.newValue,out float value))
+        if(float.TryParse(changeEvent.newValue,out float value))
         {
             debugEvent.floatEvent.value = value;
         }
         field.value = debugEvent.floatEvent.value.ToString();
     }
-    private void OnIntChange(ChangeEvent<string> callback)
+    private void OnIntChange(ChangeEvent<string> changeEvent)
     {
-        if(int.TryParse(callback.newValue,out int value))
+        if(int.TryParse(changeEvent.newValue,out int value))
         {
             debugEvent.intEvent.value = value;
         }
         field.value = debugEvent.intEvent.value.ToString();
     }
-    private void OnStringChange(ChangeEvent<string> callback)
+    private void OnStringChange(ChangeEvent<string> changeEvent)
     {
-        debugEvent.stringEvent.value = callback.newValue;
+        debugEvent.stringEvent.value = changeEvent.newValue;
     }
-    private void OnBoolChange(ChangeEvent<bool> callback)
+    private void OnBoolChange(ChangeEvent<bool> changeEvent)
     {
-        debugEvent.boolEvent.value = callback.newValue;
+        debugEvent.boolEvent.value = changeEvent.newValue;
     }
 }

@@ -16,13 +16,13 @@
         }
 
 		/// <summary>
-		/// Shows only the lesson at index l; an index out of range hides them all.
+		/// Shows only the lesson at the given index; an index out of range hides them all.
 		/// </summary>
-		public void ActivateDemo(int l)
+		public void ActivateDemo(int index)
         {
 			for(int count = 0; count < lessons.Length; count++)
             {
-				lessons[count].SetActive(l == count);
+				lessons[count].SetActive(index == count);
             }
         }
 

@@ -44,15 +44,15 @@
 			
 			// The sine value is inserted into the expression as text, so it is rebuilt and
 			// prepared every step; the outer ^2 then ^0.5 gives the absolute value, and the *5
-			// factor matches the b/5 used for the colour below. The text has a '.' and no
+			// factor matches the height/5 used for the colour below. The text has a '.' and no
 			// exponent, whatever the culture, as the expression reads numbers.
 			bounce.SetExpression("((" + sineSolver.Evaluate().ToString("F9", CultureInfo.InvariantCulture) + "/2^((($x/5)^($x/5)-1.57)/3.14))^2)^0.5*5");
 			bounce.Prepare();
 			bounce.SetVariable(x);
 
-			float b = bounce.Evaluate();
-			GetComponent<Renderer>().material.SetColor("_Color", Color.Lerp(Color.black, maxColor, b / 5.0f));
+			float height = bounce.Evaluate();
+			GetComponent<Renderer>().material.SetColor("_Color", Color.Lerp(Color.black, maxColor, height / 5.0f));
 
-			transform.position = new Vector3(x,b,0.0f);
+			transform.position = new Vector3(x,height,0.0f);
 		}
 	}
