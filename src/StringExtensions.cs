@@ -12,24 +12,24 @@ public static class StringExtensions
     public static string Nicified(this string text)
     {
         if (string.IsNullOrWhiteSpace(text)) return "";
-        string m = text;
-        for (int c = 1; c < m.Length - 1; ++c)
+        string result = text;
+        for (int c = 1; c < result.Length - 1; ++c)
         {
-            bool ch = char.IsUpper(m[c]), chD = char.IsDigit(m[c]), chPreL = char.IsLower(m[c - 1]), chPreD = char.IsDigit(m[c - 1]);
-            if (ch && chPreL || chD != chPreD || (ch && c + 1 < m.Length && char.IsLower(m[c + 1]))) { m = m.Insert(c, " "); ++c; }
+            bool isUpper = char.IsUpper(result[c]), isDigit = char.IsDigit(result[c]), previousIsLower = char.IsLower(result[c - 1]), previousIsDigit = char.IsDigit(result[c - 1]);
+            if (isUpper && previousIsLower || isDigit != previousIsDigit || (isUpper && c + 1 < result.Length && char.IsLower(result[c + 1]))) { result = result.Insert(c, " "); ++c; }
         }
-        if (char.IsLower(m[0])) m = m[0].ToString().ToUpper() + m.Substring(1);
-        return m;
+        if (char.IsLower(result[0])) result = result[0].ToString().ToUpper() + result.Substring(1);
+        return result;
     }
     /// <summary>
     /// Removes every space and lowercases the first character; an empty string throws.
     /// </summary>
     public static string Denicified(this string text)
     {
-        string m = text;
-        m = m.Replace(" ", ""); 
-        m = m.ReplaceAt(0, m[0].ToString().ToLower()[0]);
-        return m;
+        string result = text;
+        result = result.Replace(" ", ""); 
+        result = result.ReplaceAt(0, result[0].ToString().ToLower()[0]);
+        return result;
     }
     public static string ReplaceAt(this string text, int index, char newChar)
     {
