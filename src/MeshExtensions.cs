@@ -8,7 +8,7 @@ public static class MeshExtensions
     /// </summary>
     public static Mesh Copy(this Mesh mesh)
     {
-        Mesh newMesh = new Mesh()
+        return new Mesh()
         {
             vertices = mesh.vertices,
             normals = mesh.normals,
@@ -25,7 +25,6 @@ public static class MeshExtensions
             uv7 = mesh.uv7,
             uv8 = mesh.uv8,
         };
-        return newMesh;
     }
 
     /// <summary>
@@ -68,8 +67,7 @@ public static class MeshExtensions
         // of it goes into subMeshIndex.
         for (int i = 0; i < newMesh.triangles.Length; i++)
         {
-            int tris = vertexOffset + newMesh.triangles[i];
-            indexes.Add(tris);
+            indexes.Add(vertexOffset + newMesh.triangles[i]);
         }
 
         Color[] newColors = newMesh.colors;

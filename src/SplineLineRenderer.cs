@@ -60,8 +60,7 @@ public class SplineLineRenderer : MonoBehaviour
             return;
         }
         UpdatePreviousValues();
-        var points = PointsFromSpline();
-        meshLineRenderer.points = points;
+        meshLineRenderer.points = PointsFromSpline();
     }
     Vector3[] PointsFromSpline()
     {

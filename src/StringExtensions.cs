@@ -73,7 +73,6 @@ public static class StringExtensions
     }
     public static string[] ParseStringList(this string s, string separator)
     {
-        string[] words = s.Split(separator);
-        return words;
+        return s.Split(separator);
     }
 }
