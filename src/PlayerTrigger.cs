@@ -132,7 +132,7 @@ public abstract class PlayerTrigger : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Nothing calls this in the shown code.
+	/// Nothing calls this.
 	/// </summary>
 	public virtual void OnPlayerStartsOut()
 	{
