@@ -85,7 +85,7 @@ public class InputManager : MonoBehaviour
         // repeat while the input is held.
         if(action.inProgress || action.WasReleasedThisFrame()) {
             foreach (var actionEvent in input.events) {
-                if (((GameModeMask)actionEvent.gameMode).HasFlag(GameManager.Instance.ModeMask)) {
+                if (actionEvent.gameMode.HasFlag(GameManager.Instance.ModeMask)) {
                     actionEvent.actionEvent.Invoke(action);
                     if(!String.IsNullOrEmpty(actionEvent.debugMessage)) {
                         Debug.Log(actionEvent.debugMessage);

@@ -82,8 +82,8 @@ public class InputReceiver : MonoBehaviour
         [TextArea]
         public string debugMessage;
         public void Perform (InputAction.CallbackContext context, GameManager.GameMode currentGameMode) {
-            if (((GameModeMask)gameMode).HasFlag((GameModeMask)currentGameMode)
-                && (!GameManager.Instance || ((InputTypeMaskEnum)inputType).HasFlag(GameManager.Instance.InputTypeMask))
+            if (gameMode.HasFlag((GameModeMask)currentGameMode)
+                && (!GameManager.Instance || inputType.HasFlag(GameManager.Instance.InputTypeMask))
             ) {
                 if(!String.IsNullOrEmpty(debugMessage)) {
                     Debug.Log(debugMessage);
