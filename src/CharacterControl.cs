@@ -86,7 +86,7 @@ public class CharacterControl : MonoBehaviour, IMovable
     {
         LookTo(ObjectMovementUtility.GetDirectionTo(transform, targetPosition));
     }
-    public async Task MoveTo(Vector3 targePosition, float baseSpeed = 3, float movementSpeed = 6, float accelerationSpeed = 10, UnityEngine.Events.UnityAction<float> doEveryFrame = null)
+    public async Task MoveTo(Vector3 targePosition, float baseSpeed = ObjectMovementUtility.BaseSpeed, float movementSpeed = ObjectMovementUtility.MovementSpeed, float accelerationSpeed = ObjectMovementUtility.AccelerationSpeed, UnityEngine.Events.UnityAction<float> doEveryFrame = null)
     {
         if (doEveryFrame == null)
             doEveryFrame = (float speed) => { AnimatorSpeed = speed; };
