@@ -17,13 +17,13 @@ public class FollowCursor : MonoBehaviour
         canvas.GetWorldCorners(corners);
 
         Vector2 mouse = Input.mousePosition;
-        // This is a 0–1 fraction of the screen, not millimetres.
-        float millimetreHorizontal = mouse.x / Screen.width;
-        float millimetreVertical = mouse.y / Screen.height;
+        // This is a 0–1 fraction of the screen.
+        float horizontalFraction = mouse.x / Screen.width;
+        float verticalFraction = mouse.y / Screen.height;
 
         Vector2 newPosition = corners[0];   //bottom left corner
-        newPosition.x = Mathf.Lerp(corners[0].x, corners[2].x, millimetreHorizontal);
-        newPosition.y = Mathf.Lerp(corners[0].y, corners[2].y, millimetreVertical);
+        newPosition.x = Mathf.Lerp(corners[0].x, corners[2].x, horizontalFraction);
+        newPosition.y = Mathf.Lerp(corners[0].y, corners[2].y, verticalFraction);
 
         newPosition = ClampedPosition(newPosition, corners);
 
