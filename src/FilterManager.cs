@@ -55,7 +55,7 @@ public class FilterManager : SavableMonobehaviour
     public FilterInfo lieFilter;
 
     private FilterType filter;
-    private float allowSwtich = 0;
+    private float switchCooldown = 0;
     private int useFilterRequest = 0;
 
     /// <summary>
@@ -341,7 +341,7 @@ public class FilterManager : SavableMonobehaviour
     {
         if (context.performed)
         {
-            if (allowSwtich == 0)
+            if (switchCooldown == 0)
             {
                 if(context.ReadValue<float>() < 0)
                 {
@@ -352,7 +352,7 @@ public class FilterManager : SavableMonobehaviour
                     NextFilter();
                 }
             }
-            allowSwtich = .1f;
+            switchCooldown = .1f;
         }
     }
 
@@ -360,7 +360,7 @@ public class FilterManager : SavableMonobehaviour
     {
         if (action.WasPressedThisFrame())
         {
-            if (allowSwtich == 0)
+            if (switchCooldown == 0)
             {
                 if (action.ReadValue<float>() < 0)
                 {
@@ -371,16 +371,16 @@ public class FilterManager : SavableMonobehaviour
                     NextFilter();
                 }
             }
-            allowSwtich = .1f;
+            switchCooldown = .1f;
         }
     }
 
     private void Update()
     {
-        if(allowSwtich != 0)
+        if(switchCooldown != 0)
         {
             // Counts the cooldown down to exactly zero, which the == 0 checks depend on.
-            allowSwtich = Mathf.MoveTowards(allowSwtich, 0, Time.deltaTime);
+            switchCooldown = Mathf.MoveTowards(switchCooldown, 0, Time.deltaTime);
         }
     }
 }
