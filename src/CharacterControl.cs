@@ -307,15 +307,15 @@ public class CharacterControl : MonoBehaviour, IMovable
             }
             else
             {
-                Vector3 newDirection = finalPosition + movementDirection * remaining;
+                Vector3 newPosition = finalPosition + movementDirection * remaining;
                 if (drawDebug)
                 {
-                    DrawLine(finalPosition, newDirection, Color.cyan);
-                    DrawCollider(newDirection, Color.cyan);
+                    DrawLine(finalPosition, newPosition, Color.cyan);
+                    DrawCollider(newPosition, Color.cyan);
                 }
                 remainingDistance = 0;
                 lastDirection = movementDirection;
-                return newDirection;
+                return newPosition;
             }
         }
         remainingDistance = remaining;
