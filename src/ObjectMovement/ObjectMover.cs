@@ -280,15 +280,15 @@ namespace ObjectMovement
                 float size = GizmoUtility.GetGizmoSize(keyvalue.Value.position);
                 Gizmos.color = Color.red;
                 // Marker radius follows the gizmo size but never exceeds 1.
-                var sizeAllow = Mathf.Min(1, size * 0.075f);
-                Gizmos.DrawSphere(keyvalue.Value.position, sizeAllow);
+                var markerRadius = Mathf.Min(1, size * 0.075f);
+                Gizmos.DrawSphere(keyvalue.Value.position, markerRadius);
 
                 if (keyvalue.Value.projectPosition)
                 {
                     Vector3 projectedPosition = GetTargetPosition(keyvalue.Value);
                     Gizmos.color = Color.yellow;
                     Gizmos.DrawLine(keyvalue.Value.position, projectedPosition);
-                    Gizmos.DrawSphere(projectedPosition, sizeAllow);
+                    Gizmos.DrawSphere(projectedPosition, markerRadius);
                 }
             }
         }
