@@ -86,7 +86,7 @@ public class CharacterControl : MonoBehaviour, IMovable
     {
         LookTo(ObjectMovementUtility.GetDirectionTo(transform, targetPosition));
     }
-    public async Task MoveTo(Vector3 targePosition, float baseSpeed = 3, float movementSpeed = 6, float accelerationSpeed = 10, UnityEngine.Events.UnityAction<float> doEveryFrame = null)
+    public async Task MoveTo(Vector3 targePosition, float baseSpeed = ObjectMovementUtility.BaseSpeed, float movementSpeed = ObjectMovementUtility.MovementSpeed, float accelerationSpeed = ObjectMovementUtility.AccelerationSpeed, UnityEngine.Events.UnityAction<float> doEveryFrame = null)
     {
         if (doEveryFrame == null)
             doEveryFrame = (float speed) => { AnimatorSpeed = speed; };
@@ -307,15 +307,15 @@ public class CharacterControl : MonoBehaviour, IMovable
             }
             else
             {
-                Vector3 newDirection = finalPosition + movementDirection * remaining;
+                Vector3 newPosition = finalPosition + movementDirection * remaining;
                 if (drawDebug)
                 {
-                    DrawLine(finalPosition, newDirection, Color.cyan);
-                    DrawCollider(newDirection, Color.cyan);
+                    DrawLine(finalPosition, newPosition, Color.cyan);
+                    DrawCollider(newPosition, Color.cyan);
                 }
                 remainingDistance = 0;
                 lastDirection = movementDirection;
-                return newDirection;
+                return newPosition;
             }
         }
         remainingDistance = remaining;
