@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using System.Globalization;
 using Sirenix.Serialization;
 using SaveSystem;
 
@@ -191,17 +190,17 @@ public class ObjectManager : MonoBehaviour
         string xString = parameters[1].Trim().Replace('.',',');
         string yString = parameters[2].Trim().Replace('.', ',');
         string zString = parameters[3].Trim().Replace('.', ',');
-        if (!float.TryParse(xString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var x))
+        if (!xString.TryParseCommaDecimal(out var x))
         {
             Debug.LogWarning("Set Visible requires a float as a second argument and " + xString + " couldn't be parsed as a float");
             return;
         }
-        if (!float.TryParse(yString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var y))
+        if (!yString.TryParseCommaDecimal(out var y))
         {
             Debug.LogWarning("Set Visible requires a float as a third argument and " + yString + " couldn't be parsed as a float");
             return;
         }
-        if (!float.TryParse(zString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var z))
+        if (!zString.TryParseCommaDecimal(out var z))
         {
             Debug.LogWarning("Set Visible requires a float as a fourth argument and " + zString + " couldn't be parsed as a float");
             return;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using System.Globalization;
 using UnityEngine;
 using Sirenix.OdinInspector;
 using System;
@@ -180,7 +179,7 @@ public class PoltrManager : SavableMonobehaviour
     {
         float delay;
         // A delay that does not parse rings at once instead of failing.
-        if (float.TryParse(delayArg.Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out delay))
+        if (delayArg.TryParseCommaDecimal(out delay))
         {
           StartCoroutine(RingPromptRoutine(delay));
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -70,6 +71,22 @@ public static class StringExtensions
             newText = newText.Remove(newText.Length - sufix.Length);
         }
         return newText;
+    }
+    static readonly CultureInfo commaDecimalCulture = CultureInfo.GetCultureInfo("fr-FR");
+
+    /// <summary>
+    /// Reads a number written with a '.' or a ',' decimal separator on any machine: dots become
+    /// commas, then the text is parsed with a comma-decimal culture. "1.5" and "1,5" give 1.5.
+    /// </summary>
+    public static bool TryParseCommaDecimal(this string text, out float value)
+    {
+        return float.TryParse(text.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, commaDecimalCulture, out value);
+    }
+
+    /// <summary>As TryParseCommaDecimal, but throws on text that is no number.</summary>
+    public static float ParseCommaDecimal(this string text)
+    {
+        return float.Parse(text.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, commaDecimalCulture);
     }
     public static string[] ParseStringList(this string s, string separator)
     {

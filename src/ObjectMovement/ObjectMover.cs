@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -149,15 +148,15 @@ namespace ObjectMovement
             // watcher.
             int indexer = 3;
 
-            if (parameters.Length > 2 && float.TryParse(parameters[2].Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out var result1))
+            if (parameters.Length > 2 && parameters[2].TryParseCommaDecimal(out var result1))
             {
                 baseSpeed = result1;
                 indexer++;
-                if (parameters.Length > 3 && float.TryParse(parameters[3].Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out var result2))
+                if (parameters.Length > 3 && parameters[3].TryParseCommaDecimal(out var result2))
                 {
                     movementSpeed = result2;
                     indexer++;
-                    if (parameters.Length > 4 && float.TryParse(parameters[4].Replace('.', ','), NumberStyles.Float, CultureInfo.GetCultureInfo("fr-FR"), out var result3))
+                    if (parameters.Length > 4 && parameters[4].TryParseCommaDecimal(out var result3))
                     {
                         indexer++;
                         accelerationSpeed = result3;

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -197,7 +196,7 @@ namespace SaveSystem
             newExpression = FloatExpressionAddAndSubstract(newExpression);
             
             // we return the float or 0 if it is not possible
-            return float.TryParse(newExpression.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var result) ? result : 0f;
+            return newExpression.TryParseCommaDecimal(out var result) ? result : 0f;
         }
 
         private static string FloatExpressionGetSaveValues(string expression)
@@ -216,7 +215,7 @@ namespace SaveSystem
             // The '.' is swapped for ',' before parsing with a comma-decimal culture, so a decimal
             // literal parses the way the float helpers below also parse it.
             var newKey = key.Replace('.', ',');
-            if (float.TryParse(newKey, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out var result))
+            if (newKey.TryParseCommaDecimal(out var result))
             {
                 return newKey;
             }
@@ -278,13 +277,13 @@ namespace SaveSystem
                 float result = 0;
                 if (match.Groups[2].Value == "*")
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) *
-                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
+                    result = match.Groups[1].Value.ParseCommaDecimal() *
+                             match.Groups[3].Value.ParseCommaDecimal();
                 }
                 else
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) /
-                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
+                    result = match.Groups[1].Value.ParseCommaDecimal() /
+                             match.Groups[3].Value.ParseCommaDecimal();
                 }
 
                 // Replace with count 1 only rewrites the first match, which is the one evaluated
@@ -306,13 +305,13 @@ namespace SaveSystem
                 float result = 0;
                 if (match.Groups[2].Value == "+")
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) +
-                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
+                    result = match.Groups[1].Value.ParseCommaDecimal() +
+                             match.Groups[3].Value.ParseCommaDecimal();
                 }
                 else
                 {
-                    result = float.Parse(match.Groups[1].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR")) -
-                             float.Parse(match.Groups[3].Value.Replace('.', ','), CultureInfo.GetCultureInfo("fr-FR"));
+                    result = match.Groups[1].Value.ParseCommaDecimal() -
+                             match.Groups[3].Value.ParseCommaDecimal();
                 }
 
                 expression = regex.Replace(expression, result.ToString(), 1);

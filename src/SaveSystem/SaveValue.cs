@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -174,7 +173,7 @@ namespace SaveSystem
                         // both read as 1.5: dots become commas, parsed with a comma-decimal culture.
                         // A string of another type's encoding (the type changed in the inspector)
                         // gives 0.
-                        float.TryParse(value.Replace('.', ','), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("fr-FR"), out asFloat);
+                        value.TryParseCommaDecimal(out asFloat);
                         break;
                     }
 
